@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace BelvoRo.Core.Views
+{
+    public partial class CylinderCombustionMetricHistogramChartView : UserControl
+    {
+        /// <summary>
+        /// Builds the layout defined in XAML; this code-behind adds no behaviour.
+        /// </summary>
+        public CylinderCombustionMetricHistogramChartView() { this.InitializeComponent(); }
+    }
+}
