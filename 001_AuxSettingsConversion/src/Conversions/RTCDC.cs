@@ -267,7 +267,7 @@ namespace AuxSettingsConversion.Conversions
                     keyValues.Add(0.1875);
                     keyValues.Add(0.5);
                     keyValues.Add(0.5);
-                    conversionString = "Remapped CAT7E5324TR pattern for CW Rotation, Falling Edge Sync.";
+                    conversionString = "Remapped CAT7E5324TR pattern for CCW Rotation, Falling Edge Sync.";
                 }
                 settingsAccess.AddTargetArraySetting(patternToRemap, keyValues);
                 userMessages.AddInformation(conversionString);
