@@ -5,5 +5,8 @@ namespace Obtanix.Sid.Descriptors.Addresses
     {
         /// <summary>The parameter's address in device memory over XCP; null when not reachable by XCP.</summary>
         public uint? XcpAddress { get; set; }
+
+        /// <summary>The handle a Servlink device gives the parameter in its symbol table; null when not reachable by Servlink.</summary>
+        public uint? ServlinkHandle { get; set; }
     }
 }

@@ -1,4 +1,8 @@
 // Stands in for the Obtanix SDK (Obtanix.Sid.Descriptors): an array of elements of one device data type.
+using System.Linq;
+using Obtanix.Sid;
+using Obtanix.Utility;
+
 namespace Obtanix.Sid.Descriptors
 {
     public class ArrayDescriptor : IArrayDescriptor
@@ -12,5 +16,17 @@ namespace Obtanix.Sid.Descriptors
         public int Size { get; }
 
         public DeviceDataType DeviceDataType { get; }
+
+        /// <summary>The elements one after another, each in the element encoding.</summary>
+        public void WriteValueToStream(TextValue value, DataStream stream)
+        {
+            foreach (TextValue element in value.Elements)
+                DeviceDataType.WriteValueToStream(element, stream);
+        }
+
+        public TextValue ReadValueFromStream(DataStream stream)
+        {
+            return new TextValue(Enumerable.Range(0, Size).Select(i => DeviceDataType.ReadValueFromStream(stream)).ToArray());
+        }
     }
 }

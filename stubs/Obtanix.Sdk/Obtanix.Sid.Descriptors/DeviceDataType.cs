@@ -1,4 +1,9 @@
 // Stands in for the Obtanix SDK (Obtanix.Sid.Descriptors): how a value is stored in device memory.
+using System;
+using System.Globalization;
+using Obtanix.Sid;
+using Obtanix.Utility;
+
 namespace Obtanix.Sid.Descriptors
 {
     public class DeviceDataType
@@ -23,5 +28,30 @@ namespace Obtanix.Sid.Descriptors
         public bool IsSigned { get; }
 
         public bool IsFloat { get; }
+
+        /// <summary>
+        /// Writes the value in ByteCount bytes: a float as IEEE single, any other as a whole number.
+        /// </summary>
+        public void WriteValueToStream(TextValue value, DataStream stream)
+        {
+            string text = value.AsString();
+            ulong bits = IsFloat
+                ? BitConverter.ToUInt32(BitConverter.GetBytes(float.Parse(text, NumberStyles.Float, value.Culture)), 0)
+                : IsSigned ? unchecked((ulong)long.Parse(text, NumberStyles.Integer, value.Culture)) : ulong.Parse(text, NumberStyles.Integer, value.Culture);
+            stream.WriteNumber(bits, ByteCount);
+        }
+
+        public TextValue ReadValueFromStream(DataStream stream)
+        {
+            ulong bits = stream.ReadNumber(ByteCount);
+            if (IsFloat)
+                return new TextValue(BitConverter.ToSingle(BitConverter.GetBytes((uint)bits), 0).ToString("R", CultureInfo.InvariantCulture));
+            if (IsSigned)
+            {
+                int unused = 64 - 8 * ByteCount;
+                return new TextValue((((long)bits << unused) >> unused).ToString(CultureInfo.InvariantCulture));
+            }
+            return new TextValue(bits.ToString(CultureInfo.InvariantCulture));
+        }
     }
 }

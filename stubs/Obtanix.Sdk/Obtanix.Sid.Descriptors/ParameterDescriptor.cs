@@ -1,9 +1,10 @@
 // Stands in for the Obtanix SDK (Obtanix.Sid.Descriptors): the description of one parameter of a device.
+using Obtanix.Sid;
 using Obtanix.Sid.Descriptors.Addresses;
 
 namespace Obtanix.Sid.Descriptors
 {
-    public class ParameterDescriptor
+    public class ParameterDescriptor : IParameterDescriptor
     {
         public ParameterDescriptor(string name, CommunicationProperties communicationProperties, IDataTypeDescriptor dataTypeDescriptor,
                                    int readSecurityLevel, int writeSecurityLevel)
@@ -13,6 +14,22 @@ namespace Obtanix.Sid.Descriptors
             DataTypeDescriptor = dataTypeDescriptor;
             ReadSecurityLevel = readSecurityLevel;
             WriteSecurityLevel = writeSecurityLevel;
+        }
+
+        public ParameterDescriptor(string name, CommunicationProperties communicationProperties, string units, Access access,
+            bool isDerived, IDataTypeDescriptor dataTypeDescriptor, int readSecurityLevel, int writeSecurityLevel, string description,
+            RangeLimitDescriptor minimum, RangeLimitDescriptor maximum, TextValue defaultValue, string helpLink, uint? nonVolatileGroupId)
+            : this(name, communicationProperties, dataTypeDescriptor, readSecurityLevel, writeSecurityLevel)
+        {
+            Units = units;
+            Access = access;
+            IsDerived = isDerived;
+            Description = description;
+            Minimum = minimum;
+            Maximum = maximum;
+            DefaultValue = defaultValue;
+            HelpLink = helpLink;
+            NonVolatileGroupId = nonVolatileGroupId;
         }
 
         public ParameterName Name { get; }
@@ -26,5 +43,28 @@ namespace Obtanix.Sid.Descriptors
 
         /// <summary>The security level a session must be authorized at to write the parameter.</summary>
         public int WriteSecurityLevel { get; }
+
+        public string Units { get; }
+        public Access Access { get; } = Access.ReadWrite;
+        public bool IsDerived { get; }
+        public string Description { get; }
+        public RangeLimitDescriptor Minimum { get; }
+        public RangeLimitDescriptor Maximum { get; }
+        public TextValue DefaultValue { get; }
+        public string HelpLink { get; }
+        public uint? NonVolatileGroupId { get; }
+
+        public bool IsReadOnly
+        {
+            get { return Access == Access.ReadOnly; }
+        }
+
+        /// <summary>
+        /// A setting is kept in the device's non-volatile memory, so it belongs to a non-volatile group.
+        /// </summary>
+        public bool IsSetting
+        {
+            get { return NonVolatileGroupId.HasValue; }
+        }
     }
 }

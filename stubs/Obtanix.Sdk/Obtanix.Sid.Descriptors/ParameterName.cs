@@ -1,6 +1,7 @@
 // Stands in for the Obtanix SDK (Obtanix.Sid.Descriptors): the hierarchical name of a parameter.
 namespace Obtanix.Sid.Descriptors
 {
+    [System.Serializable]
     public class ParameterName
     {
         public ParameterName(string escapedName)
@@ -9,6 +10,14 @@ namespace Obtanix.Sid.Descriptors
         }
 
         public string EscapedName { get; }
+
+        /// <summary>
+        /// The name as shown to a user: the escape character '\' removed.
+        /// </summary>
+        public string DisplayName
+        {
+            get { return EscapedName.Replace("\\", string.Empty); }
+        }
 
         public override string ToString()
         {

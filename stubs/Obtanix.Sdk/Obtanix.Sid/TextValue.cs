@@ -1,8 +1,10 @@
 // Stands in for the Obtanix SDK (Obtanix.Sid): a parameter value as text in a culture, or an array of such values.
 using System.Globalization;
+using System.Linq;
 
 namespace Obtanix.Sid
 {
+    [System.Serializable]
     public class TextValue
     {
         private readonly string mText;
@@ -29,9 +31,30 @@ namespace Obtanix.Sid
         /// <summary>The element values of an array value; null for a single value.</summary>
         public TextValue[] Elements { get; }
 
+        /// <summary>The text; an array value as its elements' texts in braces.</summary>
         public string AsString()
         {
-            return mText;
+            return Elements == null ? mText : "{" + string.Join(", ", Elements.Select(e => e.AsString())) + "}";
+        }
+
+        public int AsInt()
+        {
+            return int.Parse(AsString(), NumberStyles.Integer, Culture);
+        }
+
+        public override string ToString()
+        {
+            return AsString();
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is TextValue other && other.AsString() == AsString();
+        }
+
+        public override int GetHashCode()
+        {
+            return AsString()?.GetHashCode() ?? 0;
         }
     }
 }
