@@ -1,7 +1,9 @@
 // Stands in for the Obtanix SDK (Obtanix.Xcp.Operation): uploads a whole array from device memory.
 using System;
+using System.IO;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;
+using Obtanix.Utility;
 
 namespace Obtanix.Xcp.Operation
 {
@@ -21,18 +23,12 @@ namespace Obtanix.Xcp.Operation
 
         internal override bool Run(Connection connection)
         {
-            int byteCount = mDescriptor.DeviceDataType.ByteCount;
-            byte[] data = connection.Upload(mAddress, mDescriptor.Size * byteCount);
+            byte[] data = connection.Upload(mAddress, mDescriptor.Size * mDescriptor.DeviceDataType.ByteCount);
             if (data == null)
             {
                 return false;
             }
-            TextValue[] elements = new TextValue[mDescriptor.Size];
-            for (int i = 0; i < elements.Length; i++)
-            {
-                elements[i] = ValueCoding.Decode(data, i * byteCount, mDescriptor.DeviceDataType, connection.IsLittleEndian);
-            }
-            Value = new TextValue(elements);
+            Value = mDescriptor.ReadValueFromStream(new DataStream(new MemoryStream(data), connection.IsLittleEndian, true));
             return true;
         }
     }

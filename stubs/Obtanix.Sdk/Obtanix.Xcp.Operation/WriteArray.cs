@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;
+using Obtanix.Utility;
 
 namespace Obtanix.Xcp.Operation
 {
@@ -35,15 +36,19 @@ namespace Obtanix.Xcp.Operation
 
         internal override bool Run(Connection connection)
         {
-            byte[] data;
+            var stream = new MemoryDataStream(mIsLittleEndian, true);
             try
             {
-                data = Values.SelectMany(value => ValueCoding.Encode(value, mDescriptor.DeviceDataType, mIsLittleEndian)).ToArray();
+                foreach (TextValue value in Values)
+                {
+                    mDescriptor.DeviceDataType.WriteValueToStream(value, stream);
+                }
             }
             catch (Exception e) when (e is FormatException || e is OverflowException)
             {
                 return false;
             }
+            byte[] data = stream.EncodedData;
             for (int offset = 0; offset < data.Length; offset += mMaximumBlockSize)
             {
                 if (offset > 0)
