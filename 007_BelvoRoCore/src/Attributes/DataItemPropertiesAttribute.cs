@@ -13,13 +13,15 @@ namespace BelvoRo.Core.Attributes
         public bool ReadAccessibilityRequired { get; private set; }
         public bool WriteAccessibilityRequired { get; private set; }
         public bool IsOptional { get; private set; }
+        public bool DontSendOnBroadcastUpdate { get; private set; }
 
-        public DataItemPropertiesAttribute(DataItemValueUpdateType updateType = DataItemValueUpdateType.Dynamic, bool readAccessibilityRequired = true, bool writeAccessibilityRequired = false, bool isOptional = false)
+        public DataItemPropertiesAttribute(DataItemValueUpdateType updateType = DataItemValueUpdateType.Dynamic, bool readAccessibilityRequired = true, bool writeAccessibilityRequired = false, bool isOptional = false, bool dontSendOnBroadcastUpdate = false)
         {
             UpdateType = updateType;
             ReadAccessibilityRequired = readAccessibilityRequired;
             WriteAccessibilityRequired = writeAccessibilityRequired;
             IsOptional = isOptional;
+            DontSendOnBroadcastUpdate = dontSendOnBroadcastUpdate;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ namespace BelvoRo.Core.Models
 {
     using BelvoRo.Core.Interfaces;
     using BelvoRo.Core.ViewModels;
-    using BelvoRo.Core.ViewModels.Interfaces;
     using MotoSim.Common.Interfaces;
     using MotoSim.Core.XCP.CAN;
     using MotoSim.Core.XCP.Interfaces;
@@ -144,57 +143,57 @@ namespace BelvoRo.Core.Models
             // given its model.
             mEngineConfigurationDataInterface = new LECMAuxEngineConfigurationDataInterfaceViewModel(
                 new LECMAuxEngineConfigurationDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mEngineConfigurationDataInterface.InterfaceChanged += OnDataInterfaceChanged;
 
             mOSDataInterface = new LECMAuxOSDataInterfaceViewModel(
                 new LECMAuxOSDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mOSDataInterface.InterfaceChanged += OnDataInterfaceChanged;
 
             mEncoderDataInterface = new LECMAuxEncoderDataInterfaceViewModel(
                 new LECMAuxEncoderDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mEncoderDataInterface.InterfaceChanged += OnDataInterfaceChanged;
 
             mRTCDCDataInterface = new LECMAuxRTCDCDataInterfaceViewModel(
                 new LECMAuxRTCDCDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mRTCDCDataInterface.InterfaceChanged += OnDataInterfaceChanged;
 
             mRTCDCDemoDataInterface = new LECMAuxRTCDCDemoDataInterfaceViewModel(
                 new LECMAuxRTCDCDemoDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mRTCDCDemoDataInterface.InterfaceChanged += OnDataInterfaceChanged;
             // Must follow the engine configuration interface, whose model it receives.
             mKnockDataInterface = new LECMAuxKnockDataInterfaceViewModel(
                 model: new LECMAuxKnockDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 ),
-                engineConfigurationDataInterface: mEngineConfigurationDataInterface.Model
+                engineConfigurationModel: mEngineConfigurationDataInterface.Model
             );
             mKnockDataInterface.InterfaceChanged += OnDataInterfaceChanged;
 
             mKnockReferenceDataInterface = new LECMAuxKnockReferenceDataInterfaceViewModel(
                 model: new LECMAuxKnockReferenceDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mKnockReferenceDataInterface.InterfaceChanged += OnDataInterfaceChanged;
 
             mKnockConfigurationDataInterface = new LECMAuxKnockConfigurationDataInterfaceViewModel(
                 model: new LECMAuxKnockConfigurationDataInterfaceModel(
-                    xcpMaster: this
+                    connection: this
                 )
             );
             mKnockConfigurationDataInterface.InterfaceChanged += OnDataInterfaceChanged;

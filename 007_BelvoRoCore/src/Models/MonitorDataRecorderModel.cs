@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BelvoRo.Core.DataRecord;
 using BelvoRo.Core.Interfaces;
 using MotoSim.Common.IO;
 using Obtanix.Datalog;
@@ -13,7 +12,7 @@ namespace BelvoRo.Core.Models
     /// Recorder whose exports pick out the RTCDC cylinder cyclic records and the knock intensity
     /// records from mRecords. Both exports hold mSyncRoot while reading them.
     /// </summary>
-    public sealed class MonitorDataRecorderModel : DataRecorderModel<DataRecord.DataRecord>
+    public sealed class MonitorDataRecorderModel : DataRecorderModel<DataRecord>
     {
         public MonitorDataRecorderModel(int capacity = 1000)
             : base(capacity)

@@ -11,7 +11,7 @@ namespace BelvoRo.Core.Views
 		public XCPDatabaseLoadingView ()
 			: base ()
 		{
-			// Loads the XAML; the bindings to Progress resolve only after this call.
+			// Loads the XAML; the bindings to PercentComplete resolve only after this call.
 			InitializeComponent ();
 		}
 	}

@@ -1,0 +1,65 @@
+using BelvoRo.Core.Enumerations;
+using MotoSim.Protocols.Xcp;
+using MotoSim.Protocols.Xcp.Interfaces;
+
+namespace BelvoRo.Core.Models
+{
+    /// <summary>
+    /// Provides a data item that contains a 16-bit unsigned integer value.
+    /// </summary>
+    public sealed class UInt16DataItemModel : DataItemModel
+    {
+        private ushort mValue;
+
+        /// <summary>
+        /// Gets the value of the data item, boxed as <see cref="System.UInt16"/>.
+        /// </summary>
+        public override System.IConvertible Value
+        {
+            get { return mValue; }
+            protected set
+            {
+                // Unboxing cast, as in FloatDataItemModel: the value must already be a boxed ushort.
+                mValue = (ushort)value;
+                UpdateProperty("Value");
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="UInt16DataItemModel"/> class.
+        /// </summary>
+        public UInt16DataItemModel(string name, DataItemValueUpdateType updateType, IXCPVariable variable) : base(name, updateType, variable, MatrixDim.Scalar) { }
+
+        /// <summary>
+        /// Updates the value of the data item.
+        /// </summary>
+        /// <param name="value">The value argument is converted to <see cref="System.UInt16"/>.</param>
+        public override void UpdateValue(System.IConvertible value)
+        {
+            // A null value or a failed conversion resets the item and marks it invalid.
+            try
+            {
+                if (value != null)
+                {
+                    Value = value.ToUInt16(null);
+                    IsDataValid = true;
+                }
+                else
+                    ResetValue();
+            }
+            catch (System.Exception)
+            {
+                ResetValue();
+            }
+        }
+
+        /// <summary>
+        /// Resets the value of the data item.
+        /// </summary>
+        public override void ResetValue()
+        {
+            IsDataValid = false;
+            Value = (ushort)0;
+        }
+    }
+}
