@@ -73,7 +73,7 @@ namespace BelvoRo.Core.ViewModels
             {
                 // Exactly one of the two parallel collections is exposed, chosen by the current
                 // layout.
-                if (ChartViewSelect == DatalogArrayItemLineChartViewSelect.HorizontalStacked)
+                if (ChartViewSelect == DatalogArrayItemLineChartViewSelect.Horizontal)
                 {
                     return mHorizontalRenderableSeriesViewModels;
                 }
