@@ -208,8 +208,8 @@ namespace BelvoRo.Core.ViewModels
     /// </summary>
     private bool CanExecuteConnect(object parameter)
     {
-      // Connect is allowed only from Offline, and only with both a device and a channel chosen.
-      return Device != null && mModel.XCPMaster.ConnectionState == XCPMasterConnectionState.Offline && !string.IsNullOrEmpty(Channel);
+      // Connect is allowed only from NotConnected, and only with both a device and a channel chosen.
+      return Device != null && mModel.XCPMaster.ConnectionState == XCPMasterConnectionState.NotConnected && !string.IsNullOrEmpty(Channel);
     }
 
     /// <summary>
@@ -221,9 +221,9 @@ namespace BelvoRo.Core.ViewModels
       int baudRate = 250;
       switch (BaudRate)
       {
-        case CANBaudRate.BAUD_125k: baudRate = 125; break;
-        case CANBaudRate.BAUD_500k: baudRate = 500; break;
-        case CANBaudRate.BAUD_1M: baudRate = 1000; break;
+        case CANBaudRate.Rate125Kbps: baudRate = 125; break;
+        case CANBaudRate.Rate500Kbps: baudRate = 500; break;
+        case CANBaudRate.Rate1Mbps: baudRate = 1000; break;
       }
 
       //Try to connect
@@ -273,7 +273,7 @@ namespace BelvoRo.Core.ViewModels
     private void ExecuteResetConnection(object parameter)
     {
       // The disconnect command can always execute. Connect is retried only if the master is back
-      // in Offline afterwards.
+      // in NotConnected afterwards.
       DisconnectCommand.Execute(parameter);
       if (CanExecuteConnect(parameter))
         ExecuteConnect(parameter);

@@ -55,15 +55,15 @@ namespace BelvoRo.Core.ViewModels
 				switch (baudrate)
 				{
 					// Both bit/s and kbit/s values are accepted, so 500000 and 500 both read as
-					// _500k. Any other rate reads as the enum's default value.
+					// Rate500Kbps. Any other rate reads as the enum's default value.
 					case 125000:
-					case 125: return CANBaudRate._125k;
+					case 125: return CANBaudRate.Rate125Kbps;
 					case 250000:
-					case 250: return CANBaudRate._250k;
+					case 250: return CANBaudRate.Rate250Kbps;
 					case 500000:
-					case 500: return CANBaudRate._500k;
+					case 500: return CANBaudRate.Rate500Kbps;
 					case 1000000:
-					case 1000: return CANBaudRate._1Mb;
+					case 1000: return CANBaudRate.Rate1Mbps;
 					// A rate outside the four known ones lands here.
 					default: return default(CANBaudRate);
 				}
@@ -73,10 +73,10 @@ namespace BelvoRo.Core.ViewModels
 				// The connection is always written in bit/s. An unlisted enum value stores 250000.
 				switch (value)
 				{
-					case CANBaudRate._125k: mConnection.BaudRate = 125000; break;
-					case CANBaudRate._250k: mConnection.BaudRate = 250000; break;
-					case CANBaudRate._500k: mConnection.BaudRate = 500000; break;
-					case CANBaudRate._1Mb: mConnection.BaudRate = 1000000; break;
+					case CANBaudRate.Rate125Kbps: mConnection.BaudRate = 125000; break;
+					case CANBaudRate.Rate250Kbps: mConnection.BaudRate = 250000; break;
+					case CANBaudRate.Rate500Kbps: mConnection.BaudRate = 500000; break;
+					case CANBaudRate.Rate1Mbps: mConnection.BaudRate = 1000000; break;
 					default: mConnection.BaudRate = 250000; break;
 				}
 				UpdateProperty("BaudRate");
@@ -109,7 +109,7 @@ namespace BelvoRo.Core.ViewModels
 
 		public string SaveConfigurationsToString()
 		{
-			// Gives e.g. "Channel: X|IsEnabled: True|InitializeAccess: False|BaudRate: _500k". The
+			// Gives e.g. "Channel: X|IsEnabled: True|InitializeAccess: False|BaudRate: Rate500Kbps". The
 			// restore method splits on '|' and keeps the text after the first ':' of each field,
 			// so field order and separators must match.
 			string save = String.Format("Channel: {0}|IsEnabled: {1}|InitializeAccess: {2}|BaudRate: {3}",

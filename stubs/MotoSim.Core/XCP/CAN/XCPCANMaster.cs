@@ -1,0 +1,112 @@
+// Stand-in for MotoSim.Core.XCP.CAN.XCPCANMaster (MotoSim's XCP-on-CAN master). Instead of a CAN bus it reaches a
+// simulated device (SimulatedDevice) on the virtual channels of CANExtensions, and reads the variables of the A2L
+// database from that device's memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using MotoSim.Core.XCP.Interfaces;
+using MotoSim.Core.XCP.MasterController;
+using MotoSim.Protocols.Xcp;
+using MotoSim.Protocols.Xcp.Interfaces;
+
+namespace MotoSim.Core.XCP.CAN
+{
+    public sealed class XCPCANMaster : IXCPMaster
+    {
+        public event EventHandler<XCPConnectionEventArgs> Connected;
+        public event EventHandler<XCPConnectionEventArgs> Disconnected;
+
+        public XCPMasterConnectionState ConnectionState { get; private set; } = XCPMasterConnectionState.NotConnected;
+
+        public bool IsConnected => ConnectionState == XCPMasterConnectionState.Connected;
+
+        public CANConfigurations CANConfigurations { get; } = new CANConfigurations();
+
+        public XCPSecurityDll SecurityDll { get; set; }
+
+        public string SecurityPassword { get; set; }
+
+        /// <summary>The A2L device instance to talk to.</summary>
+        public ASAPDeviceInstanceViewModel Device { get; set; }
+
+        public XCPConnectionInfo ConnectionInfo { get; private set; } = new XCPConnectionInfo(null, false);
+
+        /// <summary>The device on the other end of the channel.</summary>
+        public XCPSimulatedDevice SimulatedDevice { get; } = new XCPSimulatedDevice();
+
+        /// <summary>
+        /// Connects on one of the channels CANExtensions offers (the virtual channels take any bit rate) and raises
+        /// Connected. On another channel, or when initializeAccess can't unlock the device, the state becomes
+        /// ConnectionError and nothing is raised.
+        /// </summary>
+        public void Connect(string channel, int baudRateKbps, bool initializeAccess)
+        {
+            if (!CANConfigurations.AvailableChannels.Contains(channel) || (initializeAccess && !InitializeAccess()))
+            {
+                ConnectionState = XCPMasterConnectionState.ConnectionError;
+                return;
+            }
+
+            string epk = Device?.Parent?.Device.Epk;
+            ConnectionInfo = new XCPConnectionInfo(SimulatedDevice.ApplicationIdentifier, epk != null && epk != SimulatedDevice.ApplicationIdentifier);
+            ConnectionState = XCPMasterConnectionState.Connected;
+            Connected?.Invoke(this, new XCPConnectionEventArgs());
+        }
+
+        /// <summary>
+        /// Returns to NotConnected; raises Disconnected when a connection was open.
+        /// </summary>
+        public void Disconnect()
+        {
+            bool wasConnected = IsConnected;
+            ConnectionState = XCPMasterConnectionState.NotConnected;
+            if (wasConnected)
+            {
+                Disconnected?.Invoke(this, new XCPConnectionEventArgs());
+            }
+        }
+
+        public Task<IEnumerable<XCPUploadResult>> Upload(IXCPVariable[] variables)
+        {
+            return Task.Run(() => (IEnumerable<XCPUploadResult>)variables.Select(Read).ToArray());
+        }
+
+        private XCPUploadResult Read(IXCPVariable variable)
+        {
+            if (!IsConnected)
+            {
+                return new XCPUploadResult(null, "Not connected.");
+            }
+            var xcpVariable = variable as XCPVariable;
+            if (xcpVariable?.ElementType == null)
+            {
+                return new XCPUploadResult(null, $"Data type '{xcpVariable?.DataType}' can't be read.");
+            }
+
+            Array values = xcpVariable.Decode(SimulatedDevice.Read(xcpVariable.Address, xcpVariable.ByteLength));
+            return new XCPUploadResult(xcpVariable.MatrixDim.IsScalar ? (IConvertible)values.GetValue(0) : new XCPNumericVectorValue(values), null);
+        }
+
+        /// <summary>
+        /// Unlocks every resource the security library computes keys for, from a seed of the device. Without a
+        /// library that computes keys the access fails. (The simulated device holds no secret to check a key with.)
+        /// </summary>
+        private bool InitializeAccess()
+        {
+            byte privileges = SecurityDll?.Privileges ?? 0;
+            if (privileges == 0)
+            {
+                return false;
+            }
+            foreach (byte resource in new[] { XCPSecurityDll.CalPag, XCPSecurityDll.Daq, XCPSecurityDll.Stim, XCPSecurityDll.Pgm })
+            {
+                if ((privileges & resource) != 0 && !SecurityDll.TryComputeKey(resource, SimulatedDevice.GetSeed(), out _))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}
