@@ -979,10 +979,10 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
     	/// </summary>
     	public void WriteHTMLPlotData(Stream stream, DateTime startTime, TimeSpan duration)
         {
-            XhtmlTextWriter writer = null;
+            HtmlTextWriter writer = null; // not XhtmlTextWriter: Mono's throws on every added attribute, and for this page both write the same
             try
             {
-                writer = new XhtmlTextWriter(new StreamWriter(stream, UTF8Encoding.UTF8), "\t");
+                writer = new HtmlTextWriter(new StreamWriter(stream, UTF8Encoding.UTF8), "\t");
                 writer.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"no\"?>");
                 writer.WriteLine("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">");
                 writer.AddAttribute("xmlns", "http://www.w3.org/1999/xhtml");

@@ -1,0 +1,24 @@
+// Written for this build: the ToolKit's own NumberFormat, how a control writes a number, missing from the first commit.
+using System;
+
+namespace Obtanix.ToolKit.Tool
+{
+    [Serializable]
+    public class NumberFormat
+    {
+        public enum NumberFormats
+        {
+            Fixed
+        }
+
+        public NumberFormat(NumberFormats format, int decimalPlaces)
+        {
+            Format = format;
+            DecimalPlaces = decimalPlaces;
+        }
+
+        public NumberFormats Format { get; }
+
+        public int DecimalPlaces { get; }
+    }
+}

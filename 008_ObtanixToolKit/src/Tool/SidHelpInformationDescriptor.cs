@@ -1,0 +1,81 @@
+// Written for this build: the ToolKit's own SidHelpInformationDescriptor, help for a parameter control that can use the parameter's description from the SID, missing from the first commit.
+using System;
+using System.Runtime.Serialization;
+using Obtanix.DataAccess;
+using Obtanix.Localize;
+using Obtanix.ToolKit.Tool.UndoRedo;
+using Obtanix.ToolKit.ToolGraph;
+using Obtanix.Utility;
+
+namespace Obtanix.ToolKit.Tool
+{
+    [Serializable]
+    public class SidHelpInformationDescriptor : HelpInformationDescriptor
+    {
+        ToolParameterName _toolParameterName;
+        bool _useSidDescription = true;
+
+        public SidHelpInformationDescriptor(ToolParameterName toolParameterName)
+        {
+            _toolParameterName = toolParameterName;
+        }
+
+        /// <summary>
+        /// Copies the given help (when there is one) for another parameter.
+        /// </summary>
+        public SidHelpInformationDescriptor(SidHelpInformationDescriptor helpInformation, ToolParameterName toolParameterName)
+            : this(toolParameterName)
+        {
+            if (helpInformation == null)
+                return;
+            _useSidDescription = helpInformation._useSidDescription;
+            Description = helpInformation.Description;
+            HelpLink = helpInformation.HelpLink;
+        }
+
+        protected SidHelpInformationDescriptor(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            _toolParameterName = info.Get<ToolParameterName>("_toolParameterName");
+            _useSidDescription = info.GetBoolean("_useSidDescription");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("_toolParameterName", _toolParameterName);
+            info.AddValue("_useSidDescription", _useSidDescription);
+        }
+
+        public ToolParameterName ToolParameterName
+        {
+            get { return _toolParameterName; }
+        }
+
+        /// <summary>
+        /// When true the help shows the parameter's description from the SID instead of Description.
+        /// </summary>
+        public bool UseSidDescription
+        {
+            get { return _useSidDescription; }
+            set
+            {
+                var operation = new EditOperation<bool>(this, "UseSidDescription", _useSidDescription, value);
+                _useSidDescription = value;
+                SignalPropertyChanged(operation);
+            }
+        }
+
+        /// <summary>
+        /// The SID's description as help text; no description gives an empty text.
+        /// </summary>
+        public LocalizedString GetSidDescription(string sidDescription)
+        {
+            return new LocalizedString(sidDescription ?? string.Empty);
+        }
+
+        public override void Specify(IGraphRenderer renderer)
+        {
+            renderer.RenderSidHelpInformationDescriptor(this);
+        }
+    }
+}

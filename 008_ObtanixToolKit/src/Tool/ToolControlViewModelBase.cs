@@ -1,0 +1,24 @@
+// Written for this build: the ToolKit's own ToolControlViewModelBase, the base of the view models of a tool's controls, missing from the first commit.
+using System.ComponentModel;
+
+namespace Obtanix.ToolKit.Tool
+{
+    public abstract class ToolControlViewModelBase : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Where a control shows its identifier relative to its value.
+        /// </summary>
+        public enum IdentifierPosition
+        {
+            Left,
+            Top
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void SignalPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

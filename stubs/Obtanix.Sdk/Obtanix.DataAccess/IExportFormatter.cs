@@ -1,0 +1,7 @@
+// Stands in for the Obtanix SDK (Obtanix.DataAccess): writes exported parameter values in some file format.
+namespace Obtanix.DataAccess
+{
+    public interface IExportFormatter
+    {
+    }
+}

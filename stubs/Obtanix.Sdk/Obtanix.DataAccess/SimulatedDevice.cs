@@ -1,0 +1,141 @@
+// Stands in for a device reached through the Obtanix SDK (Obtanix.DataAccess): a connected session and its parameter
+// document over values held in memory, set by the run or test that uses it. Reads and writes go through the
+// parameter's device encoding, as they would on the wire.
+using System;
+using System.Collections.Generic;
+using Obtanix.Sid;
+using Obtanix.Sid.Descriptors;
+using Obtanix.Utility;
+
+namespace Obtanix.DataAccess
+{
+    public class SimulatedDevice : ISession, IParameterDocument, IDisposable
+    {
+        readonly Dictionary<ParameterName, TextValue> _values = new Dictionary<ParameterName, TextValue>();
+        readonly Dictionary<ParameterName, BasicParameter> _parameters = new Dictionary<ParameterName, BasicParameter>();
+        bool _isConnected = true;
+
+        public event Action<ISession> Disposed;
+        public event Action<ISession> Reconnecting;
+
+        public bool IsConnected
+        {
+            get { return _isConnected; }
+        }
+
+        ISession IParameterDocument.Session
+        {
+            get { return this; }
+        }
+
+        /// <summary>Sets the value the device holds for the parameter.</summary>
+        public void SetValue(ParameterName name, string text)
+        {
+            lock (_values)
+                _values[name] = new TextValue(text);
+        }
+
+        public TextValue GetValue(ParameterName name)
+        {
+            lock (_values)
+                return _values.TryGetValue(name, out TextValue value) ? value : null;
+        }
+
+        /// <summary>One parameter object per parameter name, made on first request.</summary>
+        public IBasicParameter Parameter(ParameterDescriptor descriptor)
+        {
+            lock (_parameters)
+            {
+                if (!_parameters.TryGetValue(descriptor.Name, out BasicParameter parameter))
+                    _parameters.Add(descriptor.Name, parameter = new BasicParameter(new ValueCache(this, descriptor), descriptor, this));
+                return parameter;
+            }
+        }
+
+        public void Dispose()
+        {
+            _isConnected = false;
+            Disposed?.Invoke(this);
+        }
+
+        /// <summary>The value as it comes back from the device: encoded and decoded by its data type.</summary>
+        static TextValue RoundTrip(ParameterDescriptor descriptor, TextValue value)
+        {
+            var stream = new MemoryDataStream(false, true);
+            descriptor.DataTypeDescriptor.WriteValueToStream(value, stream);
+            stream.Position = 0;
+            return descriptor.DataTypeDescriptor.ReadValueFromStream(stream);
+        }
+
+        sealed class ValueCache : IBasicParameterValueCache
+        {
+            readonly SimulatedDevice _device;
+            readonly ParameterDescriptor _descriptor;
+            TextValue _value;
+
+            public ValueCache(SimulatedDevice device, ParameterDescriptor descriptor)
+            {
+                _device = device;
+                _descriptor = descriptor;
+            }
+
+            public event Action<IUpdateValue> ValueUpdated;
+
+            public void SubscribeValueUpdatedNoImmediateCallback(Action<IUpdateValue> valueUpdated)
+            {
+                ValueUpdated += valueUpdated;
+            }
+
+            public bool IsValued
+            {
+                get { return _value != null; }
+            }
+
+            public TextValue TextValue
+            {
+                get { return _value; }
+            }
+
+            public DateTime ValueUpdatedTime { get; set; }
+
+            public void UpdateValue()
+            {
+                UpdateValue(250);
+            }
+
+            /// <summary>Reads the device's value; a parameter the device has no value for stays unvalued.</summary>
+            public void UpdateValue(int priority)
+            {
+                TextValue value = _device.GetValue(_descriptor.Name);
+                if (value == null || !_device.IsConnected)
+                    return;
+                _value = RoundTrip(_descriptor, value);
+                ValueUpdatedTime = DateTime.Now;
+                ValueUpdated?.Invoke(this);
+            }
+
+            public void WriteValue(TextValue value, WriteFinishedDelegate writeFinished, int priority, object writeLock)
+            {
+                bool succeeded;
+                try
+                {
+                    _device.SetValue(_descriptor.Name, RoundTrip(_descriptor, value).AsString());
+                    succeeded = _device.IsConnected;
+                }
+                catch (Exception)
+                {
+                    succeeded = false;
+                }
+                writeFinished?.Invoke(succeeded);
+            }
+
+            public void AbortWriteRequest()
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the Obtanix SDK (Obtanix.Sid.Descriptors): one attribute of the entries of an event list.
+namespace Obtanix.Sid.Descriptors
+{
+    public interface IEventAttributeDescriptor
+    {
+    }
+}
