@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace Obtanix.Can
 {
@@ -46,5 +47,87 @@ namespace Obtanix.Can
         /// Drops frames queued for sending and receiving on the channel.
         /// </summary>
         void Clear();
+    }
+}
+
+namespace Obtanix.Can
+{
+    /// <summary>
+    ///   Base of the CAN channels: raises the events, tracks disposal and keeps the object that
+    ///   marshals calls onto the owner's thread.
+    /// </summary>
+    public abstract class CanChannel : ICanChannel
+    {
+        private readonly ISynchronizeInvoke _synchronizingObject;
+
+        /// <summary>
+        ///   The derived channel hands the factory its message filter before going on bus.
+        /// </summary>
+        protected CanChannel(ISynchronizeInvoke synchronizingObject, ICanApplicationProtocolFactory applicationProtocolFactory)
+        {
+            _synchronizingObject = synchronizingObject;
+        }
+
+        public event CanMessageReceived MessageReceived;
+
+        public event Action<String> UnrecoverableError;
+
+        public abstract String Identifier { get; }
+
+        public Boolean IsDisposed { get; private set; }
+
+        /// <summary>
+        ///   Marshals calls onto the owner's thread.
+        /// </summary>
+        protected ISynchronizeInvoke SynchronizingObject
+        {
+            get { return _synchronizingObject; }
+        }
+
+        public abstract void ReceiveFilterAllow(UInt32 idPattern, UInt32 mask, Boolean isExtended);
+
+        public abstract void Send(CanIdentifier identifier, Byte[] data);
+
+        public abstract void Clear();
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(Boolean disposing)
+        {
+            IsDisposed = true;
+        }
+
+        protected void CheckDisposed()
+        {
+            if (IsDisposed)
+            {
+                throw new ObjectDisposedException(GetType().Name);
+            }
+        }
+
+        /// <summary>
+        ///   Raises MessageReceived on the calling (receiving) thread.
+        /// </summary>
+        protected void OnMessageReceived(ReceivedFrameInfo frameInfo)
+        {
+            var handler = MessageReceived;
+            if (handler != null)
+            {
+                handler(this, frameInfo);
+            }
+        }
+
+        protected void SignalUnrecoverableError(String message)
+        {
+            var handler = UnrecoverableError;
+            if (handler != null)
+            {
+                handler(message);
+            }
+        }
     }
 }

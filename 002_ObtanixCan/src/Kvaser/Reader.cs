@@ -176,6 +176,7 @@ namespace Obtanix.Can.Kvaser
                 // Error frames are dropped silently.
                 if (!flagStatus.HasErrors)
                 {
+                    Array.Resize(ref data, dlc);
                     _messageReceived(new ReceivedFrameInfo(new CanIdentifier(flagStatus.IsExtendedFormat, (UInt32) value), data, DateTime.Now));
                 }
             }
