@@ -7,11 +7,11 @@ using System.Net.Sockets;
 using Renci.SshNet;
 using Renci.SshNet.Common;
 using Obtanix.DataAccess;
-using Obtanix.DataAccess.Device;
+using static Obtanix.DataAccess.Device;
 using Obtanix.DataAccess.Security;
 using Obtanix.DataAccess.Status;
 using Obtanix.Servlink.Tcp;
-using Obtanix.Tcp.NetworkProperties;
+using static Obtanix.Tcp.NetworkProperties;
 using Obtanix.Utility;
 using SocketException = System.Net.Sockets.SocketException;
 

@@ -7,6 +7,8 @@ namespace Obtanix.DataAccess
     {
         ISession Session { get; }
 
+        ParameterWriteScheduler ParameterWriteScheduler { get; }
+
         /// <summary>The parameter for the descriptor, or null when the document has none.</summary>
         IBasicParameter Parameter(ParameterDescriptor descriptor);
     }

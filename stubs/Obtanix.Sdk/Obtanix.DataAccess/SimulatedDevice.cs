@@ -28,6 +28,8 @@ namespace Obtanix.DataAccess
             get { return this; }
         }
 
+        public ParameterWriteScheduler ParameterWriteScheduler { get; } = new ParameterWriteScheduler();
+
         /// <summary>Sets the value the device holds for the parameter.</summary>
         public void SetValue(ParameterName name, string text)
         {

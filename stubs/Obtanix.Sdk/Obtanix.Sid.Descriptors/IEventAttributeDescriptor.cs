@@ -3,5 +3,9 @@ namespace Obtanix.Sid.Descriptors
 {
     public interface IEventAttributeDescriptor
     {
+        /// <summary>A constant attribute is described, not read from the device.</summary>
+        bool IsConstant { get; }
+
+        IDataTypeDescriptor DataTypeDescriptor { get; }
     }
 }

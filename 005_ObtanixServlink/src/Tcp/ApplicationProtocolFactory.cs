@@ -1,0 +1,26 @@
+// Written for this build: Servlink's own Tcp.ApplicationProtocolFactory, which makes Servlink sessions with devices on a TCP/IP network, missing from the first commit.
+using System;
+using System.ComponentModel;
+using Obtanix.DataAccess;
+using Obtanix.Tcp;
+
+namespace Obtanix.Servlink.Tcp
+{
+    public class ApplicationProtocolFactory
+    {
+        /// <summary>
+        /// Connects to the device (through SSH when its port 22 answers and credentialsRequired
+        /// supplies an account) and hands the session to sessionCreated on the synchronizing
+        /// object. The builder keeps retrying until it connects; failed is told when the user
+        /// refuses credentials.
+        /// </summary>
+        public void CreateSession(NetworkProperties.DeviceIdentifier deviceId, ISynchronizeInvoke synchronizingObject,
+            CredentialsRequiredDelegate credentialsRequired, Action<Session> sessionCreated, Action<Exception, string> failed)
+        {
+            var builder = new ConnectionBuilder(deviceId, failed, synchronizingObject);
+            builder.CreateConnection(connection => synchronizingObject.BeginInvoke((Action)(() =>
+                sessionCreated(new Session(connection, ((Connection)connection).ApplicationIdentifier, builder))), new object[0]),
+                credentialsRequired, status => { });
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the Obtanix SDK (Obtanix.DataAccess): a logic manager parameter of a device.
+namespace Obtanix.DataAccess
+{
+    public interface ILogicManagerParameter
+    {
+    }
+}

@@ -1,0 +1,21 @@
+// Stands in for the Obtanix SDK (Obtanix.Sid.Descriptors): what the kinds of function description share.
+using System.Collections.Generic;
+
+namespace Obtanix.Sid.Descriptors
+{
+    public abstract class FunctionDescriptorBase : IFunctionDescriptor
+    {
+        protected FunctionDescriptorBase(ParameterDescriptor invokeParameterDescriptor, TextValue invokeValue, IEnumerable<ParameterDescriptor> parameterDescriptors)
+        {
+            InvokeParameterDescriptor = invokeParameterDescriptor;
+            InvokeValue = invokeValue;
+            ParameterDescriptors = new List<ParameterDescriptor>(parameterDescriptors);
+        }
+
+        public ParameterDescriptor InvokeParameterDescriptor { get; }
+
+        public TextValue InvokeValue { get; }
+
+        public IList<ParameterDescriptor> ParameterDescriptors { get; }
+    }
+}
