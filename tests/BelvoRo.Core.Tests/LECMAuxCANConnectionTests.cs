@@ -53,7 +53,7 @@ namespace BelvoRo.Core.Tests
             Assert.True(connection.EngineConfigurationDataInterface.Model.GetCylinderAngleOffset(3, out float offset));
             Assert.Equal(540f, offset);
             Assert.Equal(1500f, connection.EncoderDataInterface.Model.AverageSpeed.Value);
-            // The RTCDC variables are not in the database.
+            // The RTCDC data is left at zero: its full cycle length does not match the database.
             Assert.Equal(DataInterfaceStatus.NotAvailable, connection.RTCDCDataInterface.DataInterfaceStatus);
 
             connection.DisconnectCommand.Execute(null);
