@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using BelvoRo.Core.Enumerations;
 using BelvoRo.Core.Models;
 using BelvoRo.Core.ViewModels;
 using MotoSim.Core.XCP.CAN;
@@ -103,6 +104,31 @@ namespace BelvoRo.Core.Tests
             Assert.False(record.IsValid);
             Assert.Equal(0, record.Cylinder);
             Assert.Null(record.CylinderPressure);
+        }
+
+        [Fact]
+        public void RecordsExportedToAMatFileAreReadBackByTheLog()
+        {
+            var connection = CreateUploadedConnection();
+            var recorder = new RTCDCDataRecorderModel { State = DataRecorderState.Running };
+            foreach (int cylinder in new[] { 1, 3 })
+            {
+                var record = new RTCDCDataRecord(cylinder);
+                Assert.True(record.CopyDataFromInterface(connection));
+                recorder.Append(record);
+            }
+            string file = Path.GetTempFileName();
+
+            recorder.ExportToMatFile(file, connection);
+            RTCDCDataRecordLog log = RTCDCDataRecordLog.ReadFromFile(file);
+            File.Delete(file);
+
+            Assert.Equal(new[] { 1, 3 }, log.Records.Select(x => x.Cylinder));
+            Assert.Equal(42u, log[1].EventNumber);
+            Assert.Equal(new float[] { 1, 5, 20, 35, 20, 5, 1, 1 }, log[1].CylinderPressure);
+            Assert.Equal(new double[] { 0, 90, 180, 270, 360, 450, 540, 630 }, log.CylinderPressureCrankAngle);
+            Assert.Equal(new double[] { 270, 360 }, log.MotoredPressureCrankAngle);
+            Assert.Equal(new double[] { 1, 2, 3, 4, 5, 6, 7, 8 }, log.Volume);
         }
     }
 }
