@@ -21,6 +21,7 @@ using Obtanix.Sid.SettingsConversion;
 using Obtanix.Servlink.Formats;
 using Obtanix.Automation.Properties;
 using Obtanix.DataAccess.Security;
+using SettingsFile = Obtanix.Settings.SettingsFile;
 
 namespace Obtanix.Automation
 {

@@ -160,7 +160,7 @@ namespace Obtanix.Automation
 			// using block disposes it even when programming throws.
 			using (SerialNetwork network = CreateSerialNetwork(networkName, SerialBaudRate.AutoDetection))
 			{
-				network.ProgramDeviceServlink(filePath, securityPasswordProvider);
+				network.ProgramDeviceServlink(filePath, securityPasswordProvider, (Action<Progress>)null);
 			}
 		}
 

@@ -6,7 +6,7 @@ using Obtanix.Tcp;
 
 namespace Obtanix.Servlink.Tcp
 {
-    public class ApplicationProtocolFactory
+    public class ApplicationProtocolFactory : ITcpApplicationProtocolFactory
     {
         /// <summary>
         /// Connects to the device (through SSH when its port 22 answers and credentialsRequired
@@ -21,6 +21,12 @@ namespace Obtanix.Servlink.Tcp
             builder.CreateConnection(connection => synchronizingObject.BeginInvoke((Action)(() =>
                 sessionCreated(new Session(connection, ((Connection)connection).ApplicationIdentifier, builder))), new object[0]),
                 credentialsRequired, status => { });
+        }
+
+        void ITcpApplicationProtocolFactory.CreateSession(NetworkProperties.DeviceIdentifier deviceId, ISynchronizeInvoke synchronizingObject,
+            CredentialsRequiredDelegate credentialsRequired, Action<DataAccess.ISession> sessionCreated, Action<Exception, string> failed)
+        {
+            CreateSession(deviceId, synchronizingObject, credentialsRequired, sessionCreated, failed);
         }
     }
 }

@@ -17,6 +17,11 @@ namespace Obtanix.DataAccess
 
         public ParameterDescriptor Descriptor { get; }
 
+        public ParameterName Name
+        {
+            get { return Descriptor.Name; }
+        }
+
         public event Action<IUpdateValue> ValueUpdated
         {
             add { ((IUpdateValue)_cache).ValueUpdated += value; }
@@ -76,6 +81,11 @@ namespace Obtanix.DataAccess
         public void WriteValues(uint beginIndex, TextValue[] values, WriteFinishedDelegate writeFinished, int priority)
         {
             _cache.WriteValues(beginIndex, values, writeFinished, priority);
+        }
+
+        public void WriteValues(uint beginIndex, TextValue[] values)
+        {
+            _cache.WriteValues(beginIndex, values, null, 0);
         }
     }
 }

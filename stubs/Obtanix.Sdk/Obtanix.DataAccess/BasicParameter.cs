@@ -20,6 +20,11 @@ namespace Obtanix.DataAccess
 
         public ParameterDescriptor Descriptor { get; }
 
+        public ParameterName Name
+        {
+            get { return Descriptor.Name; }
+        }
+
         /// <summary>Handlers are called with this parameter, not with the cache behind it.</summary>
         public event Action<IUpdateValue> ValueUpdated
         {
@@ -103,6 +108,11 @@ namespace Obtanix.DataAccess
         public void WriteValue2(TextValue value, WriteFinishedDelegate writeFinished, int priority, object writeLock)
         {
             _cache.WriteValue(value, writeFinished, priority, writeLock);
+        }
+
+        public void WriteValue(TextValue value)
+        {
+            _cache.WriteValue(value, null, 0, null);
         }
 
         public void AbortWriteRequest()

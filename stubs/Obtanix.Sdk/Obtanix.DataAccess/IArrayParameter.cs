@@ -3,5 +3,7 @@ namespace Obtanix.DataAccess
 {
     public interface IArrayParameter : IBasicOrArrayParameter
     {
+        /// <summary>Writes the elements from beginIndex on and waits for nothing.</summary>
+        void WriteValues(uint beginIndex, Sid.TextValue[] values);
     }
 }

@@ -4,7 +4,7 @@ using Obtanix.Sid.Descriptors;
 
 namespace Obtanix.DataAccess
 {
-    public interface IBasicOrArrayParameter : IUpdateValue
+    public interface IBasicOrArrayParameter : IUpdateValue, IParameter
     {
         ParameterDescriptor Descriptor { get; }
 

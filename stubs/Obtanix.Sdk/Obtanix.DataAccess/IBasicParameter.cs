@@ -10,5 +10,8 @@ namespace Obtanix.DataAccess
         void WriteValue2(TextValue value, WriteFinishedDelegate writeFinished, int priority, object writeLock);
 
         void AbortWriteRequest();
+
+        /// <summary>Writes the value and waits for nothing: a settings file takes it at once.</summary>
+        void WriteValue(TextValue value);
     }
 }

@@ -16,6 +16,11 @@ namespace Obtanix.DataAccess
 
         public LogicManagerDescriptor Descriptor { get; }
 
+        public ParameterName Name
+        {
+            get { return Descriptor.Name; }
+        }
+
         public TextValue TextValue
         {
             get { return _cache.TextValue; }
@@ -29,6 +34,11 @@ namespace Obtanix.DataAccess
         public void WriteValue(TextValue value, WriteFinishedDelegate writeFinished)
         {
             _cache.WriteValue(value, writeFinished, 250, null);
+        }
+
+        public void WriteValue(LogicManagerValue value)
+        {
+            _cache.WriteValue(value, null, 250, null);
         }
     }
 }

@@ -2,6 +2,7 @@
 // document over values held in memory, set by the run or test that uses it. Reads and writes go through the
 // parameter's device encoding, as they would on the wire.
 using System;
+using System.ComponentModel;
 using System.Collections.Generic;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;
@@ -13,6 +14,7 @@ namespace Obtanix.DataAccess
     {
         readonly Dictionary<ParameterName, TextValue> _values = new Dictionary<ParameterName, TextValue>();
         readonly Dictionary<ParameterName, BasicParameter> _parameters = new Dictionary<ParameterName, BasicParameter>();
+        Action _pendingSave;
         bool _isConnected = true;
 
         public event Action<ISession> Disposed;
@@ -52,6 +54,45 @@ namespace Obtanix.DataAccess
                     _parameters.Add(descriptor.Name, parameter = new BasicParameter(new ValueCache(this, descriptor), descriptor, this));
                 return parameter;
             }
+        }
+
+        /// <summary>The simulated device keeps no SID of its own.</summary>
+        public ISidDocument SidDocument
+        {
+            get { return null; }
+        }
+
+        /// <summary>The simulated device has no lookup tables.</summary>
+        public LookupTableParameter GetTableParameter(ParameterName name)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Its values are held in memory already, so the save finishes at once, reported on synchronizingObject;
+        /// a disconnected device fails it.
+        /// </summary>
+        public void SaveValues(Action finished, Action<string> failed, Action<string, string, Action> prompt,
+            Action<string, Action> confirm, Action<string> disabled, ISynchronizeInvoke synchronizingObject)
+        {
+            Action save = null;
+            save = () =>
+            {
+                if (_pendingSave != save)
+                    return;
+                _pendingSave = null;
+                if (_isConnected)
+                    finished();
+                else
+                    failed("The device is not connected.");
+            };
+            _pendingSave = save;
+            synchronizingObject.BeginInvoke(save, null);
+        }
+
+        public void CancelSave()
+        {
+            _pendingSave = null;
         }
 
         public void Dispose()

@@ -22,6 +22,16 @@ namespace Obtanix.DataAccess
             return new ParameterPollingGroup(_synchronizingObject);
         }
 
+        public bool CanConnect
+        {
+            get { return true; }
+        }
+
+        public INetworkProperties Properties
+        {
+            get { return null; }
+        }
+
         public void AddDevice(Device device)
         {
             DeviceCreated?.Invoke(device);

@@ -41,11 +41,17 @@ namespace Obtanix.Servlink.Simulation
 
         readonly string _applicationId;
         readonly List<Symbol> _symbols;
-        readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly TcpListener _listener;
         readonly List<TcpClient> _clients = new List<TcpClient>();
 
-        public SimulatedServlinkDevice(string applicationId, IEnumerable<Symbol> symbols)
+        public SimulatedServlinkDevice(string applicationId, IEnumerable<Symbol> symbols) : this(applicationId, symbols, 0)
         {
+        }
+
+        /// <summary>Listens on the loopback port (0: any free one).</summary>
+        public SimulatedServlinkDevice(string applicationId, IEnumerable<Symbol> symbols, int port)
+        {
+            _listener = new TcpListener(IPAddress.Loopback, port);
             _applicationId = applicationId;
             _symbols = new List<Symbol>(symbols);
             _listener.Start();

@@ -17,11 +17,17 @@ namespace Obtanix.Sid.Descriptors
 
         public DeviceDataType DeviceDataType { get; }
 
-        /// <summary>The elements one after another, each in the element encoding.</summary>
+        /// <summary>The elements one after another, each in the element encoding (a single value: that one element).</summary>
         public void WriteValueToStream(TextValue value, DataStream stream)
         {
-            foreach (TextValue element in value.Elements)
+            foreach (TextValue element in value.Elements ?? new[] { value })
                 DeviceDataType.WriteValueToStream(element, stream);
+        }
+
+        /// <summary>Elements are kept in device units (the SID gives no scaling), so the value is unchanged.</summary>
+        public TextValue UserToDevice(TextValue value)
+        {
+            return value;
         }
 
         public TextValue ReadValueFromStream(DataStream stream)

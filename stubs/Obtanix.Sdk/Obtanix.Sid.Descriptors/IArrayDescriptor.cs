@@ -8,5 +8,8 @@ namespace Obtanix.Sid.Descriptors
 
         /// <summary>How one element is stored on the device.</summary>
         DeviceDataType DeviceDataType { get; }
+
+        /// <summary>An element's value in device units, for WriteValueToStream.</summary>
+        TextValue UserToDevice(TextValue value);
     }
 }

@@ -20,5 +20,8 @@ namespace Obtanix.Sid.Descriptors
         public IDataTypeDescriptor DataTypeDescriptor { get; }
 
         public bool IsSetting { get; }
+
+        /// <summary>The non-volatile group the logic manager is saved with; null when it is in none.</summary>
+        public uint? NonVolatileGroupId { get; set; }
     }
 }

@@ -54,6 +54,12 @@ namespace Obtanix.Sid.Descriptors
         public string HelpLink { get; }
         public uint? NonVolatileGroupId { get; }
 
+        /// <summary>The parameter's address in device memory (its XCP address); null when it has none.</summary>
+        public uint? Address
+        {
+            get { return CommunicationProperties?.XcpAddress; }
+        }
+
         public bool IsReadOnly
         {
             get { return Access == Access.ReadOnly; }

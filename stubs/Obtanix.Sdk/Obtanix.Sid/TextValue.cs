@@ -19,6 +19,11 @@ namespace Obtanix.Sid
             Culture = culture;
         }
 
+        /// <summary>An array value of the texts, each in the culture.</summary>
+        public TextValue(string[] texts, CultureInfo culture) : this(texts.Select(text => new TextValue(text, culture)).ToArray())
+        {
+        }
+
         public TextValue(TextValue[] elements)
         {
             Elements = elements;

@@ -1,7 +1,11 @@
-// Stands in for the Obtanix SDK (Obtanix.Tcp): the settings of a TCP/IP network: the devices it connects to.
+// Stands in for the Obtanix SDK (Obtanix.Tcp): the settings of a TCP/IP network: the protocols it offers, the one
+// selected and the devices it last connected to with it.
+using System.Collections.Generic;
+using Obtanix.DataAccess;
+
 namespace Obtanix.Tcp
 {
-    public class NetworkProperties
+    public class NetworkProperties : INetworkProperties
     {
         /// <summary>A device on the network: host name or address and TCP port.</summary>
         public class DeviceIdentifier
@@ -21,5 +25,20 @@ namespace Obtanix.Tcp
                 return Host + ":" + Port;
             }
         }
+
+        /// <summary>The first protocol is selected.</summary>
+        public NetworkProperties(IList<ITcpApplicationProtocolFactory> protocols)
+        {
+            Protocols = protocols;
+            SelectedProtocol = protocols.Count > 0 ? protocols[0] : null;
+            LastConnectedDeviceIdsForSelectedProtocol = new DeviceIdentifier[0];
+        }
+
+        public IList<ITcpApplicationProtocolFactory> Protocols { get; }
+
+        public ITcpApplicationProtocolFactory SelectedProtocol { get; set; }
+
+        /// <summary>The devices a session connects to, the first one first.</summary>
+        public DeviceIdentifier[] LastConnectedDeviceIdsForSelectedProtocol { get; set; }
     }
 }

@@ -1,0 +1,34 @@
+// Written for this build: the ToolKit's own SealedToolDocument, missing from the first commit: a sealed tool
+// (.wstool), a tool that carries the SIDs of the applications it works with.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Obtanix.Sid;
+using Obtanix.ToolKit.Tool.Serialization;
+
+namespace Obtanix.ToolKit.Tool
+{
+    public class SealedToolDocument : ToolDocument, ISidDocumentProvider
+    {
+        SealedToolDocument(XElement content, string fileName, ToolKitDocumentSerializationContext serializationContext)
+            : base(content, fileName, serializationContext)
+        {
+        }
+
+        public static SealedToolDocument Open(string filePath, string fileName, Func<int, ToolKitDocumentSerializationContext> createContext)
+        {
+            XElement content = XElement.Load(filePath);
+            return new SealedToolDocument(content, fileName, createContext((int)content.Attribute("Version")));
+        }
+
+        /// <summary>For each specification, in order, the first SID of the tool that is for it.</summary>
+        public List<ISidDocument> GetFirstCompatibleSidDocuments(string[] specifications)
+        {
+            List<SidDocument> sids = Content.Elements("Sid").Select(sid => new SidDocument(sid)).ToList();
+            return specifications.Select(specification => sids.FirstOrDefault(sid => sid.Specification == specification))
+                .Where(sid => sid != null).Cast<ISidDocument>().ToList();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stands in for the Obtanix SDK (Obtanix.DataAccess): a password for a device security level.
+namespace Obtanix.DataAccess
+{
+    public class SecurityCredentials
+    {
+        public SecurityCredentials(int securityLevel, string password)
+        {
+            SecurityLevel = securityLevel;
+            Password = password;
+        }
+
+        public int SecurityLevel { get; }
+
+        public string Password { get; }
+    }
+}

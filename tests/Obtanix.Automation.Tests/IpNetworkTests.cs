@@ -1,0 +1,40 @@
+using System;
+using Obtanix.Servlink.Simulation;
+using Obtanix.Sid.Descriptors;
+using Xunit;
+
+namespace Obtanix.Automation.Tests
+{
+    public class IpNetworkTests
+    {
+        /// <summary>IpNetwork's Servlink sessions use the Servlink port, 666; the stood-in device listens there on loopback.</summary>
+        const int ServlinkPort = 666;
+
+        public IpNetworkTests()
+        {
+            Display.Ensure();
+        }
+
+        [Fact]
+        public void ServlinkSessionIsMadeWithTheDeviceAndItsSid()
+        {
+            using (var device = new SimulatedServlinkDevice("Demo 1.0", new[] { new SimulatedServlinkDevice.Symbol("SpeedSetpoint", new IntegerDescriptor(16, false), true, "rpm", "1800") }, ServlinkPort))
+            using (IpNetwork network = Tasks.CreateIpNetwork())
+            {
+                using (Session session = network.CreateServlinkTcpSession("127.0.0.1", AppDomain.CurrentDomain.BaseDirectory, "", ""))
+                {
+                    Assert.Null(session.Exception);
+                    Assert.True(session.IsConnected);
+                    Assert.Equal("Demo 1.0", session.SidDocument.Specification);
+                }
+
+                device.Dispose();
+                using (var other = new SimulatedServlinkDevice("Other 2.0", new SimulatedServlinkDevice.Symbol[0], ServlinkPort))
+                {
+                    Exception noSid = Assert.Throws<ArgumentException>(() => network.CreateServlinkTcpSession("127.0.0.1", AppDomain.CurrentDomain.BaseDirectory, "", ""));
+                    Assert.Equal("No SID found for the device's application Other 2.0", noSid.Message);
+                }
+            }
+        }
+    }
+}
