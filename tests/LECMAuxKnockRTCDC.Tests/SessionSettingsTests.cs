@@ -5,6 +5,8 @@ using Xunit;
 
 namespace LECMAuxKnockRTCDC.Tests
 {
+    // Not run beside the tests that move the application data folder.
+    [Collection("ApplicationData")]
     public class SessionSettingsTests
     {
         [Fact]

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Xml.Linq;
 
 namespace MotoSim.Common.Settings
@@ -27,10 +28,15 @@ namespace MotoSim.Common.Settings
         /// <summary>
         /// Reads the settings that Save wrote to fileName.
         /// </summary>
-        public UserSettings(string fileName)
-        {
-            XElement root = XDocument.Load(fileName).Root;
+        public UserSettings(string fileName) : this(XDocument.Load(fileName).Root) { }
 
+        /// <summary>
+        /// Reads settings in the form Save writes from a stream (e.g. an embedded resource).
+        /// </summary>
+        public UserSettings(Stream stream) : this(XDocument.Load(stream).Root) { }
+
+        private UserSettings(XElement root)
+        {
             Name = (string)root.Attribute("Name");
             foreach (XElement item in root.Elements("Item"))
             {

@@ -37,12 +37,12 @@ namespace MotoSim.Core.XCP.CAN
 
         /// <summary>
         /// Connects on one of the channels CANExtensions offers (the virtual channels take any bit rate) and raises
-        /// Connected. On another channel, or when initializeAccess can't unlock the device, the state becomes
-        /// ConnectionError and nothing is raised.
+        /// Connected. On another channel, when the device does not answer on the identifiers of CANConfigurations, or
+        /// when initializeAccess can't unlock the device, the state becomes ConnectionError and nothing is raised.
         /// </summary>
         public void Connect(string channel, int baudRateKbps, bool initializeAccess)
         {
-            if (!CANConfigurations.AvailableChannels.Contains(channel) || (initializeAccess && !InitializeAccess()))
+            if (!CANConfigurations.AvailableChannels.Contains(channel) || !SimulatedDevice.Answers(CANConfigurations) || (initializeAccess && !InitializeAccess()))
             {
                 ConnectionState = XCPMasterConnectionState.ConnectionError;
                 return;
@@ -77,6 +77,13 @@ namespace MotoSim.Core.XCP.CAN
             if (!IsConnected)
             {
                 return new XCPUploadResult(null, "Not connected.");
+            }
+            if (!SimulatedDevice.IsResponding)
+            {
+                // The connection is lost: unlike Disconnect, the state becomes ConnectionError.
+                ConnectionState = XCPMasterConnectionState.ConnectionError;
+                Disconnected?.Invoke(this, new XCPConnectionEventArgs());
+                return new XCPUploadResult(null, "The device does not respond.");
             }
             var xcpVariable = variable as XCPVariable;
             if (xcpVariable?.ElementType == null)

@@ -2,6 +2,8 @@
 // memory starts at zero and which a test or a run sets (by address, or by variable of the A2L database).
 using System;
 using System.Collections.Generic;
+using MotoSim.Core.CAN;
+using MotoSim.Core.XCP.Interfaces;
 using MotoSim.Protocols.Xcp;
 using MotoSim.Protocols.Xcp.Interfaces;
 
@@ -14,6 +16,16 @@ namespace MotoSim.Core.XCP.CAN
 
         /// <summary>The identifier the device reports on connect (compared with the A2L EPK).</summary>
         public string ApplicationIdentifier { get; set; } = string.Empty;
+
+        /// <summary>False: the device no longer answers (e.g. its power or wiring is lost).</summary>
+        public bool IsResponding { get; set; } = true;
+
+        /// <summary>
+        /// The identifiers the device listens and answers on; null: those its A2L database gives it.
+        /// </summary>
+        public CANIdentifier CommandIdentifier { get; set; }
+
+        public CANIdentifier ResponseIdentifier { get; set; }
 
         public byte[] Read(uint address, int length)
         {
@@ -46,6 +58,22 @@ namespace MotoSim.Core.XCP.CAN
         {
             var xcpVariable = (XCPVariable)variable;
             Write(xcpVariable.Address, xcpVariable.Encode(values));
+        }
+
+        /// <summary>
+        /// Whether the device answers a master with these CAN settings.
+        /// </summary>
+        internal bool Answers(CANConfigurations configurations)
+        {
+            if (!IsResponding)
+            {
+                return false;
+            }
+            if (configurations.UseDefaultIdentifiers)
+            {
+                return CommandIdentifier == null && ResponseIdentifier == null;
+            }
+            return configurations.CommandIdentifier.Matches(CommandIdentifier) && configurations.ResponseIdentifier.Matches(ResponseIdentifier);
         }
 
         /// <summary>

@@ -12,5 +12,15 @@ namespace MotoSim.Core.XCP.Interfaces
         public IEnumerable<string> AvailableChannels => CANExtensions.GetAvailableCANChannels();
 
         public CANBaudRate BaudRate { get; set; }
+
+        /// <summary>
+        /// True: the master uses the identifiers the A2L database gives the device; false: CommandIdentifier and
+        /// ResponseIdentifier.
+        /// </summary>
+        public bool UseDefaultIdentifiers { get; set; } = true;
+
+        public CANIdentifier CommandIdentifier { get; } = new CANIdentifier();
+
+        public CANIdentifier ResponseIdentifier { get; } = new CANIdentifier();
     }
 }
