@@ -5,5 +5,8 @@ namespace Obtanix.DataAccess
     {
         /// <summary>Writes the elements from beginIndex on and waits for nothing.</summary>
         void WriteValues(uint beginIndex, Sid.TextValue[] values);
+
+        /// <summary>Writes the elements from beginIndex on; writeFinished tells whether they were written.</summary>
+        void WriteValues(uint beginIndex, Sid.TextValue[] values, WriteFinishedDelegate writeFinished, int priority);
     }
 }
