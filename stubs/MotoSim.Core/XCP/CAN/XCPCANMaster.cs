@@ -1,6 +1,6 @@
 // Stand-in for MotoSim.Core.XCP.CAN.XCPCANMaster (MotoSim's XCP-on-CAN master). Instead of a CAN bus it reaches a
-// simulated device (SimulatedDevice) on the virtual channels of CANExtensions, and reads the variables of the A2L
-// database from that device's memory.
+// simulated device (SimulatedDevice) on the virtual channels of CANExtensions, and reads and writes the variables of the A2L
+// database in that device's memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,6 +93,32 @@ namespace MotoSim.Core.XCP.CAN
 
             Array values = xcpVariable.Decode(SimulatedDevice.Read(xcpVariable.Address, xcpVariable.ByteLength));
             return new XCPUploadResult(xcpVariable.MatrixDim.IsScalar ? (IConvertible)values.GetValue(0) : new XCPNumericVectorValue(values), null);
+        }
+
+        public Task<IEnumerable<XCPDownloadResult>> Download(IXCPVariable[] variables, IConvertible[] values)
+        {
+            return Task.Run(() => (IEnumerable<XCPDownloadResult>)variables.Select((x, i) => Write(x, values[i])).ToArray());
+        }
+
+        private XCPDownloadResult Write(IXCPVariable variable, IConvertible value)
+        {
+            if (!IsConnected)
+            {
+                return new XCPDownloadResult("Not connected.");
+            }
+            var xcpVariable = variable as XCPVariable;
+            if (xcpVariable?.ElementType == null)
+            {
+                return new XCPDownloadResult($"Data type '{xcpVariable?.DataType}' can't be written.");
+            }
+
+            double[] values = (value is XCPNumericVectorValue vector) ? (double[])vector.ToType(typeof(double[]), null) : new[] { value.ToDouble(null) };
+            if (values.Length != xcpVariable.MatrixDim.TotalNumberOfElements)
+            {
+                return new XCPDownloadResult($"{values.Length} values don't fit '{xcpVariable.Name}' ({xcpVariable.MatrixDim}).");
+            }
+            SimulatedDevice.Write(xcpVariable, values);
+            return new XCPDownloadResult(null);
         }
 
         /// <summary>

@@ -29,5 +29,11 @@ namespace MotoSim.Core.XCP.Interfaces
         /// Reads the variables from the device: one result per variable, in the same order.
         /// </summary>
         Task<IEnumerable<XCPUploadResult>> Upload(IXCPVariable[] variables);
+
+        /// <summary>
+        /// Writes the values (a scalar, or an XCPNumericVectorValue for a vector) to the variables in the device: one
+        /// result per variable, in the same order.
+        /// </summary>
+        Task<IEnumerable<XCPDownloadResult>> Download(IXCPVariable[] variables, IConvertible[] values);
     }
 }
