@@ -119,7 +119,9 @@ namespace LECMAuxKnockRTCDC.Tests
             var cache = new AppCacheManagerViewModel(true);
             var connections = Start(cache);
             string settingsFile = Path.Combine(cache.AppCacheDirectory, "RecordManagerSettings.xml");
-            var manager = new RecordManager(connections.Aux.Model, new RTCDCDataRecorderViewModel(), new KnockDataRecorderViewModel(), new MonitorDataRecorderViewModel())
+            var overview = new OverviewViewModel(connections.Aux, cache);
+            var monitor = new MonitorViewModel(connections.Aux, cache);
+            var manager = new RecordManager(connections.Aux.Model, overview.RTCDCRecorder, overview.KnockRecorder, monitor.Recorder)
             {
                 BaseFileName = "Run7",
                 AutoIncrementFileName = true,
@@ -127,7 +129,7 @@ namespace LECMAuxKnockRTCDC.Tests
             };
             manager.GetSettings().Save(settingsFile);
 
-            var restored = new RecordManager(connections.Aux.Model, new RTCDCDataRecorderViewModel(), new KnockDataRecorderViewModel(), new MonitorDataRecorderViewModel());
+            var restored = new RecordManager(connections.Aux.Model, overview.RTCDCRecorder, overview.KnockRecorder, monitor.Recorder);
             Assert.True(File.Exists(settingsFile));
             restored.Restore(new UserSettings(settingsFile));
 
