@@ -1,6 +1,5 @@
 // Stand-in for MotoSim.Common (MotoSim library): namespaces that 006/007 import but use nothing from.
 // Each holds one internal placeholder so that the using directives compile.
-namespace MotoSim.Common { internal static class NamespacePlaceholder { } }
 namespace MotoSim.Common.Bits { internal static class NamespacePlaceholder { } }
 namespace MotoSim.Common.Core { internal static class NamespacePlaceholder { } }
 namespace MotoSim.Common.Data { internal static class NamespacePlaceholder { } }

@@ -1,12 +1,5 @@
-// Stand-in for the Obtanix.SharedMemoryRegions library: the namespaces Obtanix.SharedMemoryRegions and
-// Obtanix.SharedMemoryRegions.Rtcdc are imported by BelvoRo.Core but nothing is used from them.
-
-namespace Obtanix.SharedMemoryRegions
-{
-	internal static class NamespacePlaceholder
-	{
-	}
-}
+// Stand-in for the Obtanix.SharedMemoryRegions library: the namespace Obtanix.SharedMemoryRegions.Rtcdc is
+// imported by BelvoRo.Core but nothing is used from it.
 
 namespace Obtanix.SharedMemoryRegions.Rtcdc
 {

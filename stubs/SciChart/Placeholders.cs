@@ -1,11 +1,8 @@
 // Stands in for the SciChart charting library: namespaces that BelvoRo.Core imports but uses nothing from.
 // Each holds one internal placeholder type so that its using line compiles.
-namespace SciChart.Charting { internal static class Placeholder { } }
 namespace SciChart.Charting.ChartModifiers { internal static class Placeholder { } }
 namespace SciChart.Charting.Gestures { internal static class Placeholder { } }
-namespace SciChart.Charting.Model { internal static class Placeholder { } }
 namespace SciChart.Charting.ViewportManagers { internal static class Placeholder { } }
-namespace SciChart.Charting.Visuals { internal static class Placeholder { } }
 namespace SciChart.Charting.Visuals.Axes.CursorExtentions { internal static class Placeholder { } }
 namespace SciChart.Charting.Visuals.Evo { internal static class Placeholder { } }
 namespace SciChart.Charting.Visuals.PointMarkers { internal static class Placeholder { } }

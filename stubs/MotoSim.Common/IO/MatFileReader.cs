@@ -1,6 +1,6 @@
 // Stand-in for MotoSim.Common.IO.MatFileReader and MatLazyLoadedArray (MotoSim library): lists the
 // arrays of a MATLAB MAT-file (Level 5 format, little-endian, see MatFormat) by name and class and
-// loads one when asked.
+// loads a double matrix when asked.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,8 +49,7 @@ namespace MotoSim.Common.IO
                     arrays.Add(new MatLazyLoadedArray(mFileName, start, name, arrayClass));
                 }
 
-                // Compressed elements (MAT-file version 7) are not padded; they are skipped.
-                stream.Position = start + 8 + ((type == MatFormat.miCOMPRESSED) ? size : MatFormat.Padded(size));
+                stream.Position = start + 8 + MatFormat.Padded(size);
             }
 
             return arrays.Where(predicate).ToList();

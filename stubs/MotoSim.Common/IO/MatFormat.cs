@@ -17,9 +17,7 @@ namespace MotoSim.Common.IO
 
         public const int HeaderLength = 128;
 
-        public const int miINT8 = 1, miUINT8 = 2, miINT16 = 3, miUINT16 = 4, miINT32 = 5, miUINT32 = 6;
-        public const int miSINGLE = 7, miDOUBLE = 9, miINT64 = 12, miUINT64 = 13;
-        public const int miMATRIX = 14, miCOMPRESSED = 15, miUTF8 = 16;
+        public const int miINT8 = 1, miUINT16 = 4, miINT32 = 5, miUINT32 = 6, miDOUBLE = 9, miMATRIX = 14;
 
         #endregion
 
@@ -106,10 +104,9 @@ namespace MotoSim.Common.IO
         }
 
         /// <summary>
-        /// Reads the miMATRIX element at the reader's position; a struct field takes its name from
-        /// fieldName.
+        /// Reads the double matrix (miMATRIX element) at the reader's position.
         /// </summary>
-        public static MatArray ReadMatrix(BinaryReader reader, string fieldName = null)
+        public static MatArray ReadMatrix(BinaryReader reader)
         {
             MatFileArrayClasses arrayClass;
             int[] dimensions;
@@ -118,62 +115,22 @@ namespace MotoSim.Common.IO
 
             if (reader.ReadInt32() != miMATRIX)
                 throw new InvalidDataException("A MAT-file array was expected.");
-            int size = reader.ReadInt32();
-            long end = reader.BaseStream.Position + size;
-
-            // An empty array ([]) may be written as a matrix element without content.
-            if (size == 0)
-                return new MatDoubleMatrix(fieldName ?? string.Empty, 0, 0, new double[0]);
+            reader.ReadInt32();
 
             ReadHead(reader, out arrayClass, out dimensions, out name);
-            name = fieldName ?? name;
-            int rows = dimensions[0];
-            int columns = dimensions.Skip(1).Aggregate(1, (x, y) => x * y);
-            MatArray result;
+            if (arrayClass != MatFileArrayClasses.MAT_CLASS_DOUBLE)
+                throw new NotSupportedException(string.Format("MAT-file array class {0} is not supported.", (int)arrayClass));
 
-            switch (arrayClass)
-            {
-                case MatFileArrayClasses.MAT_CLASS_DOUBLE:
-                    result = new MatDoubleMatrix(name, rows, columns, ToDoubles(ReadElement(reader, out type), type));
-                    break;
-
-                case MatFileArrayClasses.MAT_CLASS_CHAR:
-                    byte[] text = ReadElement(reader, out type);
-                    result = new MatCharMatrix(name, (type == miUINT16) ? Encoding.Unicode.GetString(text) : Encoding.UTF8.GetString(text));
-                    break;
-
-                case MatFileArrayClasses.MAT_CLASS_STRUCT:
-                    if (rows * columns != 1)
-                        throw new NotSupportedException("Only 1 x 1 structs are supported.");
-                    int nameLength = ToInt32s(ReadElement(reader, out type))[0];
-                    byte[] names = ReadElement(reader, out type);
-                    string[] fieldNames = Enumerable.Range(0, names.Length / nameLength)
-                        .Select(i => Encoding.ASCII.GetString(names, i * nameLength, nameLength).TrimEnd('\0')).ToArray();
-                    result = new MatStruct(name, fieldNames.Select(x => new MatStructField(x, ReadMatrix(reader, x))).ToList());
-                    break;
-
-                default:
-                    throw new NotSupportedException(string.Format("MAT-file array class {0} is not supported.", (int)arrayClass));
-            }
-
-            reader.BaseStream.Position = end;
-            return result;
+            byte[] data = ReadElement(reader, out type);
+            if (type != miDOUBLE)
+                throw new InvalidDataException(string.Format("MAT-file data type {0} is not double.", type));
+            return new MatDoubleMatrix(name, dimensions[0], dimensions.Skip(1).Aggregate(1, (x, y) => x * y),
+                Enumerable.Range(0, data.Length / 8).Select(i => BitConverter.ToDouble(data, i * 8)).ToArray());
         }
 
-        /// <summary>
-        /// Reads one data element in the normal or the small (4-byte data) format.
-        /// </summary>
         private static byte[] ReadElement(BinaryReader reader, out int type)
         {
-            uint tag = reader.ReadUInt32();
-
-            if ((tag >> 16) != 0)
-            {
-                type = (int)(tag & 0xFFFF);
-                return reader.ReadBytes(4).Take((int)(tag >> 16)).ToArray();
-            }
-
-            type = (int)tag;
+            type = reader.ReadInt32();
             int size = reader.ReadInt32();
             byte[] data = reader.ReadBytes(size);
             reader.BaseStream.Position += Padded(size) - size;
@@ -183,33 +140,6 @@ namespace MotoSim.Common.IO
         private static int[] ToInt32s(byte[] data)
         {
             return Enumerable.Range(0, data.Length / 4).Select(i => BitConverter.ToInt32(data, i * 4)).ToArray();
-        }
-
-        /// <summary>
-        /// Numeric data may be stored in a smaller type than its class (MATLAB does so when the
-        /// values fit); every element is widened to double.
-        /// </summary>
-        private static double[] ToDoubles(byte[] data, int type)
-        {
-            switch (type)
-            {
-                case miINT8: return data.Select(x => (double)(sbyte)x).ToArray();
-                case miUINT8: return data.Select(x => (double)x).ToArray();
-                case miINT16: return Values(data, 2, i => BitConverter.ToInt16(data, i));
-                case miUINT16: return Values(data, 2, i => BitConverter.ToUInt16(data, i));
-                case miINT32: return Values(data, 4, i => BitConverter.ToInt32(data, i));
-                case miUINT32: return Values(data, 4, i => BitConverter.ToUInt32(data, i));
-                case miSINGLE: return Values(data, 4, i => BitConverter.ToSingle(data, i));
-                case miDOUBLE: return Values(data, 8, i => BitConverter.ToDouble(data, i));
-                case miINT64: return Values(data, 8, i => BitConverter.ToInt64(data, i));
-                case miUINT64: return Values(data, 8, i => BitConverter.ToUInt64(data, i));
-                default: throw new InvalidDataException(string.Format("MAT-file data type {0} is not numeric.", type));
-            }
-        }
-
-        private static double[] Values(byte[] data, int width, Func<int, double> read)
-        {
-            return Enumerable.Range(0, data.Length / width).Select(i => read(i * width)).ToArray();
         }
 
         #endregion

@@ -10,18 +10,15 @@ namespace Obtanix.SharedMemoryRegions.Common
 	/// </summary>
 	public sealed class SharedMemoryRegion
 	{
-		public SharedMemoryRegion( int regionNumber, string name, IList<SharedMemoryRegionVariable> variables )
+		public SharedMemoryRegion( int regionNumber, IList<SharedMemoryRegionVariable> variables )
 		{
 			RegionNumber = regionNumber;
-			Name = name;
 			Variables = variables;
 			foreach( var variable in variables )
 				Size = System.Math.Max( Size, variable.Offset + variable.Size );
 		}
 
 		public int RegionNumber { get; }
-
-		public string Name { get; }
 
 		/// <summary>
 		/// Number of bytes the region holds.

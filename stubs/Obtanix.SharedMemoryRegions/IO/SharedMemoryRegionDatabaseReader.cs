@@ -1,7 +1,7 @@
 // Stand-in for Obtanix.SharedMemoryRegions.IO.SharedMemoryRegionDatabaseReader: reads the region
 // definition file. Format (XML):
 //   <SharedMemoryRegions>
-//     <Region Number="65" Name="...">
+//     <Region Number="65">
 //       <Variable Name="SOC" Type="Float32" />            Type: a SharedMemoryRegionDataType name
 //       <Variable Name="KnockData" Type="UInt32" Length="8" />   Length: element count, default 1
 //     </Region>
@@ -37,7 +37,7 @@ namespace Obtanix.SharedMemoryRegions.IO
 					variables.Add( variable );
 					offset += variable.Size;
 				}
-				mRegions.Add( new SharedMemoryRegion( (int)region.Attribute( "Number" ), (string)region.Attribute( "Name" ), variables ) );
+				mRegions.Add( new SharedMemoryRegion( (int)region.Attribute( "Number" ), variables ) );
 			}
 		}
 

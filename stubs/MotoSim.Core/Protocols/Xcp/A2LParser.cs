@@ -111,7 +111,7 @@ namespace MotoSim.Protocols.Xcp
                                 Next();
                                 Next();
                                 Next();
-                                Module(kind).ComputeMethods[name] = new CompuMethod(name, Next().Text);
+                                Module(kind).ComputeMethods[name] = new CompuMethod(Next().Text);
                                 break;
                             }
                         case "RECORD_LAYOUT":

@@ -3,14 +3,11 @@ namespace MotoSim.Protocols.Xcp
 {
     public sealed class CompuMethod
     {
-        public string Name { get; }
-
         /// <summary>The physical unit of the conversion.</summary>
         public string Units { get; }
 
-        public CompuMethod(string name, string units)
+        public CompuMethod(string units)
         {
-            Name = name;
             Units = units;
         }
     }

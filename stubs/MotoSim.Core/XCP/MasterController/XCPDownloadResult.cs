@@ -8,8 +8,6 @@ namespace MotoSim.Core.XCP.MasterController
         /// </summary>
         public string Error { get; }
 
-        public bool HasError => Error != null;
-
         public XCPDownloadResult(string error)
         {
             Error = error;
