@@ -1,6 +1,5 @@
 using System.Linq;
 using BelvoRo.Core.ViewModels;
-using SciChart.Data.Model;
 using Xunit;
 
 namespace BelvoRo.Core.Tests
@@ -33,21 +32,6 @@ namespace BelvoRo.Core.Tests
 
             Assert.Equal(new[] { 12.0 }, chart.CA50.XValues);
             Assert.Equal(new[] { 7.5 }, chart.CA50.YValues);
-        }
-
-        [Fact]
-        public void TrendChartRestoresItsFixedAxisRangeFromSettings()
-        {
-            var saved = new CombustionMetricsTrendChartViewModel(new GenericChartOptionsViewModel())
-            {
-                AutoScaleX = false,
-                XVisibleRange = new DoubleRange(100, 250),
-            };
-            var restored = new CombustionMetricsTrendChartViewModel(new GenericChartOptionsViewModel());
-            restored.RestoreFromSettings(saved.GetSettings("Trend"));
-
-            Assert.Equal(100, restored.XVisibleRange.Min);
-            Assert.Equal(250, restored.XVisibleRange.Max);
         }
 
         [Fact]

@@ -11,10 +11,6 @@ namespace BelvoRo.Core.Models
         /// </summary>
         public bool IsValid { get; protected set; }
 
-        protected DataRecord()
-        {
-        }
-
         /// <summary>
         /// Marks the record as not holding a valid sample.
         /// </summary>

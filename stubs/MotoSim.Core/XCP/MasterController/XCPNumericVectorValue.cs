@@ -1,7 +1,6 @@
 // Stand-in for MotoSim.Core.XCP.MasterController.XCPNumericVectorValue (a vector read by MotoSim's XCP master).
 using System;
 using System.Linq;
-using System.Text;
 
 namespace MotoSim.Core.XCP.MasterController
 {
@@ -22,10 +21,6 @@ namespace MotoSim.Core.XCP.MasterController
         /// </summary>
         public object ToType(Type conversionType, IFormatProvider provider)
         {
-            if (conversionType == typeof(string))
-            {
-                return ToString(provider);
-            }
             if (!conversionType.IsArray)
             {
                 throw new InvalidCastException($"A vector value cannot be converted to {conversionType.Name}.");
@@ -41,15 +36,10 @@ namespace MotoSim.Core.XCP.MasterController
         }
 
         /// <summary>
-        /// A byte vector reads as ASCII text up to its first zero; other vectors as their elements separated by commas.
+        /// The elements separated by commas.
         /// </summary>
         public string ToString(IFormatProvider provider)
         {
-            if (mValues is byte[] bytes)
-            {
-                int length = Array.IndexOf(bytes, (byte)0);
-                return Encoding.ASCII.GetString(bytes, 0, length < 0 ? bytes.Length : length);
-            }
             return string.Join(", ", mValues.Cast<IConvertible>().Select(x => x.ToString(provider)));
         }
 
