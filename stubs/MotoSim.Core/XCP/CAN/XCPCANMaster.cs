@@ -95,30 +95,30 @@ namespace MotoSim.Core.XCP.CAN
             return new XCPUploadResult(xcpVariable.MatrixDim.IsScalar ? (IConvertible)values.GetValue(0) : new XCPNumericVectorValue(values), null);
         }
 
-        public Task<IEnumerable<XCPDownloadResult>> Download(IXCPVariable[] variables, IConvertible[] values)
+        public Task Download(IXCPVariable[] variables, IConvertible[] values)
         {
-            return Task.Run(() => (IEnumerable<XCPDownloadResult>)variables.Select((x, i) => Write(x, values[i])).ToArray());
+            return Task.Run(() =>
+            {
+                for (int i = 0; i < variables.Length; i++)
+                {
+                    Write(variables[i], values[i]);
+                }
+            });
         }
 
-        private XCPDownloadResult Write(IXCPVariable variable, IConvertible value)
+        private void Write(IXCPVariable variable, IConvertible value)
         {
-            if (!IsConnected)
-            {
-                return new XCPDownloadResult("Not connected.");
-            }
             var xcpVariable = variable as XCPVariable;
-            if (xcpVariable?.ElementType == null)
+            if (!IsConnected || xcpVariable?.ElementType == null)
             {
-                return new XCPDownloadResult($"Data type '{xcpVariable?.DataType}' can't be written.");
+                return;
             }
 
             double[] values = (value is XCPNumericVectorValue vector) ? (double[])vector.ToType(typeof(double[]), null) : new[] { value.ToDouble(null) };
-            if (values.Length != xcpVariable.MatrixDim.TotalNumberOfElements)
+            if (values.Length == xcpVariable.MatrixDim.TotalNumberOfElements)
             {
-                return new XCPDownloadResult($"{values.Length} values don't fit '{xcpVariable.Name}' ({xcpVariable.MatrixDim}).");
+                SimulatedDevice.Write(xcpVariable, values);
             }
-            SimulatedDevice.Write(xcpVariable, values);
-            return new XCPDownloadResult(null);
         }
 
         /// <summary>

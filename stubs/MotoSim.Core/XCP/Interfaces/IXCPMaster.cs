@@ -31,9 +31,9 @@ namespace MotoSim.Core.XCP.Interfaces
         Task<IEnumerable<XCPUploadResult>> Upload(IXCPVariable[] variables);
 
         /// <summary>
-        /// Writes the values (a scalar, or an XCPNumericVectorValue for a vector) to the variables in the device: one
-        /// result per variable, in the same order.
+        /// Writes the values (a scalar, or an XCPNumericVectorValue for a vector) to the variables in the device. A value
+        /// the device can't take (not connected, a data type it can't hold, too many or too few elements) is not written.
         /// </summary>
-        Task<IEnumerable<XCPDownloadResult>> Download(IXCPVariable[] variables, IConvertible[] values);
+        Task Download(IXCPVariable[] variables, IConvertible[] values);
     }
 }
