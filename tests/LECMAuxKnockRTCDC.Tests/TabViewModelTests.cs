@@ -85,23 +85,33 @@ namespace LECMAuxKnockRTCDC.Tests
         }
 
         [Fact]
-        public void ANewCycleReadFromTheDeviceReachesTheOverviewRecorder()
+        public void ANewCycleReadFromTheDeviceReachesTheOverviewRecorderAndCharts()
         {
+            // The view that shows the chart builds it.
+            PressureTraceChartViewModel trace = mOverview.PressureTraceChart;
             mOverview.RTCDCRecorder.IsRecordingEnabled = true;
 
             ConnectToCycle42();
-            WaitFor(() => mOverview.RTCDCRecorder.Count > 0);
+            WaitFor(() => trace.CylinderPressureDataSeries.Count > 0);
+
+            Assert.Equal(1, mOverview.RTCDCRecorder.Count);
+            Assert.Equal(new double[] { 1, 5, 20, 35, 20, 5, 1, 1 }, trace.CylinderPressureDataSeries.YValues);
+            Assert.Equal(new double[] { 0, 90, 180, 270, 360, 450, 540, 630 }, trace.CylinderPressureDataSeries.XValues);
+            Assert.Equal(3u, mOverview.CombustionMetrics.Cylinder);
+            Assert.Equal(1500, mOverview.CombustionMetrics.AverageSpeed);
 
             // The same cycle read again is no new record; the next one is.
             Thread.Sleep(300);
             Assert.Equal(1, mOverview.RTCDCRecorder.Count);
             Write("RTCDC_CycleNumber", 43);
-            WaitFor(() => mOverview.RTCDCRecorder.Count == 2);
+            WaitFor(() => mOverview.CombustionMetrics.CycleNumber == 43);
+            Assert.Equal(2, mOverview.RTCDCRecorder.Count);
         }
 
         [Fact]
-        public void AMonitoredRegionUpdateReachesTheMonitorRecorder()
+        public void AMonitoredRegionUpdateReachesTheMonitorRecorderStatisticsAndTables()
         {
+            CylinderHealthStatusTableViewModel health = mMonitor.HealthStatusTable;
             mMonitor.Recorder.IsRecordingEnabled = true;
             SharedMemoryRegionCANConnectionViewModel monitorConnection = mConnections.Aux.MonitorConnections.First();
             monitorConnection.Connection.Connect();
@@ -114,6 +124,10 @@ namespace LECMAuxKnockRTCDC.Tests
             monitorConnection.Connection.Disconnect();
 
             Assert.Equal(1, mMonitor.Recorder.Count);
+            Assert.Equal(1, mMonitor.CombustionStatistics.GetUpdateCounts(3));
+            Assert.Equal(12.5, mMonitor.CombustionStatistics[3].CA50.Average);
+            Assert.Equal(0, mMonitor.CombustionStatistics.GetUpdateCounts(4));
+            Assert.Equal(true, health.Rows.Single(x => x.StatusType == "Sensor Noise").Cylinder03StatusValue);
         }
 
         [Fact]
@@ -125,17 +139,17 @@ namespace LECMAuxKnockRTCDC.Tests
             WaitFor(() => mOverview.RTCDCRecorder.Count == 1);
             string recordFile = Path.GetTempFileName();
             mOverview.RTCDCRecorder.ExportToMatFile(recordFile, mConnections.Aux.Model);
+            mDemo.Noise.NoiseLowLevel = 0;
+            mDemo.Noise.NoiseHighLevel = 0;
 
             mDemo.LoadRecordFromFileCommand.Execute(recordFile);
 
-            // The pressure in bar as counts of the 12-bit converter of a 0-5 V, 62.5 bar/V sensor (13.1 counts per
-            // bar), with up to 1 bar of noise added from -360 to 360 degrees.
+            // The pressure in bar as counts of the 12-bit converter of a 0-5 V, 62.5 bar/V sensor.
             IXCPVariable adcVector = mConnections.Aux.RTCDCDemoDataInterface.Model.ADCVector.Variable;
             IXCPVariable enableDemoMode = mConnections.Aux.RTCDCDemoDataInterface.Model.EnableDemoMode.Variable;
             WaitFor(() => (byte)Upload(enableDemoMode) == 1);
-            ushort[] adc = (ushort[])((XCPNumericVectorValue)Upload(adcVector)).ToType(typeof(ushort[]), null);
-            Assert.All(new ushort[] { 13, 65, 262, 458, 262, 65, 13, 13 }.Zip(adc, (x, y) => Math.Abs(x - y)), x => Assert.InRange(x, 0, 14));
-            Assert.Equal(new ushort[] { 65, 13, 13 }, adc.Skip(5));
+            Assert.Equal(new ushort[] { 13, 65, 262, 458, 262, 65, 13, 13 }, ((XCPNumericVectorValue)Upload(adcVector)).ToType(typeof(ushort[]), null));
+            Assert.Equal(recordFile, mDemo.RecordFile);
             File.Delete(recordFile);
 
             mDemo.LoadRecordFromFileCommand.Execute(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "LECMAux.a2l"));
@@ -146,12 +160,17 @@ namespace LECMAuxKnockRTCDC.Tests
         }
 
         [Fact]
-        public void ASelectedUserViewIsTheLastSelected()
+        public void ASelectedUserViewSetsTheChartsAndIsTheLastSelected()
         {
+            CombustionMetricsTrendChartViewModel trend = mOverview.CombustionMetricsTrendChart;
+            Assert.True(trend.AutoScaleX);
+
             mOverview.SetViewCommand.Execute(mCache.OverviewUserViews.First(x => x.Name == "Main Combustion Overview 1"));
             // As MainWindow passes a saved view that no longer exists.
             mOverview.SetViewCommand.Execute(null);
 
+            Assert.False(trend.AutoScaleX);
+            Assert.Equal(-360, trend.XVisibleRange.Min);
             Assert.Equal("Main Combustion Overview 1", mOverview.GetLastSelectedUserViewName());
             Assert.Null(mMonitor.GetLastSelectedUserViewName());
         }

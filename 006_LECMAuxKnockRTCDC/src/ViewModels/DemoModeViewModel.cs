@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -17,7 +18,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
     /// Each cycle's cylinder pressure, with noise added between the noise start and stop angles, is written as the
     /// module's demo ADC vector, so the module computes its combustion metrics from it as from a real sensor.
     /// </summary>
-    public sealed class DemoModeViewModel
+    public sealed class DemoModeViewModel : INotifyPropertyChanged
     {
         #region Constants
         private const int PLAYBACK_PERIOD_MS = 100;
@@ -26,9 +27,11 @@ namespace LECMAuxKnockRTCDC.ViewModels
         #region Private Variables
         private LECMAuxCANConnectionViewModel mAux;
         private UserNotificationListViewModel mUserNotifications;
+        private AppCacheManagerViewModel mAppCacheManager;
         private PressureWaveformNoise mNoise;
         private PressureWaveformScaling mScaling;
         private RTCDCDataRecordLog mRecordLog;
+        private string mRecordFile;
         private int mRecordIndex;
         private Timer mPlaybackTimer;
         private int mIsPlaying;
@@ -42,11 +45,32 @@ namespace LECMAuxKnockRTCDC.ViewModels
         public ICommand LoadRecordFromFileCommand => mLoadRecordFromFileCommand;
         #endregion Commands
 
+        #region Accessors
+        /// <summary>
+        /// The noise added to the played pressure.
+        /// </summary>
+        public PressureWaveformNoise Noise => mNoise;
+
+        /// <summary>
+        /// The record file being played, or null.
+        /// </summary>
+        public string RecordFile
+        {
+            get { return mRecordFile; }
+            private set
+            {
+                mRecordFile = value;
+                UpdateProperty(nameof(RecordFile));
+            }
+        }
+        #endregion Accessors
+
         #region Constructors
         public DemoModeViewModel(LECMAuxCANConnectionViewModel aux, UserNotificationListViewModel userNotifications, AppCacheManagerViewModel appCacheManager)
         {
             mAux = aux;
             mUserNotifications = userNotifications;
+            mAppCacheManager = appCacheManager;
             mNoise = new PressureWaveformNoise();
             mScaling = new PressureWaveformScaling();
             mPlaybackTimer = new Timer(OnPlaybackTimerElapsed, null, Timeout.Infinite, Timeout.Infinite);
@@ -104,6 +128,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
                     {
                         mRecordLog = tsk.Result;
                         mRecordIndex = 0;
+                        RecordFile = recordFile;
                         UpdatePlayback();
                     }
                 }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -174,5 +199,14 @@ namespace LECMAuxKnockRTCDC.ViewModels
             return pressure[index - 1] + (pressure[index] - pressure[index - 1]) * (angle - crankAngle[index - 1]) / (crankAngle[index] - crankAngle[index - 1]);
         }
         #endregion Private Methods
+
+        #region INotifyPropertyChanged
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void UpdateProperty(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+        #endregion INotifyPropertyChanged
     }
 }
