@@ -3,7 +3,7 @@ using System;
 namespace Obtanix.Can
 {
     /// <summary>
-    /// A frame read from the bus and when it was read.
+    /// A frame read from the bus.
     /// </summary>
     public class ReceivedFrameInfo
     {
@@ -11,13 +11,10 @@ namespace Obtanix.Can
         {
             Identifier = identifier;
             Data = data;
-            TimeStamp = timeStamp;
         }
 
         public CanIdentifier Identifier { get; private set; }
 
         public Byte[] Data { get; private set; }
-
-        public DateTime TimeStamp { get; private set; }
     }
 }

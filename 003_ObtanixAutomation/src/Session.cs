@@ -60,17 +60,6 @@ namespace Obtanix.Automation
         /// <summary>Called once when the session is disposed.</summary>
         public Action<Session> Disposed { get; set; }
 
-        /// <summary>The SID of the device's application; null when no SID provider was given.</summary>
-        public ISidDocument SidDocument
-        {
-            get { return _sidDocument; }
-        }
-
-        public bool IsConnected
-        {
-            get { return _session != null && _session.IsConnected; }
-        }
-
         /// <summary>
         /// The device's application names its SID specification (a Servlink device through its application
         /// identifier).

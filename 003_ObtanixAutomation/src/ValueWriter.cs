@@ -70,12 +70,6 @@ namespace Obtanix.Automation
             }
         }
 
-        /// <summary>The error message of each parameter that was not written, by name.</summary>
-        public IDictionary<string, string> ErrorMessages
-        {
-            get { return _errorMsgs; }
-        }
-
         protected abstract bool IsBaseParameter(IParameter param, out IParameter derivedParameter, IDictionary<ParameterName, object> parameters);
 
         protected abstract DeviceSettings GetDeviceSettings(IDictionary parameters, IParameterDocument parameterDocument,

@@ -24,8 +24,6 @@ namespace Obtanix.Automation.Tests
                 using (Session session = network.CreateServlinkTcpSession("127.0.0.1", AppDomain.CurrentDomain.BaseDirectory, "", ""))
                 {
                     Assert.Null(session.Exception);
-                    Assert.True(session.IsConnected);
-                    Assert.Equal("Demo 1.0", session.SidDocument.Specification);
                 }
 
                 device.Dispose();

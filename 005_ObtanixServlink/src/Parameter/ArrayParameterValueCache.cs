@@ -15,7 +15,7 @@ namespace Obtanix.Servlink.Parameter
     internal class ArrayParameterValueCache : IArrayParameterValueCache, IUpdateValue
     {
         readonly ParameterDescriptor _descriptor;
-        ISession _session;
+        readonly ISession _session;
         ReadValue _readRequest;
         WriteValue _writeRequest;
         WriteFinishedDelegate _writeFinished;
@@ -28,22 +28,10 @@ namespace Obtanix.Servlink.Parameter
         }
 
         public event Action<IUpdateValue> ValueUpdated;
-        public event Action Changed;
-
-        public DataAccess.ISession Session
-        {
-            get { return _session; }
-            set
-            {
-                AbortReadRequest();
-                _session = value as ISession;
-            }
-        }
 
         public TextValue TextValue
         {
             get { return _value; }
-            set { throw new NotSupportedException("Write array values with WriteValues."); }
         }
 
         public bool IsValued
@@ -51,43 +39,14 @@ namespace Obtanix.Servlink.Parameter
             get { return _value != null; }
         }
 
-        public DateTime ValueUpdatedTime { get; set; }
-
         public bool IsWriting
         {
             get { return _writeRequest != null; }
         }
 
-        public bool IsReadRestricted
-        {
-            get { return !_session.AuthorizedAt(_descriptor.ReadSecurityLevel); }
-        }
-
-        public bool IsWriteRestricted
-        {
-            get { return !_session.AuthorizedAt(_descriptor.WriteSecurityLevel); }
-        }
-
-        public bool IsMultiParameterArray
-        {
-            get { return false; }
-        }
-
-        public bool HasChanges { get; private set; }
-
-        public void ClearChanges()
-        {
-            HasChanges = false;
-        }
-
         public void SubscribeValueUpdatedNoImmediateCallback(Action<IUpdateValue> valueUpdated)
         {
             ValueUpdated += valueUpdated;
-        }
-
-        public TextValue GetElementValue(uint index)
-        {
-            return _value.Elements[index];
         }
 
         public void UpdateValue()
@@ -105,7 +64,6 @@ namespace Obtanix.Servlink.Parameter
                 if (!request.DidSucceed)
                     return;
                 _value = ((ReadValue)request).Value;
-                ValueUpdatedTime = DateTime.Now;
                 ValueUpdated?.Invoke(this);
             });
             _session.Connection.Send(_readRequest, priority);
@@ -127,49 +85,12 @@ namespace Obtanix.Servlink.Parameter
             {
                 _writeRequest = null;
                 if (request.DidSucceed)
-                {
                     _value = value;
-                    HasChanges = true;
-                    Changed?.Invoke();
-                }
                 WriteFinishedDelegate finished = _writeFinished;
                 _writeFinished = null;
                 finished?.Invoke(request.DidSucceed);
             });
             _session.Connection.Send(_writeRequest, priority);
-        }
-
-        public void WriteValues2(uint beginIndex, TextValue[] newValues, WriteFinishedDelegate writeFinished, int priority, object writeLock = null)
-        {
-            WriteValues(beginIndex, newValues, writeFinished, priority, writeLock);
-        }
-
-        public void BeUnvalued()
-        {
-            AbortReadRequest();
-            _value = null;
-        }
-
-        public void AbortReadRequest()
-        {
-            if (_readRequest != null && _session != null && _session.IsConnected)
-                _session.Connection.AbortMessageExchange(_readRequest);
-            _readRequest = null;
-        }
-
-        /// <summary>The owner's callback is dropped without being called.</summary>
-        public void AbortWriteRequest()
-        {
-            if (_writeRequest != null && _session != null && _session.IsConnected)
-                _session.Connection.AbortMessageExchange(_writeRequest);
-            _writeRequest = null;
-            _writeFinished = null;
-        }
-
-        public void Dispose()
-        {
-            AbortReadRequest();
-            AbortWriteRequest();
         }
 
         uint Handle

@@ -45,8 +45,6 @@ namespace Obtanix.Servlink.Parameter
             get { return _value; }
         }
 
-        public DateTime ValueUpdatedTime { get; set; }
-
         public void UpdateValue()
         {
             UpdateValue(250);
@@ -69,7 +67,6 @@ namespace Obtanix.Servlink.Parameter
                 return;
             }
             _value = ((ReadValue)request).Value;
-            ValueUpdatedTime = DateTime.Now;
             ValueUpdated?.Invoke(this);
         }
 

@@ -33,11 +33,9 @@ namespace Obtanix.Servlink.Tcp
         public event Action CommunicationFailed;
         public event Action ReconnectionStarted;
 
-        Connection(Socket socket, int requestByteCountLimit, int replyByteCountLimit, ApplicationIdentifier applicationIdentifier, ISynchronizeInvoke synchronizingObject)
+        Connection(Socket socket, int requestByteCountLimit, ApplicationIdentifier applicationIdentifier, ISynchronizeInvoke synchronizingObject)
         {
             _socket = socket;
-            RequestByteCountLimit = requestByteCountLimit;
-            ReplyByteCountLimit = replyByteCountLimit;
             ApplicationIdentifier = applicationIdentifier;
             _synchronizingObject = synchronizingObject;
             var stream = new NetworkStream(socket, true);
@@ -53,14 +51,10 @@ namespace Obtanix.Servlink.Tcp
         public static Connection CreateConnection(Socket socket, DataStream connectReply, ISynchronizeInvoke synchronizingObject)
         {
             int requestByteCountLimit = connectReply.ReadUInt16();
-            int replyByteCountLimit = connectReply.ReadUInt16();
+            connectReply.ReadUInt16();
             var applicationIdentifier = new ApplicationIdentifier(connectReply.ReadString());
-            return new Connection(socket, requestByteCountLimit, replyByteCountLimit, applicationIdentifier, synchronizingObject);
+            return new Connection(socket, requestByteCountLimit, applicationIdentifier, synchronizingObject);
         }
-
-        public int RequestByteCountLimit { get; }
-
-        public int ReplyByteCountLimit { get; }
 
         public ApplicationIdentifier ApplicationIdentifier { get; }
 

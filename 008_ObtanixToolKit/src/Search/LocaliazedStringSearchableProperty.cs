@@ -7,26 +7,10 @@ namespace Obtanix.ToolKit.Search
 {
     public class LocaliazedStringSearchableProperty : SearchableProperty
     {
-        readonly Func<LocalizedString> _get;
-        readonly Action<LocalizedString> _set;
-
         public LocaliazedStringSearchableProperty(Node node, string propertyName, Func<LocalizedString> get, Action<LocalizedString> set, string templateName,
             ToolGraphNodeSearchInfo searchInfo, PropertyCategory category)
             : base(node, propertyName, templateName, searchInfo, category)
         {
-            _get = get;
-            _set = set;
-        }
-
-        public LocalizedString Value
-        {
-            get { return _get(); }
-            set { _set(value); }
-        }
-
-        public override string Text
-        {
-            get { return Value?.ToString(); }
         }
     }
 }

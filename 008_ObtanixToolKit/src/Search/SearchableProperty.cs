@@ -14,37 +14,12 @@ namespace Obtanix.ToolKit.Search
 
         protected SearchableProperty(Node node, string propertyName, string templateName, ToolGraphNodeSearchInfo searchInfo, PropertyCategory category)
         {
-            Node = node;
             PropertyName = propertyName;
-            TemplateName = templateName;
-            SearchInfo = searchInfo;
-            Category = category;
         }
-
-        public Node Node { get; }
 
         public string PropertyName { get; }
 
-        /// <summary>The name of the view template that shows the property in the search results.</summary>
-        public string TemplateName { get; }
-
-        public ToolGraphNodeSearchInfo SearchInfo { get; }
-
-        public PropertyCategory Category { get; }
-
-        /// <summary>The property's value as the search sees it.</summary>
-        public abstract string Text { get; }
-
-        /// <summary>The matches of the last search in Text, or null.</summary>
-        public MatchCollection MatchingTextValues { get; private set; }
-
-        /// <summary>
-        /// Searches Text and keeps the matches; true when there is any.
-        /// </summary>
-        public bool Search(Regex pattern)
-        {
-            MatchingTextValues = pattern.Matches(Text ?? string.Empty);
-            return MatchingTextValues.Count > 0;
-        }
+        /// <summary>The matches of a search in the property's value; no search runs in this build, so null.</summary>
+        public MatchCollection MatchingTextValues { get; }
     }
 }

@@ -6,26 +6,10 @@ namespace Obtanix.ToolKit.Search
 {
     public class StringSearchableProperty : SearchableProperty
     {
-        readonly Func<string> _get;
-        readonly Action<string> _set;
-
         public StringSearchableProperty(Node node, string propertyName, Func<string> get, Action<string> set, string templateName,
             ToolGraphNodeSearchInfo searchInfo, PropertyCategory category)
             : base(node, propertyName, templateName, searchInfo, category)
         {
-            _get = get;
-            _set = set;
-        }
-
-        public string Value
-        {
-            get { return _get(); }
-            set { _set(value); }
-        }
-
-        public override string Text
-        {
-            get { return Value?.ToString(); }
         }
     }
 }

@@ -6,18 +6,8 @@ namespace Obtanix.ToolKit.Search
 {
     public class ToolGraphNodeSearchInfo
     {
-        /// <summary>
-        /// The parents are copied, so the path stays as it was when the node was found.
-        /// </summary>
         public ToolGraphNodeSearchInfo(Node node, Stack<Node> parents)
         {
-            Node = node;
-            Parents = parents.ToArray();
         }
-
-        public Node Node { get; }
-
-        /// <summary>The node's ancestors, nearest first.</summary>
-        public Node[] Parents { get; }
     }
 }

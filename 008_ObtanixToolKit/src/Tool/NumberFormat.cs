@@ -13,12 +13,6 @@ namespace Obtanix.ToolKit.Tool
 
         public NumberFormat(NumberFormats format, int decimalPlaces)
         {
-            Format = format;
-            DecimalPlaces = decimalPlaces;
         }
-
-        public NumberFormats Format { get; }
-
-        public int DecimalPlaces { get; }
     }
 }

@@ -12,15 +12,14 @@ namespace Obtanix.ToolKit.Tool
 {
     public class SealedToolDocument : ToolDocument, ISidDocumentProvider
     {
-        SealedToolDocument(XElement content, string fileName, ToolKitDocumentSerializationContext serializationContext)
-            : base(content, fileName, serializationContext)
+        SealedToolDocument(XElement content, string fileName)
+            : base(content, fileName)
         {
         }
 
         public static SealedToolDocument Open(string filePath, string fileName, Func<int, ToolKitDocumentSerializationContext> createContext)
         {
-            XElement content = XElement.Load(filePath);
-            return new SealedToolDocument(content, fileName, createContext((int)content.Attribute("Version")));
+            return new SealedToolDocument(XElement.Load(filePath), fileName);
         }
 
         /// <summary>For each specification, in order, the first SID of the tool that is for it.</summary>

@@ -1,23 +1,18 @@
 // Written for this build: the ToolKit's own SidHelpInformationDescriptor, help for a parameter control that can use the parameter's description from the SID, missing from the first commit.
 using System;
-using System.Runtime.Serialization;
 using Obtanix.DataAccess;
 using Obtanix.Localize;
 using Obtanix.ToolKit.Tool.UndoRedo;
-using Obtanix.ToolKit.ToolGraph;
-using Obtanix.Utility;
 
 namespace Obtanix.ToolKit.Tool
 {
     [Serializable]
     public class SidHelpInformationDescriptor : HelpInformationDescriptor
     {
-        ToolParameterName _toolParameterName;
         bool _useSidDescription = true;
 
         public SidHelpInformationDescriptor(ToolParameterName toolParameterName)
         {
-            _toolParameterName = toolParameterName;
         }
 
         /// <summary>
@@ -31,24 +26,6 @@ namespace Obtanix.ToolKit.Tool
             _useSidDescription = helpInformation._useSidDescription;
             Description = helpInformation.Description;
             HelpLink = helpInformation.HelpLink;
-        }
-
-        protected SidHelpInformationDescriptor(SerializationInfo info, StreamingContext context) : base(info, context)
-        {
-            _toolParameterName = info.Get<ToolParameterName>("_toolParameterName");
-            _useSidDescription = info.GetBoolean("_useSidDescription");
-        }
-
-        public override void GetObjectData(SerializationInfo info, StreamingContext context)
-        {
-            base.GetObjectData(info, context);
-            info.AddValue("_toolParameterName", _toolParameterName);
-            info.AddValue("_useSidDescription", _useSidDescription);
-        }
-
-        public ToolParameterName ToolParameterName
-        {
-            get { return _toolParameterName; }
         }
 
         /// <summary>
@@ -71,11 +48,6 @@ namespace Obtanix.ToolKit.Tool
         public LocalizedString GetSidDescription(string sidDescription)
         {
             return new LocalizedString(sidDescription ?? string.Empty);
-        }
-
-        public override void Specify(IGraphRenderer renderer)
-        {
-            renderer.RenderSidHelpInformationDescriptor(this);
         }
     }
 }

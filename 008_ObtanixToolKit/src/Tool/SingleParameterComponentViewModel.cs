@@ -40,7 +40,6 @@ namespace Obtanix.ToolKit.Tool
         /// </summary>
         protected void Initialize()
         {
-            HelpInformation = CreateHelpInformationViewModel();
             _registry.RegisterIndependentParameterDocumentUser(this, _pollingGroupProvider);
         }
 
@@ -52,8 +51,6 @@ namespace Obtanix.ToolKit.Tool
 
         #region Properties
         public IServiceProvider ServiceProvider { get; }
-
-        public HelpInformationDescriptorViewModel HelpInformation { get; private set; }
 
         public IBasicOrArrayParameter Parameter { get; private set; }
 
@@ -114,16 +111,6 @@ namespace Obtanix.ToolKit.Tool
             _pollingGroup.Add(parameter);
             parameter.ValueUpdated += ParameterValueUpdated;
             ParameterAssigned(parameter);
-        }
-
-        public void ParametersUnavailable(IParameterPollingGroup pollingGroup)
-        {
-            UnassignParameter();
-        }
-
-        public void SecurityLevelChanged(IParameterPollingGroup pollingGroup)
-        {
-            SecurityLevelChanged();
         }
         #endregion
 

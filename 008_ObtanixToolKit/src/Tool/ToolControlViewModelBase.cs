@@ -10,8 +10,6 @@ namespace Obtanix.ToolKit.Tool
         /// </summary>
         public enum IdentifierPosition
         {
-            Left,
-            Top
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -15,11 +15,10 @@ namespace Obtanix.ToolKit.Tool
     {
         static readonly ImageRepository _imageRepository = new ImageRepository();
 
-        protected ToolDocument(XElement content, string fileName, ToolKitDocumentSerializationContext serializationContext)
+        protected ToolDocument(XElement content, string fileName)
         {
             Content = content;
             FileName = fileName;
-            SerializationContext = serializationContext;
         }
 
         /// <summary>
@@ -31,18 +30,15 @@ namespace Obtanix.ToolKit.Tool
         }
 
         /// <summary>
-        /// Reads a tool from the stream, which stays open; the context for the document's version comes from
-        /// createContext.
+        /// Reads a tool from the stream, which stays open. The plain XML form has no serialized objects, so it needs
+        /// no serialization context from createContext.
         /// </summary>
         public static ToolDocument Open(Stream stream, string fileName, Func<int, ToolKitDocumentSerializationContext> createContext)
         {
-            XElement content = XElement.Load(stream);
-            return new ToolDocument(content, fileName, createContext((int)content.Attribute("Version")));
+            return new ToolDocument(XElement.Load(stream), fileName);
         }
 
         internal XElement Content { get; }
-
-        public ToolKitDocumentSerializationContext SerializationContext { get; }
 
         /// <summary>The tool's name: its file name without extension.</summary>
         public string FileName { get; set; }

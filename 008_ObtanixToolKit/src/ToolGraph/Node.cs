@@ -19,7 +19,6 @@ namespace Obtanix.ToolKit.ToolGraph
         List<Node> _children = new List<Node>();
         bool _isShared;
         [NonSerialized] Node _parent;
-        [NonSerialized] IServiceProvider _serviceProvider;
         [NonSerialized] int _aggregationDepth;
         #endregion
 
@@ -39,13 +38,6 @@ namespace Obtanix.ToolKit.ToolGraph
             info.AddValue("_children", _children);
             info.AddValue("_isShared", _isShared);
         }
-
-        [OnDeserialized]
-        void SetChildParents(StreamingContext context)
-        {
-            foreach (Node child in _children)
-                child._parent = this;
-        }
         #endregion
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -56,11 +48,6 @@ namespace Obtanix.ToolKit.ToolGraph
             get { return _children; }
         }
 
-        public Node Parent
-        {
-            get { return _parent; }
-        }
-
         /// <summary>
         /// True when the node sits on a shared page and so appears in more than one place.
         /// </summary>
@@ -68,15 +55,6 @@ namespace Obtanix.ToolKit.ToolGraph
         {
             get { return _isShared; }
             set { _isShared = value; }
-        }
-
-        /// <summary>
-        /// Services for this node and its descendants; a node without one asks its parent.
-        /// </summary>
-        public IServiceProvider ServiceProvider
-        {
-            get { return _serviceProvider; }
-            set { _serviceProvider = value; }
         }
         #endregion
 
@@ -87,10 +65,9 @@ namespace Obtanix.ToolKit.ToolGraph
             child._parent = this;
         }
 
+        /// <summary>A node asks its parent; no node of this build holds services itself.</summary>
         public object GetService(Type serviceType)
         {
-            if (_serviceProvider != null)
-                return _serviceProvider.GetService(serviceType);
             return _parent?.GetService(serviceType);
         }
 

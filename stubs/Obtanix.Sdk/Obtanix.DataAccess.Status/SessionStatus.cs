@@ -3,8 +3,5 @@ namespace Obtanix.DataAccess.Status
 {
     public enum SessionStatus
     {
-        Connecting,
-        Connected,
-        Reconnecting
     }
 }

@@ -43,12 +43,6 @@ namespace Obtanix.DataAccess
             get { return _cache.TextValue; }
         }
 
-        public DateTime ValueUpdatedTime
-        {
-            get { return ((IUpdateValue)_cache).ValueUpdatedTime; }
-            set { ((IUpdateValue)_cache).ValueUpdatedTime = value; }
-        }
-
         public void UpdateValue()
         {
             ((IUpdateValue)_cache).UpdateValue();

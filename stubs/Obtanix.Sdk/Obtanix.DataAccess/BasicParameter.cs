@@ -9,13 +9,11 @@ namespace Obtanix.DataAccess
     public class BasicParameter : IBasicParameter
     {
         readonly IBasicParameterValueCache _cache;
-        readonly IParameterDocument _document;
 
         public BasicParameter(IBasicParameterValueCache cache, ParameterDescriptor descriptor, IParameterDocument paramDocument)
         {
             _cache = cache;
             Descriptor = descriptor;
-            _document = paramDocument;
         }
 
         public ParameterDescriptor Descriptor { get; }
@@ -55,12 +53,6 @@ namespace Obtanix.DataAccess
         public TextValue TextValue
         {
             get { return _cache.TextValue; }
-        }
-
-        public DateTime ValueUpdatedTime
-        {
-            get { return _cache.ValueUpdatedTime; }
-            set { _cache.ValueUpdatedTime = value; }
         }
 
         public void UpdateValue()

@@ -40,12 +40,6 @@ namespace Obtanix.DataAccess
                 BeginReadEventsState();
         }
 
-        /// <summary>Sends the command for one event, or for all events with a command for all.</summary>
-        public void ExecuteCommand(EventStatusDescriptor.CommandDescriptor command, int eventId)
-        {
-            Command(command, eventId);
-        }
-
         protected void SignalUpdated(bool listChanged)
         {
             StatusChanged?.Invoke(this, listChanged);

@@ -1,18 +1,10 @@
 // Stands in for the Obtanix SDK (Obtanix.DataAccess): where a host keeps the settings of its networks; networks ask
 // for it through the host's IServiceProvider.
-using System;
-
 namespace Obtanix.DataAccess
 {
     public interface INetworkPropertiesStore
     {
-        event Action NetworkPropertiesChanged;
-
         /// <summary>The stored settings of the network, or defaultProperties when none are stored.</summary>
         INetworkProperties GetNetworkProperties(string networkName, INetworkProperties defaultProperties);
-
-        void SaveNetworkProperties(string networkName, INetworkProperties properties);
-
-        string GetLastUsedNetworkName();
     }
 }

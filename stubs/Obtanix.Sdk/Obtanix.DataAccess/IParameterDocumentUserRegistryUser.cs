@@ -3,8 +3,5 @@ namespace Obtanix.DataAccess
 {
     public interface IParameterDocumentUserRegistryUser
     {
-        void Register(ParameterDocumentUserRegistry registry, ParameterDocumentUserRegistry.PollingGroupProviderDelegate pollingGroupProvider);
-
-        void Unregister(ParameterDocumentUserRegistry registry);
     }
 }

@@ -14,7 +14,5 @@ namespace Obtanix.DataAccess
         void UpdateValue();
 
         void UpdateValue(int priority);
-
-        DateTime ValueUpdatedTime { get; set; }
     }
 }

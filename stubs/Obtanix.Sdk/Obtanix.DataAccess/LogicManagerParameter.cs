@@ -21,21 +21,6 @@ namespace Obtanix.DataAccess
             get { return Descriptor.Name; }
         }
 
-        public TextValue TextValue
-        {
-            get { return _cache.TextValue; }
-        }
-
-        public void UpdateValue(int priority)
-        {
-            _cache.UpdateValue(priority);
-        }
-
-        public void WriteValue(TextValue value, WriteFinishedDelegate writeFinished)
-        {
-            _cache.WriteValue(value, writeFinished, 250, null);
-        }
-
         public void WriteValue(LogicManagerValue value)
         {
             _cache.WriteValue(value, null, 250, null);

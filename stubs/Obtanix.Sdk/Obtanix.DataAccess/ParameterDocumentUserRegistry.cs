@@ -34,15 +34,5 @@ namespace Obtanix.DataAccess
             foreach (var pair in new List<KeyValuePair<IParameterDocumentUser, PollingGroupProviderDelegate>>(_users))
                 pair.Key.ParametersAvailable(document, pair.Value());
         }
-
-        /// <summary>
-        /// Called by the host when the device's parameters go away.
-        /// </summary>
-        public void ParameterDocumentUnavailable()
-        {
-            _document = null;
-            foreach (var pair in new List<KeyValuePair<IParameterDocumentUser, PollingGroupProviderDelegate>>(_users))
-                pair.Key.ParametersUnavailable(pair.Value());
-        }
     }
 }

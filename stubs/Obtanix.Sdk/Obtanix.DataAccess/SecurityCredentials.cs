@@ -5,12 +5,6 @@ namespace Obtanix.DataAccess
     {
         public SecurityCredentials(int securityLevel, string password)
         {
-            SecurityLevel = securityLevel;
-            Password = password;
         }
-
-        public int SecurityLevel { get; }
-
-        public string Password { get; }
     }
 }

@@ -139,8 +139,6 @@ namespace Obtanix.DataAccess
                 get { return _value; }
             }
 
-            public DateTime ValueUpdatedTime { get; set; }
-
             public void UpdateValue()
             {
                 UpdateValue(250);
@@ -153,7 +151,6 @@ namespace Obtanix.DataAccess
                 if (value == null || !_device.IsConnected)
                     return;
                 _value = RoundTrip(_descriptor, value);
-                ValueUpdatedTime = DateTime.Now;
                 ValueUpdated?.Invoke(this);
             }
 

@@ -7,9 +7,6 @@ namespace Obtanix.DataAccess
     {
         public Structure(TextValue[] values)
         {
-            Values = values;
         }
-
-        public TextValue[] Values { get; }
     }
 }

@@ -19,14 +19,11 @@ namespace Obtanix.Servlink.Serial
 
         public ServlinkSerialNetwork(string portName, SharedSerialClient client, ISynchronizeInvoke synchronizingObject)
         {
-            PortName = portName;
             Client = client;
             _synchronizingObject = synchronizingObject;
         }
 
         public event Action<Device> DeviceCreated;
-
-        public string PortName { get; }
 
         public SharedSerialClient Client { get; }
 

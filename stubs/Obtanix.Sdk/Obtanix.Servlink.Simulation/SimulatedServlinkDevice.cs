@@ -73,11 +73,6 @@ namespace Obtanix.Servlink.Simulation
         /// <summary>The most symbol table entries sent in one reply.</summary>
         public int MaxEntriesPerReply { get; set; } = int.MaxValue;
 
-        public IList<Symbol> Symbols
-        {
-            get { return _symbols; }
-        }
-
         public void Dispose()
         {
             _listener.Stop();

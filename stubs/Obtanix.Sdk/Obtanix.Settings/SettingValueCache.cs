@@ -15,44 +15,16 @@ namespace Obtanix.Settings
         {
             _descriptor = descriptor;
             TextValue = value;
-            ValueUpdatedTime = DateTime.Now;
         }
 
         public event Action<IUpdateValue> ValueUpdated;
-        public event Action Changed;
 
-        public TextValue TextValue { get; set; }
-
-        public DateTime ValueUpdatedTime { get; set; }
+        public TextValue TextValue { get; private set; }
 
         public bool IsValued
         {
             get { return true; }
         }
-
-        public ISession Session { get; set; }
-
-        public bool IsWriting
-        {
-            get { return false; }
-        }
-
-        public bool IsReadRestricted
-        {
-            get { return false; }
-        }
-
-        public bool IsWriteRestricted
-        {
-            get { return false; }
-        }
-
-        public bool IsMultiParameterArray
-        {
-            get { return false; }
-        }
-
-        public bool HasChanges { get; private set; }
 
         public void SubscribeValueUpdatedNoImmediateCallback(Action<IUpdateValue> valueUpdated)
         {
@@ -73,11 +45,6 @@ namespace Obtanix.Settings
         {
             Store(value);
             writeFinished?.Invoke(true);
-        }
-
-        public TextValue GetElementValue(uint index)
-        {
-            return TextValue.Elements[index];
         }
 
         /// <summary>Replaces the elements from beginIndex on; refuses values that do not fit the array or its element type.</summary>
@@ -104,26 +71,8 @@ namespace Obtanix.Settings
             writeFinished?.Invoke(true);
         }
 
-        public void WriteValues2(uint beginIndex, TextValue[] newValues, WriteFinishedDelegate writeFinished, int priority, object writeLock = null)
-        {
-            WriteValues(beginIndex, newValues, writeFinished, priority, writeLock);
-        }
-
-        public void BeUnvalued()
-        {
-        }
-
-        public void AbortReadRequest()
-        {
-        }
-
         public void AbortWriteRequest()
         {
-        }
-
-        public void ClearChanges()
-        {
-            HasChanges = false;
         }
 
         public void Dispose()
@@ -133,9 +82,6 @@ namespace Obtanix.Settings
         void Store(TextValue value)
         {
             TextValue = value;
-            ValueUpdatedTime = DateTime.Now;
-            HasChanges = true;
-            Changed?.Invoke();
             ValueUpdated?.Invoke(this);
         }
     }

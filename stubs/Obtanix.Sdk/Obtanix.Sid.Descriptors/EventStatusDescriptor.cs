@@ -9,30 +9,12 @@ namespace Obtanix.Sid.Descriptors
         /// <summary>A command on the events: the value written to the command parameter.</summary>
         public class CommandDescriptor
         {
-            public CommandDescriptor(IDataTypeDescriptor dataTypeDescriptor, TextValue invokeValue, bool isCommandAll)
-            {
-                DataTypeDescriptor = dataTypeDescriptor;
-                InvokeValue = invokeValue;
-                IsCommandAll = isCommandAll;
-            }
-
             public IDataTypeDescriptor DataTypeDescriptor { get; }
 
             public TextValue InvokeValue { get; }
 
             /// <summary>True for a command on all events at once.</summary>
             public bool IsCommandAll { get; }
-        }
-
-        public EventStatusDescriptor(ParameterName name, CommunicationProperties communicationProperties, CommunicationProperties stateCommunicationProperties,
-            CommunicationProperties selectorCommunicationProperties, CommunicationProperties commandCommunicationProperties, IEnumerable<IEventAttributeDescriptor> attributes)
-        {
-            Name = name;
-            CommunicationProperties = communicationProperties;
-            StateCommunicationProperties = stateCommunicationProperties;
-            SelectorCommunicationProperties = selectorCommunicationProperties;
-            CommandCommunicationProperties = commandCommunicationProperties;
-            Attributes = new List<IEventAttributeDescriptor>(attributes);
         }
 
         public ParameterName Name { get; }

@@ -5,13 +5,6 @@ namespace Obtanix.Sid.Descriptors
 {
     public abstract class FunctionDescriptorBase : IFunctionDescriptor
     {
-        protected FunctionDescriptorBase(ParameterDescriptor invokeParameterDescriptor, TextValue invokeValue, IEnumerable<ParameterDescriptor> parameterDescriptors)
-        {
-            InvokeParameterDescriptor = invokeParameterDescriptor;
-            InvokeValue = invokeValue;
-            ParameterDescriptors = new List<ParameterDescriptor>(parameterDescriptors);
-        }
-
         public ParameterDescriptor InvokeParameterDescriptor { get; }
 
         public TextValue InvokeValue { get; }

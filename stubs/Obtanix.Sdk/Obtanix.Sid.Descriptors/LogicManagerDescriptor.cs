@@ -10,7 +10,6 @@ namespace Obtanix.Sid.Descriptors
             Name = name;
             CommunicationProperties = communicationProperties;
             DataTypeDescriptor = dataTypeDescriptor;
-            IsSetting = isSetting;
         }
 
         public ParameterName Name { get; }
@@ -18,8 +17,6 @@ namespace Obtanix.Sid.Descriptors
         public CommunicationProperties CommunicationProperties { get; }
 
         public IDataTypeDescriptor DataTypeDescriptor { get; }
-
-        public bool IsSetting { get; }
 
         /// <summary>The non-volatile group the logic manager is saved with; null when it is in none.</summary>
         public uint? NonVolatileGroupId { get; set; }

@@ -5,13 +5,6 @@ namespace Obtanix.Sid.Descriptors
 {
     public class MultiParamArrayElementDescriptor
     {
-        public MultiParamArrayElementDescriptor(CommunicationProperties communicationProperties, IDataTypeDescriptor dataType, uint? nonVolatileGroupId)
-        {
-            CommunicationProperties = communicationProperties;
-            DataType = dataType;
-            NonVolatileGroupId = nonVolatileGroupId;
-        }
-
         public CommunicationProperties CommunicationProperties { get; }
 
         public IDataTypeDescriptor DataType { get; }

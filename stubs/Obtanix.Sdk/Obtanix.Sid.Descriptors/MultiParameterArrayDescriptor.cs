@@ -8,11 +8,6 @@ namespace Obtanix.Sid.Descriptors
 {
     public class MultiParameterArrayDescriptor : IDataTypeDescriptor
     {
-        public MultiParameterArrayDescriptor(IEnumerable<MultiParamArrayElementDescriptor> elementDescriptors)
-        {
-            ElementDescriptors = new ArrayList(elementDescriptors.ToArray());
-        }
-
         public ArrayList ElementDescriptors { get; }
 
         /// <summary>

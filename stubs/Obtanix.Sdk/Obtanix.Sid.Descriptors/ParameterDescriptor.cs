@@ -28,7 +28,6 @@ namespace Obtanix.Sid.Descriptors
             Minimum = minimum;
             Maximum = maximum;
             DefaultValue = defaultValue;
-            HelpLink = helpLink;
             NonVolatileGroupId = nonVolatileGroupId;
         }
 
@@ -51,7 +50,6 @@ namespace Obtanix.Sid.Descriptors
         public RangeLimitDescriptor Minimum { get; }
         public RangeLimitDescriptor Maximum { get; }
         public TextValue DefaultValue { get; }
-        public string HelpLink { get; }
         public uint? NonVolatileGroupId { get; }
 
         /// <summary>The parameter's address in device memory (its XCP address); null when it has none.</summary>

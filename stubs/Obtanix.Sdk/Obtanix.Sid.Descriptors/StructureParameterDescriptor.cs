@@ -5,14 +5,6 @@ namespace Obtanix.Sid.Descriptors
 {
     public class StructureParameterDescriptor : IParameterDescriptor
     {
-        public StructureParameterDescriptor(ParameterName name, CommunicationProperties communicationProperties, IDataTypeDescriptor dataTypeDescriptor, bool isSetting)
-        {
-            Name = name;
-            CommunicationProperties = communicationProperties;
-            DataTypeDescriptor = dataTypeDescriptor;
-            IsSetting = isSetting;
-        }
-
         public ParameterName Name { get; }
 
         public CommunicationProperties CommunicationProperties { get; }

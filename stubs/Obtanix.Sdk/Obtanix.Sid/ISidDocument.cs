@@ -25,7 +25,5 @@ namespace Obtanix.Sid
         uint? IdentifierAddress { get; }
 
         bool IsMostSignificantByteFirst { get; }
-
-        NonVolatileProtocolType NonVolatileProtocol { get; }
     }
 }

@@ -27,10 +27,6 @@ namespace Obtanix.Sid
             : base(string.Join(",", delayOn.ToString(CultureInfo.InvariantCulture), delayOff.ToString(CultureInfo.InvariantCulture),
                 unaryOperator, firstInput, firstOperator, secondUnaryOperator, secondInput, secondOperator, thirdUnaryOperator, thirdInput))
         {
-            Descriptor = documentDescriptor;
         }
-
-        /// <summary>The logic manager the value is for.</summary>
-        public LogicManagerDescriptor Descriptor { get; }
     }
 }

@@ -26,11 +26,6 @@ namespace Obtanix.Utility
             get { return _stream; }
         }
 
-        public bool IsLittleEndian
-        {
-            get { return _isLittleEndian; }
-        }
-
         public long Length
         {
             get { return _stream.Length; }

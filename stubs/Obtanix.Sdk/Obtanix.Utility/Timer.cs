@@ -12,16 +12,13 @@ namespace Obtanix.Utility
         bool _running;
 
         /// <summary>
-        /// The tag is kept for the owner; it plays no part in timing.
+        /// The tag plays no part in timing.
         /// </summary>
         public Timer(Action elapsed, object tag)
         {
             _elapsed = elapsed;
-            Tag = tag;
             _timer = new System.Threading.Timer(state => Elapsed());
         }
-
-        public object Tag { get; }
 
         /// <summary>Milliseconds between two calls.</summary>
         public int Interval

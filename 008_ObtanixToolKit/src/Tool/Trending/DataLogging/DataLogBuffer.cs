@@ -21,13 +21,7 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
         {
             public EventInstance(Event loggedEvent, DateTime time)
             {
-                Event = loggedEvent;
-                Time = time;
             }
-
-            public Event Event { get; }
-
-            public DateTime Time { get; }
         }
 
         public abstract bool HasData { get; }

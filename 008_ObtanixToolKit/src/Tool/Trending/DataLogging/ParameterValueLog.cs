@@ -87,15 +87,6 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
             _parameter.ValueUpdated += ParameterValueUpdated;
         }
 
-        public void ParametersUnavailable(IParameterPollingGroup pollingGroup)
-        {
-            ReleaseParameter();
-        }
-
-        public void SecurityLevelChanged(IParameterPollingGroup pollingGroup)
-        {
-        }
-
         void ParameterValueUpdated(IUpdateValue value)
         {
             if (_parameter != null && _parameter.IsValued)

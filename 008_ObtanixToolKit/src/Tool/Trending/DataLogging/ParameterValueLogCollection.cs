@@ -10,12 +10,10 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
     [Serializable]
     public class ParameterValueLogCollection : IEnumerable<ParameterValueLog>
     {
-        readonly DataLog _owner;
         readonly List<ParameterValueLog> _logs = new List<ParameterValueLog>();
 
         public ParameterValueLogCollection(DataLog owner)
         {
-            _owner = owner;
         }
 
         public void Add(ParameterValueLog log)
