@@ -36,7 +36,6 @@ namespace Obtanix.Servlink.Simulation
         }
 
         const byte ConnectPacket = 0;
-        const byte RequestPacket = 1;
         const ushort BufferSize = 4096;
 
         readonly string _applicationId;

@@ -15,7 +15,7 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
         }
 
         /// <summary>
-        /// Something that happened to the log at a time, kept beside the samples.
+        /// Something that happened to the log at a time.
         /// </summary>
         public class EventInstance
         {

@@ -14,7 +14,6 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
     {
         readonly Action<Exception> _storageFailure;
         readonly Dictionary<ToolParameterName, LinkedList<ParameterValueSample>> _samples = new Dictionary<ToolParameterName, LinkedList<ParameterValueSample>>();
-        readonly List<EventInstance> _events = new List<EventInstance>();
         readonly object _lock = new object();
         bool _started;
         bool _reconnecting;
@@ -134,10 +133,9 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
         {
         }
 
+        /// <summary>Events are not kept: nothing in this build reads them back.</summary>
         public override void LogEvent(EventInstance eventInstance)
         {
-            lock (_lock)
-                _events.Add(eventInstance);
         }
 
         public override void IterateSamples(DateTime startTime, TimeSpan duration, ParameterValueSampleDelegate sampleCallback)
