@@ -16,7 +16,7 @@ namespace BelvoRo.Core.Tests
         private static LECMAuxCANConnectionViewModel CreateConnection()
         {
             // State changes are posted to the context captured at construction.
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            SynchronizationContext.SetSynchronizationContext(new SerialSynchronizationContext());
             var connection = new LECMAuxCANConnectionViewModel();
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "LECMAux.a2l");
             connection.Database = ASAPDatabaseViewModel.LoadAsync(file, null, CancellationToken.None).Result;

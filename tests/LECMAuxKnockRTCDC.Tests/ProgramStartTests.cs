@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using BelvoRo.Core.Models;
+using BelvoRo.Core.Tests;
 using BelvoRo.Core.ViewModels;
 using LECMAuxKnockRTCDC.ViewModels;
 using MotoSim.Common.Settings;
@@ -33,31 +34,20 @@ namespace LECMAuxKnockRTCDC.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", mDirectory);
         }
 
-        /// <summary>
-        /// Like the UI's context, it stays current where it runs what is posted to it (e.g. after an await).
-        /// </summary>
-        private sealed class ThreadPoolContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                ThreadPool.QueueUserWorkItem(_ =>
-                {
-                    SetSynchronizationContext(this);
-                    d(state);
-                });
-            }
-        }
-
         private ConnectionsViewModel Start(AppCacheManagerViewModel cache)
         {
-            // The connection and the loading overlay post to the context they are built on.
-            SynchronizationContext.SetSynchronizationContext(new ThreadPoolContext());
+            // The connection and the loading overlay post to the context they are built on, which runs
+            // what is posted in order, as the UI thread does.
+            SynchronizationContext.SetSynchronizationContext(new SerialSynchronizationContext());
             return new ConnectionsViewModel(new UserNotificationListViewModel(), cache, mOverlay);
         }
 
-        private static void WaitFor(Func<bool> condition)
+        /// <summary>
+        /// Waits off the serial context, so that what the connection posts to it runs meanwhile.
+        /// </summary>
+        private static async Task WaitFor(Func<bool> condition)
         {
-            Assert.True(SpinWait.SpinUntil(condition, 10000));
+            Assert.True(await Task.Run(() => SpinWait.SpinUntil(condition, 10000)));
         }
 
         [Fact]
@@ -148,22 +138,22 @@ namespace LECMAuxKnockRTCDC.Tests
             connections.Aux.InitializeAccess = false;
             XCPSimulatedDevice device = ((XCPCANMaster)connections.Aux.Connection).SimulatedDevice;
             connections.Aux.ConnectCommand.Execute(null);
-            WaitFor(() => connections.Aux.State == LECMConnectionState.Online);
+            await WaitFor(() => connections.Aux.State == LECMConnectionState.Online);
 
             // The next read finds the device silent.
             device.IsResponding = false;
             Assert.True(connections.Aux.Model.TryGetVariable("Enc_AverageSpeed", out IXCPVariable speed));
             await connections.Aux.Connection.Upload(new[] { speed });
-            WaitFor(() => mOverlay.Overlay is AttemptingReconnectionOnLossViewModel);
+            await WaitFor(() => mOverlay.Overlay is AttemptingReconnectionOnLossViewModel);
             Assert.Equal(XCPMasterConnectionState.ConnectionError, connections.Aux.Connection.ConnectionState);
 
             device.IsResponding = true;
-            WaitFor(() => connections.Aux.State == LECMConnectionState.Online && !mOverlay.HasOverlay);
+            await WaitFor(() => connections.Aux.State == LECMConnectionState.Online && !mOverlay.HasOverlay);
 
             // A disconnection by the user is not a loss.
             connections.Aux.DisconnectCommand.Execute(null);
-            WaitFor(() => connections.Aux.State == LECMConnectionState.Offline);
-            Thread.Sleep(100);
+            await WaitFor(() => connections.Aux.State == LECMConnectionState.Offline);
+            await Task.Delay(100);
             Assert.False(mOverlay.HasOverlay);
         }
 
@@ -188,7 +178,7 @@ namespace LECMAuxKnockRTCDC.Tests
             connections.CustomResponseIdentifier.IsExtended = true;
             connections.CustomResponseIdentifier.Identifier = 0x18DAF100;
             connections.Aux.ConnectCommand.Execute(null);
-            WaitFor(() => connections.Aux.State == LECMConnectionState.Online);
+            await WaitFor(() => connections.Aux.State == LECMConnectionState.Online);
         }
     }
 }

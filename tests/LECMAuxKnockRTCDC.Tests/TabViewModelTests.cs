@@ -8,6 +8,7 @@ using MotoSim.Core.XCP.CAN;
 using MotoSim.Core.XCP.MasterController;
 using MotoSim.Protocols.Xcp.Interfaces;
 using Obtanix.SharedMemoryRegions.Network;
+using BelvoRo.Core.Tests;
 using Xunit;
 
 namespace LECMAuxKnockRTCDC.Tests
@@ -29,7 +30,7 @@ namespace LECMAuxKnockRTCDC.Tests
 
         public TabViewModelTests()
         {
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            SynchronizationContext.SetSynchronizationContext(new SerialSynchronizationContext());
             mNotifications = new UserNotificationListViewModel();
             mCache = new AppCacheManagerViewModel(false);
             mConnections = new ConnectionsViewModel(mNotifications, mCache, new AppOverlayManagerViewModel());
