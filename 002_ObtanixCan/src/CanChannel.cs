@@ -48,21 +48,16 @@ namespace Obtanix.Can
         /// </summary>
         void Clear();
     }
-}
 
-namespace Obtanix.Can
-{
     /// <summary>
-    ///   Base of the CAN channels: raises the events, tracks disposal and keeps the object that
-    ///   marshals calls onto the owner's thread.
+    ///   Base of the CAN channels: raises MessageReceived and UnrecoverableError for the derived
+    ///   channel, marks the channel disposed on Dispose (CheckDisposed throws after that) and keeps
+    ///   the object that marshals calls onto the owner's thread.
     /// </summary>
     public abstract class CanChannel : ICanChannel
     {
         private readonly ISynchronizeInvoke _synchronizingObject;
 
-        /// <summary>
-        ///   The derived channel hands the factory its message filter before going on bus.
-        /// </summary>
         protected CanChannel(ISynchronizeInvoke synchronizingObject, ICanApplicationProtocolFactory applicationProtocolFactory)
         {
             _synchronizingObject = synchronizingObject;

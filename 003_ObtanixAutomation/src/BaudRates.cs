@@ -1,5 +1,3 @@
-// Written for this build: Automation's own baud-rate enums, missing from the first commit. SerialBaudRate's names
-// match the serial network's own baud-rate enum (the serial BaudRateMode), onto which SerialNetwork maps it by name.
 namespace Obtanix.Automation
 {
     /// <summary>The baud rate of a CAN network.</summary>

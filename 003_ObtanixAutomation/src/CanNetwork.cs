@@ -1,5 +1,3 @@
-// Written for this build: Automation's own CanNetwork, missing from the first commit: a CAN network on an adapter at
-// a baud rate (Tasks.CreateCanNetwork).
 using System;
 using Obtanix.DataAccess;
 

@@ -1,5 +1,3 @@
-// Written for this build: Automation's own DeviceSettings, missing from the first commit: writes values from a
-// ValueStore to a device's settings, one setting at a time.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,8 @@
-// Written for this build: Automation's own Event, missing from the first commit: one event held by a device (EventValue).
 namespace Obtanix.Automation
 {
+    /// <summary>
+    /// One event held by a device (EventValue).
+    /// </summary>
     public class Event
     {
     }

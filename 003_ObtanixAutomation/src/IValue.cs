@@ -1,7 +1,8 @@
-// Written for this build: Automation's own IValue, missing from the first commit: a value read from a device
-// (Value, LookupTableValue).
 namespace Obtanix.Automation
 {
+    /// <summary>
+    /// A value read from a device (Value, LookupTableValue).
+    /// </summary>
     public interface IValue
     {
     }

@@ -1,6 +1,7 @@
-// Written for this build: Automation's own ProgressUpdatedAction, missing from the first commit: the handler of
-// ProgressAdapter.ProgressUpdated.
 namespace Obtanix.Automation
 {
+    /// <summary>
+    /// The handler of ProgressAdapter.ProgressUpdated.
+    /// </summary>
     public delegate void ProgressUpdatedAction(string message, int count, int total);
 }

@@ -1,6 +1,3 @@
-// Written for this build: Automation's own Session, missing from the first commit: a session with one device on a
-// network, made by the protocol the network's properties select (Network.CreateSession configures them), with the
-// SID of the device's application from the SID provider. Failures are kept in Exception rather than thrown.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

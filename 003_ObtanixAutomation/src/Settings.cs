@@ -21,7 +21,6 @@ using Obtanix.Sid.SettingsConversion;
 using Obtanix.Servlink.Formats;
 using Obtanix.Automation.Properties;
 using Obtanix.DataAccess.Security;
-using SettingsFile = Obtanix.Settings.SettingsFile;
 
 namespace Obtanix.Automation
 {

@@ -1,5 +1,3 @@
-// Written for this build: Automation's own SettingsSaver, missing from the first commit: reads a device's settings,
-// one at a time, into a ValueStore (File).
 using System;
 using System.Collections;
 using System.Collections.Generic;

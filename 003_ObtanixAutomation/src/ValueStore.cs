@@ -1,5 +1,3 @@
-// Written for this build: Automation's own ValueStore, missing from the first commit: the values read from or to be
-// written to a device's settings, kept in memory by parameter name, and handed out as Automation values.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

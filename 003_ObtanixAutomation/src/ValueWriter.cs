@@ -1,6 +1,3 @@
-// Written for this build: Automation's own ValueWriter, missing from the first commit, the sibling of ValueReader:
-// writes the given values to a device's parameters as soon as it is constructed, one setting at a time, and calls
-// valuesWritten once when every parameter is done or the connection is lost.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own ISession, a Servlink session with one device, missing from the first commit.
 using Obtanix.DataAccess;
 using Obtanix.Sid;
 

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own Session, a Servlink session over one connection, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Sid;

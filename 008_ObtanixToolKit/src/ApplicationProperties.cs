@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ApplicationProperties, the ToolKit program's settings, missing from the first commit.
 using System;
 
 namespace Obtanix.ToolKit

@@ -1,11 +1,12 @@
-// Written for this build: the ToolKit's own ToolKitDiagnosticTraceListner, missing from the first commit: writes
-// traces to a stream (a log file), each line headed by its time.
 using System;
 using System.Diagnostics;
 using System.IO;
 
 namespace Obtanix.ToolKit
 {
+    /// <summary>
+    /// Writes traces to a stream (a log file), each line headed by its time.
+    /// </summary>
     public class ToolKitDiagnosticTraceListner : TraceListener
     {
         readonly StreamWriter _writer;

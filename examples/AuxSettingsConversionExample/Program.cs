@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Obtanix.SettingsConversion;
+using SettingsConversionHost;
 
 namespace AuxSettingsConversionExample
 {

@@ -1,6 +1,7 @@
 using System.Linq;
 using AuxSettingsConversion.Conversions;
 using Obtanix.SettingsConversion;
+using SettingsConversionHost;
 using Xunit;
 
 namespace AuxSettingsConversion.Tests

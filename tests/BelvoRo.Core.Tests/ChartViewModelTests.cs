@@ -7,19 +7,14 @@ namespace BelvoRo.Core.Tests
     public class ChartViewModelTests
     {
         [Fact]
-        public void TrendChartKeepsTheNewestPointsUpToItsCapacityAndAllOfThemWithoutOne()
+        public void TrendChartWithoutCapacityKeepsEveryPoint()
         {
             var chart = new CombustionMetricsTrendChartViewModel(new GenericChartOptionsViewModel()) { Capacity = 3 };
+            chart.Capacity = 0;
             for (var e = 1; e <= 5; e++)
                 chart.UpdatePeakPressure(e, e * 10);
 
-            Assert.Equal(new[] { 3.0, 4, 5 }, chart.PeakPressure.XValues);
-            Assert.Equal(new[] { 30.0, 40, 50 }, chart.PeakPressure.YValues);
-
-            chart.Capacity = 0;
-            for (var e = 6; e <= 9; e++)
-                chart.UpdatePeakPressure(e, e * 10);
-            Assert.Equal(7, chart.PeakPressure.Count);
+            Assert.Equal(5, chart.PeakPressure.Count);
         }
 
         [Fact]

@@ -176,7 +176,6 @@ namespace Obtanix.Can.Kvaser
                 // Error frames are dropped silently.
                 if (!flagStatus.HasErrors)
                 {
-                    Array.Resize(ref data, dlc);
                     _messageReceived(new ReceivedFrameInfo(new CanIdentifier(flagStatus.IsExtendedFormat, (UInt32) value), data, DateTime.Now));
                 }
             }

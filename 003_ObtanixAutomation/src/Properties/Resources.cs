@@ -1,9 +1,10 @@
-// Written for this build: Automation's own resources, missing from the first commit. The tray icon (ToolKit) is not
-// in the repository; it is a blank 16 x 16 placeholder.
 using System.Drawing;
 
 namespace Obtanix.Automation.Properties
 {
+    /// <summary>
+    /// Automation's resources: the tray icon (ToolKit), a blank 16 x 16 icon.
+    /// </summary>
     internal static class Resources
     {
         private static Icon _toolKit;

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own ArrayParameterValueCache, the Servlink cache of an array parameter, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Servlink.Request;

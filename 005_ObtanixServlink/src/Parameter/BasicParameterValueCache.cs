@@ -1,9 +1,11 @@
-// Written for this build: Servlink's own BasicParameterValueCache, the Servlink cache of a single parameter, missing from the first commit.
 using Obtanix.DataAccess;
 using Obtanix.Sid.Descriptors;
 
 namespace Obtanix.Servlink.Parameter
 {
+    /// <summary>
+    /// The Servlink cache of a single parameter.
+    /// </summary>
     internal class BasicParameterValueCache : ValueCache
     {
         public BasicParameterValueCache(DataAccess.ISession session, ParameterDescriptor descriptor, IWriteOperation writeOperation)

@@ -1,8 +1,10 @@
-// Written for this build: Servlink's own LogicManagerParameterValueCache, the Servlink cache of a LogicManager parameter, missing from the first commit.
 using Obtanix.Sid.Descriptors;
 
 namespace Obtanix.Servlink.Parameter
 {
+    /// <summary>
+    /// The Servlink cache of a LogicManager parameter.
+    /// </summary>
     internal class LogicManagerParameterValueCache : ValueCache
     {
         public LogicManagerParameterValueCache(ISession session, LogicManagerDescriptor descriptor)

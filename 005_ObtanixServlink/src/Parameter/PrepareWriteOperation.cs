@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own PrepareWriteOperation, the write of a setting for devices that save settings by the reset-flag protocol, missing from the first commit.
 using System.Globalization;
 using Obtanix.DataAccess;
 using Obtanix.Sid;

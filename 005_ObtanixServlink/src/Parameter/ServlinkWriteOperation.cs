@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own ServlinkWriteOperation, the plain Servlink write of a value, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Servlink.Request;

@@ -1,8 +1,10 @@
-// Written for this build: Servlink's own StructureParameterValueCache, the Servlink cache of a StructureParameter parameter, missing from the first commit.
 using Obtanix.Sid.Descriptors;
 
 namespace Obtanix.Servlink.Parameter
 {
+    /// <summary>
+    /// The Servlink cache of a StructureParameter parameter.
+    /// </summary>
     internal class StructureParameterValueCache : ValueCache
     {
         public StructureParameterValueCache(ISession session, StructureParameterDescriptor descriptor)

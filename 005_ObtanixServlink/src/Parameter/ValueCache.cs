@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own ValueCache, the base of the Servlink caches of single values, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Servlink.Request;

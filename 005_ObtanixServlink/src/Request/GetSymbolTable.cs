@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own GetSymbolTable, which reads entries of the device's symbol table, missing from the first commit.
 using System;
 using Obtanix.Sid.Descriptors;
 using Obtanix.Sid.Descriptors.Addresses;

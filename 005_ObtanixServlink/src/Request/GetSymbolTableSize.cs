@@ -1,9 +1,11 @@
-// Written for this build: Servlink's own GetSymbolTableSize, which asks how many entries the device's symbol table has, missing from the first commit.
 using System;
 using Obtanix.Utility;
 
 namespace Obtanix.Servlink.Request
 {
+    /// <summary>
+    /// Asks how many entries the device's symbol table has.
+    /// </summary>
     public class GetSymbolTableSize : Request
     {
         public GetSymbolTableSize(Action<Request> finished) : base(ServiceId.GetSymbolTableSize, finished)

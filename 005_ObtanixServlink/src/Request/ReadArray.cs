@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own ReadArray, which reads entries of an array of structures (an event list) from the device, missing from the first commit.
 using System;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own ReadValue, which reads one value from the device, missing from the first commit.
 using System;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;

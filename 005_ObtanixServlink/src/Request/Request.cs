@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own Request, the base of every Servlink request, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Utility;

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own service ids of the Servlink requests, missing from the first commit.
 namespace Obtanix.Servlink.Request
 {
     /// <summary>

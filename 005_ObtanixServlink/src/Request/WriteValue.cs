@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own WriteValue, which writes one encoded value to the device, missing from the first commit.
 using System;
 using Obtanix.Sid.Descriptors;
 using Obtanix.Utility;

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own Tcp.ApplicationProtocolFactory, which makes Servlink sessions with devices on a TCP/IP network, missing from the first commit.
 using System;
 using System.ComponentModel;
 using Obtanix.DataAccess;

@@ -1,4 +1,3 @@
-// Written for this build: Servlink's own Tcp.Connection, the Servlink connection over a TCP socket, missing from the first commit.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

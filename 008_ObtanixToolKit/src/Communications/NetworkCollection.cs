@@ -1,6 +1,3 @@
-// Written for this build: the ToolKit's own NetworkCollection, missing from the first commit: the networks a host
-// offers: the TCP/IP network, with every TCP/IP protocol of the loaded assemblies, and, when the shared serial host
-// gave a client, a Servlink network per serial port. Network settings come from the host's INetworkPropertiesStore.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ImageRepository, which lets equivalent pictures of a document share one instance, missing from the first commit.
 using System.Collections.Generic;
 using System.Linq;
 

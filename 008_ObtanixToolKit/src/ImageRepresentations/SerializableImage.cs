@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own SerializableImage, a picture kept in a tool document as its encoded bytes, missing from the first commit.
 using System;
 using System.Drawing;
 using System.IO;

@@ -1,10 +1,12 @@
-// Written for this build: the ToolKit's own LocaliazedStringSearchableProperty, a searchable property holding a LocalizedString, missing from the first commit.
 using System;
 using Obtanix.ToolKit.ToolGraph;
 using Obtanix.Localize;
 
 namespace Obtanix.ToolKit.Search
 {
+    /// <summary>
+    /// A searchable property holding a LocalizedString.
+    /// </summary>
     public class LocaliazedStringSearchableProperty : SearchableProperty
     {
         public LocaliazedStringSearchableProperty(Node node, string propertyName, Func<LocalizedString> get, Action<LocalizedString> set, string templateName,

@@ -1,10 +1,12 @@
-// Written for this build: the ToolKit's own ParameterNameSearchableProperty, a searchable property holding a ParameterName, missing from the first commit.
 using System;
 using Obtanix.ToolKit.ToolGraph;
 using Obtanix.Sid.Descriptors;
 
 namespace Obtanix.ToolKit.Search
 {
+    /// <summary>
+    /// A searchable property holding a ParameterName.
+    /// </summary>
     public class ParameterNameSearchableProperty : SearchableProperty
     {
         public ParameterNameSearchableProperty(Node node, string propertyName, Func<ParameterName> get, Action<ParameterName> set, string templateName,

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own SearchableProperty, a property of a tool graph node that the tool's search looks through, missing from the first commit.
 using System.Text.RegularExpressions;
 using Obtanix.ToolKit.ToolGraph;
 

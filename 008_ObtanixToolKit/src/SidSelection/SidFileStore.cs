@@ -1,5 +1,3 @@
-// Written for this build: the ToolKit's own SidFileStore, missing from the first commit: the SID files in folders
-// (*.sid) or named by path.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,6 +1,8 @@
-// Written for this build: the ToolKit's own ChartOrientation, the direction a bar chart's bars grow, missing from the first commit.
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// The direction a bar chart's bars grow.
+    /// </summary>
     public enum ChartOrientation
     {
     }

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own CompatibleParameterDescriptorsProvider, the filters that tell which parameters a control can show, missing from the first commit.
 using System;
 using System.Linq;
 using Obtanix.Sid.Descriptors;

@@ -1,6 +1,8 @@
-// Written for this build: the ToolKit's own DoubleValueSourceDescriptor, a chart bound given as a constant or a parameter, missing from the first commit.
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// A chart bound given as a constant or a parameter.
+    /// </summary>
     public class DoubleValueSourceDescriptor
     {
     }

@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own EventHelpInformationDescriptor, help for an event status control, missing from the first commit.
 using System;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// Help for an event status control.
+    /// </summary>
     [Serializable]
     public class EventHelpInformationDescriptor : HelpInformationDescriptor
     {

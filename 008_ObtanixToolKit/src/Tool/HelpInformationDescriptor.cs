@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own HelpInformationDescriptor, the help text and link of a control, missing from the first commit.
 using System;
 using Obtanix.Localize;
 using Obtanix.ToolKit.Tool.UndoRedo;
@@ -6,6 +5,9 @@ using Obtanix.ToolKit.ToolGraph;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// The help text and link of a control.
+    /// </summary>
     [Serializable]
     public class HelpInformationDescriptor : Node
     {

@@ -1,6 +1,8 @@
-// Written for this build: the ToolKit's own LocalizedFunctionConfirmationMessage, the question asked before a function button runs, missing from the first commit.
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// The question asked before a function button runs.
+    /// </summary>
     public class LocalizedFunctionConfirmationMessage
     {
     }

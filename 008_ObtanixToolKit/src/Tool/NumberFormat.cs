@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own NumberFormat, how a control writes a number, missing from the first commit.
 using System;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// How a control writes a number.
+    /// </summary>
     [Serializable]
     public class NumberFormat
     {

@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own Page, one page of a tool, missing from the first commit.
 using Obtanix.ToolKit.ToolGraph;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// One page of a tool.
+    /// </summary>
     public class Page : Node
     {
     }

@@ -1,6 +1,8 @@
-// Written for this build: the ToolKit's own PageVisibilityMap, which parameter values show a page, missing from the first commit.
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// Which parameter values show a page.
+    /// </summary>
     public class PageVisibilityMap
     {
     }

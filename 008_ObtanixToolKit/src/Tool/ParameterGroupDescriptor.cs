@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own ParameterGroupDescriptor, the frame that lays controls out as rows, missing from the first commit.
 using Obtanix.ToolKit.ToolGraph;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// The frame that lays controls out as rows.
+    /// </summary>
     public class ParameterGroupDescriptor : Node
     {
     }

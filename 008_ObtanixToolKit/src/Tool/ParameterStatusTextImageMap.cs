@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ParameterStatusTextImageMap, the text a control shows for a parameter's status, missing from the first commit.
 using Obtanix.DataAccess;
 
 namespace Obtanix.ToolKit.Tool

@@ -1,5 +1,3 @@
-// Written for this build: the ToolKit's own SealedToolDocument, missing from the first commit: a sealed tool
-// (.wstool), a tool that carries the SIDs of the applications it works with.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own SidHelpInformationDescriptor, help for a parameter control that can use the parameter's description from the SID, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Localize;

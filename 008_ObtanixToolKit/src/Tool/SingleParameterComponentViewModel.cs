@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own SingleParameterComponentViewModel, the base of the view models of controls that show one parameter, missing from the first commit.
 using System;
 using System.ComponentModel;
 using Obtanix.DataAccess;

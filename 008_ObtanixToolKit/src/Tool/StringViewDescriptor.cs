@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own StringViewDescriptor, the control that shows a text parameter, missing from the first commit.
 using System.Drawing;
 using System.Linq;
 using Obtanix.DataAccess;

@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own SwitchablePanel, one of the panels a switchable panel view chooses from, missing from the first commit.
 using Obtanix.ToolKit.ToolGraph;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// One of the panels a switchable panel view chooses from.
+    /// </summary>
     public class SwitchablePanel : Node
     {
     }

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ToolControlViewModelBase, the base of the view models of a tool's controls, missing from the first commit.
 using System.ComponentModel;
 
 namespace Obtanix.ToolKit.Tool

@@ -1,6 +1,3 @@
-// Written for this build: the ToolKit's own ToolDocument, missing from the first commit: a tool document in its
-// plainest form, XML: <Tool Version LocalizationAddIn> with the SIDs it carries (<Sid>, as in a SID file) and its
-// pages (<Page Name> of <Parameter Name Label/>). Page names and parameter labels are the texts it shows to users.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own TrendChartDescriptor, the trend chart control, missing from the first commit.
 using Obtanix.ToolKit.ToolGraph;
 
 namespace Obtanix.ToolKit.Tool
 {
+    /// <summary>
+    /// The trend chart control.
+    /// </summary>
     public class TrendChartDescriptor : Node
     {
     }

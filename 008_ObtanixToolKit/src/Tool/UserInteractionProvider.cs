@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own UserInteractionProvider, the service through which controls talk to the user, missing from the first commit.
 namespace Obtanix.ToolKit.Tool
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own Node, the base of every object in a tool's page tree (the tool graph), missing from the first commit.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,3 @@
-// Written for this build: the ToolKit's own ToolSpecificationGenerator, missing from the first commit: turns a tool
-// into an XML tool specification, from which a simple UI can be built: <ToolSpecification SchemaVersion Name> with
-// the tool's pages (<Page Name>) and their parameters (<Parameter Name Label/>).
 using System.IO;
 using System.Linq;
 using System.Xml;

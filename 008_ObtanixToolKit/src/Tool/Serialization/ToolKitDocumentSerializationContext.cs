@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ToolKitDocumentSerializationContext, the context a tool document is read in, missing from the first commit.
 using Obtanix.DataAccess.Serialization;
 
 namespace Obtanix.ToolKit.Tool.Serialization

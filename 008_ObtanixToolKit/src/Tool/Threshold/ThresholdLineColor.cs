@@ -1,6 +1,8 @@
-// Written for this build: the ToolKit's own ThresholdLineColor, the colour of a threshold line on a bar chart, missing from the first commit.
 namespace Obtanix.ToolKit.Tool.Threshold
 {
+    /// <summary>
+    /// The colour of a threshold line on a bar chart.
+    /// </summary>
     public enum ThresholdLineColor
     {
     }

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own EditBoundsOperation, the undo step for a move or resize of a control, missing from the first commit.
 using System.Drawing;
 using Obtanix.ToolKit.ToolGraph;
 

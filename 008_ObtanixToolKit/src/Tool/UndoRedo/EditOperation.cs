@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own EditOperation, the undo step for one property edit of a node, missing from the first commit.
 using Obtanix.ToolKit.ToolGraph;
 
 namespace Obtanix.ToolKit.Tool.UndoRedo

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own DataLogBuffer, the store a DataLog writes its samples to and reads them back from, missing from the first commit.
 using System;
 using System.Collections.Generic;
 using Obtanix.DataAccess;

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own FileBackedDataLogBuffer, which keeps a DataLog's samples in a .wlog file, missing from the first commit.
 using System;
 using System.IO;
 using Obtanix.DataAccess;

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own InMemoryDataLogBuffer, which keeps a DataLog's samples in memory, missing from the first commit.
 using System;
 using System.Collections.Generic;
 using System.Linq;

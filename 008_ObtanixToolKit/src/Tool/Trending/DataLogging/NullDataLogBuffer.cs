@@ -1,10 +1,12 @@
-// Written for this build: the ToolKit's own NullDataLogBuffer, the buffer of a DataLog that is not active: it holds nothing, missing from the first commit.
 using System;
 using System.Collections.Generic;
 using Obtanix.DataAccess;
 
 namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 {
+    /// <summary>
+    /// The buffer of a DataLog that is not active: it holds nothing.
+    /// </summary>
     public sealed class NullDataLogBuffer : DataLogBuffer
     {
         public static readonly NullDataLogBuffer Singleton = new NullDataLogBuffer();

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ParameterValueLog, which logs the values of one parameter into a DataLog's buffer, missing from the first commit.
 using System;
 using Obtanix.DataAccess;
 using Obtanix.Localize;

@@ -1,4 +1,3 @@
-// Written for this build: the ToolKit's own ParameterValueLogCollection, the parameter logs of one DataLog in the order they were added, missing from the first commit.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,9 +1,11 @@
-// Written for this build: the ToolKit's own ParameterValueSample, one logged value of a parameter and when it was read, missing from the first commit.
 using System;
 using Obtanix.Sid;
 
 namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 {
+    /// <summary>
+    /// One logged value of a parameter and when it was read.
+    /// </summary>
     [Serializable]
     public class ParameterValueSample
     {

@@ -1,8 +1,10 @@
-// Written for this build: the ToolKit's own PartialDataLogFileException, thrown when a data log file was not closed and its recovery file holds samples, missing from the first commit.
 using System;
 
 namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 {
+    /// <summary>
+    /// Thrown when a data log file was not closed and its recovery file holds samples.
+    /// </summary>
     [Serializable]
     public class PartialDataLogFileException : Exception
     {

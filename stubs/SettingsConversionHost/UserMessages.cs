@@ -1,8 +1,9 @@
 // Stands in for the settings-conversion host (the ToolKit program that loads conversion libraries): collects the
 // messages a conversion reports, in order, each marked with its kind.
 using System.Collections.Generic;
+using Obtanix.SettingsConversion;
 
-namespace Obtanix.SettingsConversion
+namespace SettingsConversionHost
 {
     public class UserMessages : IUserMessages
     {
