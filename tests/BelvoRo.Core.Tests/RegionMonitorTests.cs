@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BelvoRo.Core.Models;
+using BelvoRo.Core.ViewModels;
 using Obtanix.SharedMemoryRegions.Network;
 using Xunit;
 
@@ -54,6 +55,23 @@ namespace BelvoRo.Core.Tests
             Assert.Equal(-50.0, cylinder.CA50.Value);
             Assert.False(cylinder.CA50.IsDataValid);
             Assert.Equal(0u, cylinder.MisfireCount.Value);
+        }
+
+        [Fact]
+        public void MonitoringWithOneOfTwoChannelsEnabledGivesThatChannelsUpdates()
+        {
+            var aux = new LECMAuxCANConnectionViewModel();
+            var enabled = aux.MonitorConnections.First();
+            enabled.IsEnabled = true;
+            int updates = 0;
+            aux.RTCDCCylinderCyclicDataInterfaces.Single(x => x.Cylinder == 3).NewDataAvailable += (s, e) => updates++;
+
+            aux.SetMonitoringStateCommand.Execute(true);
+            SharedMemoryRegionCANConnection.TransmitRegion(enabled.Channel, 67, 0, new byte[85]);
+            aux.SetMonitoringStateCommand.Execute(false);
+
+            Assert.Equal(2, aux.MonitorConnections.Count());
+            Assert.Equal(1, updates);
         }
     }
 }

@@ -73,6 +73,8 @@ namespace Obtanix.SharedMemoryRegions.Network
 
 		public void Disconnect()
 		{
+			if( !IsConnected )
+				return;
 			lock( sConnected )
 				sConnected.Remove( this );
 			foreach( var consumer in mConsumers )
