@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Threading;
 using BelvoRo.Core.Enumerations;
 using BelvoRo.Core.ViewModels;
@@ -45,10 +46,13 @@ namespace BelvoRo.Core.Tests
             WriteDevice(connection, "EngCfg_NumberOfCylinders", 4);
             WriteDevice(connection, "EngCfg_CylinderTDCAngleMap", 0, 180, 540, 360);
             WriteDevice(connection, "Enc_AverageSpeed", 1500);
+            ((XCPCANMaster)connection.Connection).SimulatedDevice.Write(0x4000, Encoding.ASCII.GetBytes("LECMAux 1.0"));
 
             connection.ConnectCommand.Execute(null);
             WaitForState(connection, LECMConnectionState.Online);
 
+            Assert.Equal("LECMAux 1.0", connection.Model.ApplicationIdentifier);
+            Assert.False(connection.Model.IsApplicationIdentifierConflicted);
             Assert.Equal(DataInterfaceStatus.Available, connection.EngineConfigurationDataInterface.DataInterfaceStatus);
             Assert.True(connection.EngineConfigurationDataInterface.Model.GetCylinderAngleOffset(3, out float offset));
             Assert.Equal(540f, offset);

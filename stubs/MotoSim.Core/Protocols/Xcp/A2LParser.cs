@@ -1,5 +1,5 @@
 // Stand-in for MotoSim's A2L (ASAP2) parser: reads, in the plainest form, what the program needs of a file:
-// the MODULEs, their XCP_ON_CAN instances and EPK, and each MEASUREMENT and CHARACTERISTIC with its data type,
+// the MODULEs, their XCP_ON_CAN instances, EPK and ADDR_EPK, and each MEASUREMENT and CHARACTERISTIC with its data type,
 // MATRIX_DIM, conversion and address. Everything else in the file is skipped.
 using System;
 using System.Collections.Generic;
@@ -175,6 +175,10 @@ namespace MotoSim.Protocols.Xcp
                     else if (block == "MOD_PAR" && token.Text == "EPK")
                     {
                         Module(token).Epk = Next().Text;
+                    }
+                    else if (block == "MOD_PAR" && token.Text == "ADDR_EPK")
+                    {
+                        Module(token).EpkAddress = Number(Next());
                     }
                     else if (block == "XCP_ON_CAN" && token.Text == "TRANSPORT_LAYER_INSTANCE")
                     {

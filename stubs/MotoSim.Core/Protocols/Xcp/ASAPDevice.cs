@@ -11,6 +11,9 @@ namespace MotoSim.Protocols.Xcp
         /// <summary>The EPK of MOD_PAR (application identifier the device should report), or null.</summary>
         internal string Epk { get; set; }
 
+        /// <summary>The ADDR_EPK of MOD_PAR: where the device holds its application identifier.</summary>
+        internal uint EpkAddress { get; set; }
+
         internal IDictionary<string, IXCPVariable> Measurements { get; } = new Dictionary<string, IXCPVariable>();
 
         public IDictionary<string, IXCPVariable> Characteristics { get; } = new Dictionary<string, IXCPVariable>();

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using MotoSim.Core.XCP.Interfaces;
 using MotoSim.Core.XCP.MasterController;
@@ -48,8 +49,11 @@ namespace MotoSim.Core.XCP.CAN
                 return;
             }
 
-            string epk = Device?.Parent?.Device.Epk;
-            ConnectionInfo = new XCPConnectionInfo(SimulatedDevice.ApplicationIdentifier, epk != null && epk != SimulatedDevice.ApplicationIdentifier);
+            // The device's application identifier is what its memory holds at the A2L's EPK address, as long as the EPK.
+            ASAPDevice module = Device?.Parent?.Device;
+            string epk = module?.Epk;
+            string identifier = epk == null ? string.Empty : Encoding.ASCII.GetString(SimulatedDevice.Read(module.EpkAddress, epk.Length)).TrimEnd('\0');
+            ConnectionInfo = new XCPConnectionInfo(identifier, epk != null && epk != identifier);
             ConnectionState = XCPMasterConnectionState.Connected;
             Connected?.Invoke(this, new XCPConnectionEventArgs());
         }

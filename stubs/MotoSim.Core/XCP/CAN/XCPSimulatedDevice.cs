@@ -14,9 +14,6 @@ namespace MotoSim.Core.XCP.CAN
         private readonly Dictionary<uint, byte> mMemory = new Dictionary<uint, byte>();
         private readonly Random mRandom = new Random();
 
-        /// <summary>The identifier the device reports on connect (compared with the A2L EPK).</summary>
-        public string ApplicationIdentifier { get; } = string.Empty;
-
         /// <summary>False: the device no longer answers (e.g. its power or wiring is lost).</summary>
         public bool IsResponding { get; set; } = true;
 
