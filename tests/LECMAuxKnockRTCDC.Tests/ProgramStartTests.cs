@@ -72,6 +72,15 @@ namespace LECMAuxKnockRTCDC.Tests
         }
 
         [Fact]
+        public async Task LoadSecurityLibraryOfAFileThatDoesNotExistFaultsTheTask()
+        {
+            var connections = Start(new AppCacheManagerViewModel(true));
+
+            await Assert.ThrowsAsync<FileNotFoundException>(() => connections.LoadSecurityLibrary(Path.Combine(mDirectory, "Missing.dll")));
+            Assert.Null(connections.SecurityLibrary);
+        }
+
+        [Fact]
         public async Task ACachedDatabaseAndSavedViewAreLoadedBackAtTheNextStart()
         {
             string database = Path.Combine(mDirectory, "Engine.a2l");

@@ -1,7 +1,8 @@
 // Stand-in for MotoSim.Core.XCP.XCPSecurityDll (MotoSim's wrapper of an XCP seed & key library). It wraps the file it
 // is given and reads it through the ASAM seed & key interface (XCP_GetAvailablePrivileges, XCP_ComputeKeyFromSeed).
-// A file that can't be loaded as such a library (e.g. any library on a machine without Windows) offers nothing,
-// so an access that needs a key fails. MotoSim's password-based security is not known: no library offers it here.
+// A file that does not exist fails with FileNotFoundException; one that can't be loaded as such a library (e.g. any
+// library on a machine without Windows) offers nothing, so an access that needs a key fails. MotoSim's password-based
+// security is not known: no library offers it here.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -52,6 +53,10 @@ namespace MotoSim.Core.XCP
         public XCPSecurityDll(FileInfo securityFileInfo)
         {
             SecurityFileInfo = securityFileInfo;
+            if (!securityFileInfo.Exists)
+            {
+                throw new FileNotFoundException($"Security library '{securityFileInfo.FullName}' does not exist.", securityFileInfo.FullName);
+            }
             IntPtr module;
             try
             {
