@@ -114,6 +114,8 @@ namespace LECMAuxKnockRTCDC
             mOverviewViewModel = new OverviewViewModel(mConnectionsViewModel.Aux, mAppCacheManagerViewModel);
             mMonitorViewModel = new MonitorViewModel(mConnectionsViewModel.Aux, mAppCacheManagerViewModel);
             mDemoModeViewModel = new DemoModeViewModel(mConnectionsViewModel.Aux, mUserNotificationsListViewModel, mAppCacheManagerViewModel);
+            // Demo Mode plays with the Noise group's resource, which the group's boxes edit.
+            mDemoModeViewModel.Noise = (PressureWaveformNoise)DemoModeNoiseStartAngleRibbonTextBox.FindResource("DemoModePressureWaveformNoise");
 
 
             
@@ -317,6 +319,34 @@ namespace LECMAuxKnockRTCDC
                 LECMAuxKnockRTCDC.Properties.Settings.Default.IsCachingEnabled = false;
                 LECMAuxKnockRTCDC.Properties.Settings.Default.Save();
             }
+        }
+
+        private async void OnLoadDatabaseClick(object sender, RoutedEventArgs e)
+        {
+            await LoadChosenFile("A2L Database (*.a2l)|*.a2l", mConnectionsViewModel.LoadDatabase, "Database Load Error", "database");
+        }
+
+        private async void OnLoadSecurityLibraryClick(object sender, RoutedEventArgs e)
+        {
+            await LoadChosenFile("Security Library (*.dll)|*.dll", mConnectionsViewModel.LoadSecurityLibrary, "Security Library Load Error", "security library");
+        }
+
+        /// <summary>
+        /// Loads the file the user chooses; a failure is reported as an error notification, as OnLoaded reports a
+        /// cached file that fails.
+        /// </summary>
+        private async Task LoadChosenFile(string filter, Func<string, Task> load, string header, string fileKind)
+        {
+            OpenFileDialog dialog = new OpenFileDialog() { Filter = filter };
+            if (dialog.ShowDialog(this) != true)
+                return;
+
+            await load(dialog.FileName)
+                .ContinueWith((tsk) =>
+                {
+                    if (tsk.IsFaulted)
+                        mUserNotificationsListViewModel.AddNotification(new UserNotificationViewModel(new UserNotificationModel(UserNotificationType.Error, header, "Failed to load " + fileKind + " '" + Path.GetFileName(dialog.FileName) + ".'" + "\n" + tsk.Exception.GetBaseException().Message), mUserNotificationsListViewModel.RemoveNotification));
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private bool CanExecuteExit(object parameter)

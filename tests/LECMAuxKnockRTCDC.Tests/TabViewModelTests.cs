@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using BelvoRo.Core.Models;
 using BelvoRo.Core.ViewModels;
 using LECMAuxKnockRTCDC.ViewModels;
 using MotoSim.Core.XCP.CAN;
@@ -140,8 +141,8 @@ namespace LECMAuxKnockRTCDC.Tests
             WaitFor(() => mOverview.RTCDCRecorder.Count == 1);
             string recordFile = Path.GetTempFileName();
             mOverview.RTCDCRecorder.ExportToMatFile(recordFile, mConnections.Aux.Model);
-            mDemo.Noise.NoiseLowLevel = 0;
-            mDemo.Noise.NoiseHighLevel = 0;
+            // As MainWindow gives it the Noise group's resource, whose boxes set these levels.
+            mDemo.Noise = new PressureWaveformNoise() { NoiseLowLevel = 0, NoiseHighLevel = 0 };
 
             mDemo.LoadRecordFromFileCommand.Execute(recordFile);
 
@@ -150,7 +151,6 @@ namespace LECMAuxKnockRTCDC.Tests
             IXCPVariable enableDemoMode = mConnections.Aux.RTCDCDemoDataInterface.Model.EnableDemoMode.Variable;
             WaitFor(() => (byte)Upload(enableDemoMode) == 1);
             Assert.Equal(new ushort[] { 13, 65, 262, 458, 262, 65, 13, 13 }, ((XCPNumericVectorValue)Upload(adcVector)).ToType(typeof(ushort[]), null));
-            Assert.Equal(recordFile, mDemo.RecordFile);
             File.Delete(recordFile);
 
             mDemo.LoadRecordFromFileCommand.Execute(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "LECMAux.a2l"));

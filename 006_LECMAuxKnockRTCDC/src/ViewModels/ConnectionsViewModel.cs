@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -17,7 +18,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
     /// Owns the one LECM Aux connection that every other view model shares, and what it connects
     /// with: the A2L database, the security library, the device and the CAN identifiers.
     /// </summary>
-    public sealed class ConnectionsViewModel
+    public sealed class ConnectionsViewModel : INotifyPropertyChanged
     {
         #region Private Variables
         private static readonly TimeSpan ReconnectInterval = TimeSpan.FromSeconds(1);
@@ -65,6 +66,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
 
                 mUseDefaultSecurityLibrary = value;
                 mAux.SecurityLibrary = value ? GetDefaultSecurityLibrary() : null;
+                UpdateProperty(nameof(UseDefaultSecurityLibrary));
             }
         }
 
@@ -75,7 +77,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
         public bool AttemptReconnectOnLoss
         {
             get { return mAttemptReconnectOnLoss; }
-            set { mAttemptReconnectOnLoss = value; }
+            set { mAttemptReconnectOnLoss = value; UpdateProperty(nameof(AttemptReconnectOnLoss)); }
         }
 
         /// <summary>
@@ -84,7 +86,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
         public bool UseDefaultCommunicationIdentifiers
         {
             get { return mAux.Connection.CANConfigurations.UseDefaultIdentifiers; }
-            set { mAux.Connection.CANConfigurations.UseDefaultIdentifiers = value; }
+            set { mAux.Connection.CANConfigurations.UseDefaultIdentifiers = value; UpdateProperty(nameof(UseDefaultCommunicationIdentifiers)); }
         }
 
         public CANIdentifier CustomCommandIdentifier => mAux.Connection.CANConfigurations.CommandIdentifier;
@@ -209,5 +211,17 @@ namespace LECMAuxKnockRTCDC.ViewModels
             }
         }
         #endregion Private Methods
+
+        #region INotifyPropertyChanged
+        /// <summary>
+        /// Raised for the settings MainWindow restores after its Home tab has read them.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void UpdateProperty(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+        #endregion INotifyPropertyChanged
     }
 }

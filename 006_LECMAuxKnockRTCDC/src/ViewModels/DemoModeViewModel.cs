@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -18,7 +17,7 @@ namespace LECMAuxKnockRTCDC.ViewModels
     /// Each cycle's cylinder pressure, with noise added between the noise start and stop angles, is written as the
     /// module's demo ADC vector, so the module computes its combustion metrics from it as from a real sensor.
     /// </summary>
-    public sealed class DemoModeViewModel : INotifyPropertyChanged
+    public sealed class DemoModeViewModel
     {
         #region Constants
         private const int PLAYBACK_PERIOD_MS = 100;
@@ -27,11 +26,9 @@ namespace LECMAuxKnockRTCDC.ViewModels
         #region Private Variables
         private LECMAuxCANConnectionViewModel mAux;
         private UserNotificationListViewModel mUserNotifications;
-        private AppCacheManagerViewModel mAppCacheManager;
         private PressureWaveformNoise mNoise;
         private PressureWaveformScaling mScaling;
         private RTCDCDataRecordLog mRecordLog;
-        private string mRecordFile;
         private int mRecordIndex;
         private Timer mPlaybackTimer;
         private int mIsPlaying;
@@ -47,21 +44,13 @@ namespace LECMAuxKnockRTCDC.ViewModels
 
         #region Accessors
         /// <summary>
-        /// The noise added to the played pressure.
+        /// The noise added to the played pressure; MainWindow sets the Noise group's resource, which the group's boxes
+        /// edit.
         /// </summary>
-        public PressureWaveformNoise Noise => mNoise;
-
-        /// <summary>
-        /// The record file being played, or null.
-        /// </summary>
-        public string RecordFile
+        public PressureWaveformNoise Noise
         {
-            get { return mRecordFile; }
-            private set
-            {
-                mRecordFile = value;
-                UpdateProperty(nameof(RecordFile));
-            }
+            get { return mNoise; }
+            set { mNoise = value; }
         }
         #endregion Accessors
 
@@ -70,7 +59,6 @@ namespace LECMAuxKnockRTCDC.ViewModels
         {
             mAux = aux;
             mUserNotifications = userNotifications;
-            mAppCacheManager = appCacheManager;
             mNoise = new PressureWaveformNoise();
             mScaling = new PressureWaveformScaling();
             mPlaybackTimer = new Timer(OnPlaybackTimerElapsed, null, Timeout.Infinite, Timeout.Infinite);
@@ -128,7 +116,6 @@ namespace LECMAuxKnockRTCDC.ViewModels
                     {
                         mRecordLog = tsk.Result;
                         mRecordIndex = 0;
-                        RecordFile = recordFile;
                         UpdatePlayback();
                     }
                 }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -199,14 +186,5 @@ namespace LECMAuxKnockRTCDC.ViewModels
             return pressure[index - 1] + (pressure[index] - pressure[index - 1]) * (angle - crankAngle[index - 1]) / (crankAngle[index] - crankAngle[index - 1]);
         }
         #endregion Private Methods
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void UpdateProperty(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-        #endregion INotifyPropertyChanged
     }
 }

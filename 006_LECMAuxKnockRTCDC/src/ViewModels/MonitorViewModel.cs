@@ -12,7 +12,6 @@ namespace LECMAuxKnockRTCDC.ViewModels
     {
         #region Private Variables
         private LECMAuxCANConnectionViewModel mAux;
-        private AppCacheManagerViewModel mAppCacheManager;
         private MonitorDataRecorderViewModel mRecorder;
         private CylinderCombustionMetricStatisticsManager mCombustionStatistics;
         private CylinderKnockMetricStatisticsManager mKnockStatistics;
@@ -64,7 +63,6 @@ namespace LECMAuxKnockRTCDC.ViewModels
         public MonitorViewModel(LECMAuxCANConnectionViewModel aux, AppCacheManagerViewModel appCacheManager)
         {
             mAux = aux;
-            mAppCacheManager = appCacheManager;
             mRecorder = new MonitorDataRecorderViewModel();
             mCombustionStatistics = new CylinderCombustionMetricStatisticsManager();
             mKnockStatistics = new CylinderKnockMetricStatisticsManager();

@@ -19,7 +19,6 @@ namespace LECMAuxKnockRTCDC.ViewModels
     {
         #region Private Variables
         private LECMAuxCANConnectionViewModel mAux;
-        private AppCacheManagerViewModel mAppCacheManager;
         private RTCDCDataRecorderViewModel mRTCDCRecorder;
         private KnockDataRecorderViewModel mKnockRecorder;
 
@@ -88,7 +87,6 @@ namespace LECMAuxKnockRTCDC.ViewModels
         public OverviewViewModel(LECMAuxCANConnectionViewModel aux, AppCacheManagerViewModel appCacheManager)
         {
             mAux = aux;
-            mAppCacheManager = appCacheManager;
             mRTCDCRecorder = new RTCDCDataRecorderViewModel();
             mKnockRecorder = new KnockDataRecorderViewModel();
             mCombustionMetrics = new CombustionMetricsViewModel();
