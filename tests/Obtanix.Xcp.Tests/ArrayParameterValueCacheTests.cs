@@ -54,6 +54,18 @@ namespace Obtanix.Xcp.Tests
         }
 
         [Fact]
+        public void AValueTooWideForTheElementTypeIsRefused()
+        {
+            var cache = Cache(20);
+            bool? finished = null;
+            cache.WriteValues(0, Values("65536"), ok => finished = ok, 100);
+            mConnection.RunQueued();
+
+            Assert.False(finished);
+            Assert.Equal(new byte[2], mConnection.Memory.Skip(20).Take(2));
+        }
+
+        [Fact]
         public void EachHasFlagHelperNeedsAllBitsOfItsQuery()
         {
             var helpers = typeof(BitMaskParametersHelper).GetMethods().Where(m => m.Name == "HasFlag").ToList();

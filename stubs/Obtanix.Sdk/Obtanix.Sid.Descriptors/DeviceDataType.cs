@@ -30,14 +30,15 @@ namespace Obtanix.Sid.Descriptors
         public bool IsFloat { get; }
 
         /// <summary>
-        /// Writes the value in ByteCount bytes: a float as IEEE single, any other as a whole number.
+        /// Writes the value in ByteCount bytes: a float as IEEE single, any other as a whole number (OverflowException
+        /// when it does not fit).
         /// </summary>
         public void WriteValueToStream(TextValue value, DataStream stream)
         {
             string text = value.AsString();
             ulong bits = IsFloat
                 ? BitConverter.ToUInt32(BitConverter.GetBytes(float.Parse(text, NumberStyles.Float, value.Culture)), 0)
-                : IsSigned ? unchecked((ulong)long.Parse(text, NumberStyles.Integer, value.Culture)) : ulong.Parse(text, NumberStyles.Integer, value.Culture);
+                : IntegerDescriptor.Bits(value, 8 * ByteCount, IsSigned);
             stream.WriteNumber(bits, ByteCount);
         }
 
