@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using Obtanix.DataAccess;
 using Obtanix.Sid.Descriptors;
 using Obtanix.ToolKit.ImageRepresentations;
 using Obtanix.ToolKit.Tool;
+using Obtanix.ToolKit.ToolGraph;
 using Xunit;
 
 namespace Obtanix.ToolKit.Tests
@@ -41,6 +43,20 @@ namespace Obtanix.ToolKit.Tests
             Assert.Equal(new[] { "True", "False" }, new SwitchableImageDescriptor(new ToolParameterName(null, new ParameterName("Lamp")), Boolean("Lamp")).Images.Keys);
             Assert.Throws<ArgumentException>(() => new SwitchableImageDescriptor(new ToolParameterName(null, new ParameterName("Speed")),
                 new ParameterDescriptor("Speed", null, null, Access.ReadOnly, false, new IntegerDescriptor(16, false), 0, 0, null, null, null, null, null, null)));
+        }
+
+        [Fact]
+        public void AParameterNameTheDeviceApplicationsDoNotKnowIsRefused()
+        {
+            var services = new ServiceContainer();
+            services.AddService(typeof(DeviceApplications), new DeviceApplications(new[] { Boolean("Lamp"), Boolean("Horn") }));
+            var page = new Node { ServiceProvider = services };
+            var descriptor = new SwitchableImageDescriptor(new ToolParameterName(null, new ParameterName("Lamp")), Boolean("Lamp"));
+            page.AddChild(descriptor);
+
+            descriptor.ParameterName = new ParameterName("Horn");
+            Assert.Equal("Invalid ParameterName", Assert.Throws<ArgumentException>(() => descriptor.ParameterName = new ParameterName("Siren")).Message);
+            Assert.Equal("Horn", descriptor.ParameterName.EscapedName);
         }
     }
 }

@@ -18,6 +18,7 @@ namespace Obtanix.ToolKit.ToolGraph
         List<Node> _children = new List<Node>();
         bool _isShared;
         [NonSerialized] Node _parent;
+        [NonSerialized] IServiceProvider _serviceProvider;
         [NonSerialized] int _aggregationDepth;
         #endregion
 
@@ -55,6 +56,15 @@ namespace Obtanix.ToolKit.ToolGraph
             get { return _isShared; }
             set { _isShared = value; }
         }
+
+        /// <summary>
+        /// Services for this node and its descendants; a node without one asks its parent.
+        /// </summary>
+        public IServiceProvider ServiceProvider
+        {
+            get { return _serviceProvider; }
+            set { _serviceProvider = value; }
+        }
         #endregion
 
         #region Methods
@@ -64,9 +74,10 @@ namespace Obtanix.ToolKit.ToolGraph
             child._parent = this;
         }
 
-        /// <summary>A node asks its parent; no node of this build holds services itself.</summary>
         public object GetService(Type serviceType)
         {
+            if (_serviceProvider != null)
+                return _serviceProvider.GetService(serviceType);
             return _parent?.GetService(serviceType);
         }
 
