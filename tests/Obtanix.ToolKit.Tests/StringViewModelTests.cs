@@ -40,5 +40,11 @@ namespace Obtanix.ToolKit.Tests
             Assert.Equal("SN-0815", _device.GetValue(Serial.Name).AsString());
             Assert.False(view.IsUserChangingValue);
         }
+
+        [Fact]
+        public void HelpShowsTheDescriptionOfTheBoundParameterFromTheSid()
+        {
+            Assert.Equal("Serial number of the unit", View().HelpInformation.Description.ToString());
+        }
     }
 }

@@ -39,6 +39,7 @@ namespace Obtanix.ToolKit.Tool
         /// </summary>
         protected void Initialize()
         {
+            HelpInformation = CreateHelpInformationViewModel();
             _registry.RegisterIndependentParameterDocumentUser(this, _pollingGroupProvider);
         }
 
@@ -50,6 +51,8 @@ namespace Obtanix.ToolKit.Tool
 
         #region Properties
         public IServiceProvider ServiceProvider { get; }
+
+        public HelpInformationDescriptorViewModel HelpInformation { get; private set; }
 
         public IBasicOrArrayParameter Parameter { get; private set; }
 
