@@ -1,10 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Xml.Linq;
 using Obtanix.DataAccess;
+using Obtanix.DataAccess.Serialization;
 using Obtanix.Localize;
+using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;
 using Obtanix.ToolKit;
 using Obtanix.ToolKit.Tool.Trending.DataLogging;
@@ -15,7 +20,8 @@ namespace Obtanix.ToolKit.Tests
     public class DataLogTests
     {
         static readonly ParameterDescriptor Speed = Descriptor("Speed"), Load = Descriptor("Load");
-        readonly SimulatedDevice _device = new SimulatedDevice();
+        readonly SimulatedDevice _device = new SimulatedDevice(new SidDocument(new XElement("Sid", new XAttribute("Specification", "Test"),
+            SidFileFormat.WriteDescriptor(Speed), SidFileFormat.WriteDescriptor(Load))));
 
         static ParameterDescriptor Descriptor(string name)
         {
@@ -25,12 +31,17 @@ namespace Obtanix.ToolKit.Tests
         /// <summary>A DataLog for both parameters, activated and joined to the device the way the tool host does it.</summary>
         DataLog StartLog(string fileName)
         {
-            var network = new SimulatedNetwork(null);
-            var networkProvider = new NetworkProvider();
-            var registry = new ParameterDocumentUserRegistry();
             var dataLog = new DataLog { SampleRate = 20, IsFileNameChangeAllowed = (log, name) => true };
             foreach (var descriptor in new[] { Speed, Load })
                 dataLog.AddParameterValueLog(new LocalizedString(descriptor.Name.EscapedName), new ToolParameterName(null, descriptor.Name), descriptor, null);
+            return Start(dataLog, fileName);
+        }
+
+        DataLog Start(DataLog dataLog, string fileName)
+        {
+            var network = new SimulatedNetwork(null);
+            var networkProvider = new NetworkProvider();
+            var registry = new ParameterDocumentUserRegistry();
             dataLog.Activate(registry, networkProvider);
             if (fileName != null)
                 dataLog.FileName = fileName;
@@ -101,6 +112,24 @@ namespace Obtanix.ToolKit.Tests
             dataLog.LoggingEnabled = false;
             Assert.Equal(speeds, Logged(dataLog, Speed).Take(speeds.Length));
             Assert.Contains("200", speeds);
+            dataLog.Dispose();
+        }
+
+        [Fact]
+        public void ALogReadBackFromADocumentLogsFromTheDeviceAgain()
+        {
+            var document = new MemoryStream();
+            DataLog saved = StartLog(null);
+            new BinaryFormatter().Serialize(document, saved);
+            saved.Dispose();
+            document.Position = 0;
+            var context = new DocumentSerializationContext(66);
+            var dataLog = (DataLog)new BinaryFormatter(null, new StreamingContext(StreamingContextStates.File, context)).Deserialize(document);
+            context.SignalDeserializationFinished();
+
+            SetAndWait(Start(dataLog, null), "700", "7");
+            Assert.Contains("700", Logged(dataLog, Speed));
+            Assert.Contains("7", Logged(dataLog, Load));
             dataLog.Dispose();
         }
     }

@@ -46,5 +46,15 @@ namespace Obtanix.ToolKit.Tests
         {
             Assert.Equal("Serial number of the unit", View().HelpInformation.Description.ToString());
         }
+
+        [Fact]
+        public void WhenTheDevicesSessionEndsTheViewLetsGoOfItsParameter()
+        {
+            StringViewModel view = View();
+            _device.Dispose();
+
+            Assert.Null(view.Parameter);
+            Assert.Equal(ParameterStatus.Inactive, view.Status);
+        }
     }
 }

@@ -114,6 +114,16 @@ namespace Obtanix.ToolKit.Tool
             parameter.ValueUpdated += ParameterValueUpdated;
             ParameterAssigned(parameter);
         }
+
+        public void ParametersUnavailable(IParameterPollingGroup pollingGroup)
+        {
+            UnassignParameter();
+        }
+
+        public void SecurityLevelChanged(IParameterPollingGroup pollingGroup)
+        {
+            SecurityLevelChanged();
+        }
         #endregion
 
         #region Methods

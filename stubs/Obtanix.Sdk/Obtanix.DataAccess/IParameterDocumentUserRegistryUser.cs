@@ -3,5 +3,8 @@ namespace Obtanix.DataAccess
 {
     public interface IParameterDocumentUserRegistryUser
     {
+        void Register(ParameterDocumentUserRegistry registry, ParameterDocumentUserRegistry.PollingGroupProviderDelegate pollingGroupProvider);
+
+        void Unregister(ParameterDocumentUserRegistry registry);
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for a device reached through the Obtanix SDK (Obtanix.DataAccess): a connected session and its parameter
 // document over values held in memory, set by the run or test that uses it. Reads and writes go through the
-// parameter's device encoding, as they would on the wire.
+// parameter's device encoding, as they would on the wire. Its application's SID is the one it is made with, if any.
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
@@ -16,6 +16,15 @@ namespace Obtanix.DataAccess
         readonly Dictionary<ParameterName, BasicParameter> _parameters = new Dictionary<ParameterName, BasicParameter>();
         Action _pendingSave;
         bool _isConnected = true;
+
+        public SimulatedDevice()
+        {
+        }
+
+        public SimulatedDevice(ISidDocument sidDocument)
+        {
+            SidDocument = sidDocument;
+        }
 
         public event Action<ISession> Disposed;
         public event Action<ISession> Reconnecting;
@@ -56,11 +65,8 @@ namespace Obtanix.DataAccess
             }
         }
 
-        /// <summary>The simulated device keeps no SID of its own.</summary>
-        public ISidDocument SidDocument
-        {
-            get { return null; }
-        }
+        /// <summary>The SID of the device's application; null when the device was made without one.</summary>
+        public ISidDocument SidDocument { get; }
 
         /// <summary>The simulated device has no lookup tables.</summary>
         public LookupTableParameter GetTableParameter(ParameterName name)

@@ -75,15 +75,29 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
             ReleaseParameter();
         }
 
+        /// <summary>
+        /// The parameter is the one the device's SID describes by the log's name, when it has one; a log read back
+        /// from a document has no descriptor until then.
+        /// </summary>
         public void ParametersAvailable(IParameterDocument paramDocument, IParameterPollingGroup pollingGroup)
         {
             ReleaseParameter();
+            _descriptor = (ParameterDescriptor)paramDocument.SidDocument?.ParameterDescriptors[_toolParameterName.ParameterName] ?? _descriptor;
             _parameter = _descriptor == null ? null : paramDocument.Parameter(_descriptor);
             if (_parameter == null)
                 return;
             _pollingGroup = pollingGroup;
             _pollingGroup.Add(_parameter);
             _parameter.ValueUpdated += ParameterValueUpdated;
+        }
+
+        public void ParametersUnavailable(IParameterPollingGroup pollingGroup)
+        {
+            ReleaseParameter();
+        }
+
+        public void SecurityLevelChanged(IParameterPollingGroup pollingGroup)
+        {
         }
 
         void ParameterValueUpdated(IUpdateValue value)
