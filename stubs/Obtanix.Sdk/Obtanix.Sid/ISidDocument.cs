@@ -25,5 +25,7 @@ namespace Obtanix.Sid
         uint? IdentifierAddress { get; }
 
         bool IsMostSignificantByteFirst { get; }
+
+        NonVolatileProtocolType NonVolatileProtocol { get; }
     }
 }

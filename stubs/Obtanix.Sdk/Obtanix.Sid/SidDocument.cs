@@ -50,6 +50,22 @@ namespace Obtanix.Sid
             }
         }
 
+        /// <summary>
+        /// A copy of another SID's descriptions (one read from a device's symbol table, say) and save protocol; an
+        /// ISidDocument names no functions, so the copy has none.
+        /// </summary>
+        public SidDocument(ISidDocument sidDocument) : this(sidDocument.NonVolatileProtocol, new IFunctionDescriptor[0])
+        {
+            Specification = sidDocument.Specification;
+            Identifier = sidDocument.Identifier;
+            IdentifierAddress = sidDocument.IdentifierAddress;
+            Copy(sidDocument.ParameterDescriptors, _parameterDescriptors);
+            Copy(sidDocument.ArrayDescriptors, _arrayDescriptors);
+            Copy(sidDocument.LookupTableDescriptors, _lookupTableDescriptors);
+            Copy(sidDocument.LogicManagerDescriptors, _logicManagerDescriptors);
+            Copy(sidDocument.GroupDescriptors, _groupDescriptors);
+        }
+
         public NonVolatileProtocolType NonVolatileProtocol { get; }
 
         /// <summary>The functions, keyed by the name of their invoke parameter.</summary>
@@ -97,6 +113,12 @@ namespace Obtanix.Sid
 
         public void Dispose()
         {
+        }
+
+        static void Copy(IDictionary from, Hashtable to)
+        {
+            foreach (DictionaryEntry entry in from)
+                to.Add(entry.Key, entry.Value);
         }
     }
 }
