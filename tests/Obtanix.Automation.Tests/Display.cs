@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
+// Mono's WinForms sets up its X connection once per process; test classes starting it at the same time crash it.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Obtanix.Automation.Tests
 {
     /// <summary>
