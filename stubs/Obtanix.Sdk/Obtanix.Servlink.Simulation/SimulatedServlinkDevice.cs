@@ -213,6 +213,8 @@ namespace Obtanix.Servlink.Simulation
                 entry.WriteString(_symbols[i].Name);
                 entry.WriteUInt32((uint)i);
                 entry.WriteUInt8(TypeCode(_symbols[i].DataType));
+                if (_symbols[i].DataType is ArrayDescriptor)
+                    entry.WriteUInt16((ushort)((ArrayDescriptor)_symbols[i].DataType).Size);
                 entry.WriteUInt8(_symbols[i].Writable ? (byte)1 : (byte)0);
                 entry.WriteString(_symbols[i].Units ?? string.Empty);
                 if (reply.Length + 2 + entries.Length + entry.Length > BufferSize)
@@ -230,6 +232,9 @@ namespace Obtanix.Servlink.Simulation
                 return 0x00;
             if (dataType is StringDescriptor)
                 return 0x01;
+            var array = dataType as ArrayDescriptor;
+            if (array != null)
+                return (byte)(0x80 | (array.DeviceDataType.IsSigned ? 0x20 : 0x10) | array.DeviceDataType.ByteCount);
             var integer = (IntegerDescriptor)dataType;
             return (byte)((integer.IsSigned ? 0x20 : 0x10) | integer.BitCount / 8);
         }
