@@ -5,10 +5,12 @@ using Xunit;
 
 namespace Obtanix.Automation.Tests
 {
+    /// <summary>Test classes whose stood-in device listens on the Servlink port run one after another.</summary>
+    [Collection("Servlink port")]
     public class IpNetworkTests
     {
         /// <summary>IpNetwork's Servlink sessions use the Servlink port, 666; the stood-in device listens there on loopback.</summary>
-        const int ServlinkPort = 666;
+        internal const int ServlinkPort = 666;
 
         public IpNetworkTests()
         {

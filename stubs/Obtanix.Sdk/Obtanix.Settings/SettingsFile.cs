@@ -1,7 +1,7 @@
 // Stands in for the Obtanix SDK (Obtanix.Settings): a settings file (.wset): the values of a device application's
 // settings with the SID descriptions they depend on, in its plainest form, XML: <SettingsFile Version Specification>
-// with <Dependencies> (the settings' descriptors as in the SID file, SidFileFormat) and <Values> (<Value Name>text
-// </Value>, or one <Element> per array element; a lookup table's values are those of its arrays).
+// with <Notes>, <Dependencies> (the settings' descriptors as in the SID file, SidFileFormat) and <Values> (<Value
+// Name>text</Value>, or one <Element> per array element; a lookup table's values are those of its arrays).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -50,6 +50,15 @@ namespace Obtanix.Settings
 
         public int Version { get; private set; }
 
+        /// <summary>The specification of the SID the file is for.</summary>
+        public string Specification
+        {
+            get { return _specification; }
+        }
+
+        /// <summary>Free text kept with the settings.</summary>
+        public string Notes { get; set; }
+
         public static bool IsSupportedVersion(int version)
         {
             return version >= 1 && version <= CurrentVersion;
@@ -60,6 +69,7 @@ namespace Obtanix.Settings
             XElement file = XElement.Load(FilePath);
             Version = (int)file.Attribute("Version");
             _specification = (string)file.Attribute("Specification");
+            Notes = (string)file.Element("Notes");
             Dictionary<string, XElement> values = file.Element("Values").Elements("Value").ToDictionary(value => (string)value.Attribute("Name"));
             foreach (XElement element in file.Element("Dependencies").Elements())
                 Add(SidFileFormat.ReadDescriptor(element), values);
@@ -107,6 +117,7 @@ namespace Obtanix.Settings
             try
             {
                 new XElement("SettingsFile", new XAttribute("Version", Version), new XAttribute("Specification", _specification ?? string.Empty),
+                    new XElement("Notes", Notes ?? string.Empty),
                     new XElement("Dependencies", _descriptors.Select(SidFileFormat.WriteDescriptor)),
                     new XElement("Values", _values.Select(value => new XElement("Value", new XAttribute("Name", value.Key.EscapedName),
                         value.Value.TextValue.Elements == null ? (object)value.Value.TextValue.AsString()
