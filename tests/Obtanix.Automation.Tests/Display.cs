@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 // Mono's WinForms sets up its X connection once per process; test classes starting it at the same time crash it.
+// (Nor does it bear two application domains using it at once: a test makes a domain of its own.)
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Obtanix.Automation.Tests

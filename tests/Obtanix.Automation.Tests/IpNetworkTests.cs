@@ -36,5 +36,31 @@ namespace Obtanix.Automation.Tests
                 }
             }
         }
+
+        /// <summary>In a domain of its own, where no other test has loaded the Servlink protocol's assembly yet.</summary>
+        [Fact]
+        public void ServlinkSessionFollowsAnXcpAttempt()
+        {
+            AppDomain domain = AppDomain.CreateDomain("XcpThenServlink", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(XcpAttemptThenServlinkSession);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void XcpAttemptThenServlinkSession()
+        {
+            using (new SimulatedServlinkDevice("Demo 1.0", new SimulatedServlinkDevice.Symbol[0], ServlinkPort))
+            using (IpNetwork network = Tasks.CreateIpNetwork())
+            {
+                Assert.ThrowsAny<Exception>(() => network.CreateXcpTcpSession("127.0.0.1", ServlinkPort, AppDomain.CurrentDomain.BaseDirectory));
+                using (Session session = network.CreateServlinkTcpSession("127.0.0.1", AppDomain.CurrentDomain.BaseDirectory, "", ""))
+                    Assert.Null(session.Exception);
+            }
+        }
     }
 }

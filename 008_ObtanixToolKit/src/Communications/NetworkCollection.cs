@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
@@ -54,10 +55,13 @@ namespace Obtanix.ToolKit.Communications
             return GetEnumerator();
         }
 
-        /// <summary>One instance of each public TCP/IP protocol class with a parameterless constructor.</summary>
+        /// <summary>
+        /// One instance of each public TCP/IP protocol class with a parameterless constructor, from the protocol
+        /// assemblies (Obtanix.*.dll) in the application's folder, whether or not they are loaded yet.
+        /// </summary>
         static IList<ITcpApplicationProtocolFactory> TcpProtocols()
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(assembly => !assembly.IsDynamic).SelectMany(LoadableTypes)
+            return Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Obtanix.*.dll").Select(file => Assembly.Load(AssemblyName.GetAssemblyName(file))).SelectMany(LoadableTypes)
                 .Where(type => type.IsPublic && !type.IsAbstract && typeof(ITcpApplicationProtocolFactory).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                 .OrderBy(type => type.FullName)
                 .Select(type => (ITcpApplicationProtocolFactory)Activator.CreateInstance(type)).ToList();
