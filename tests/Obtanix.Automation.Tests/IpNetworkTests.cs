@@ -1,6 +1,7 @@
 using System;
 using Obtanix.Servlink.Simulation;
 using Obtanix.Sid.Descriptors;
+using Obtanix.Xcp.Simulation;
 using Xunit;
 
 namespace Obtanix.Automation.Tests
@@ -35,6 +36,15 @@ namespace Obtanix.Automation.Tests
                     Assert.Equal("No SID found for the device's application Other 2.0", noSid.Message);
                 }
             }
+        }
+
+        [Fact]
+        public void XcpSessionIsMadeWithTheDeviceAtTheGivenPort()
+        {
+            using (var device = new SimulatedXcpDevice(new Xcp.Connection(256, true, 8, 0), 0))
+            using (IpNetwork network = Tasks.CreateIpNetwork())
+            using (Session session = network.CreateXcpTcpSession("127.0.0.1", device.Port, AppDomain.CurrentDomain.BaseDirectory))
+                Assert.Null(session.Exception);
         }
 
         /// <summary>In a domain of its own, where no other test has loaded the Servlink protocol's assembly yet.</summary>
