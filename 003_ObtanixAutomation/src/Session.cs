@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Obtanix.DataAccess;
 using Obtanix.DataAccess.Security;
+using Obtanix.Servlink.Serial;
 using Obtanix.Settings;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;
@@ -31,25 +32,38 @@ namespace Obtanix.Automation
         private ISidDocument _sidDocument;
 
         /// <summary>
-        /// Connects before it returns, letting the dispatcher run the protocol's callbacks meanwhile. Credentials
-        /// for an account (AccountBasedSecurityCredentials) are given when the device asks for them.
+        /// Connects before it returns, letting the dispatcher run the protocol's callbacks meanwhile: on a serial
+        /// Servlink network with the device on its line, on the TCP/IP network with the device its properties name,
+        /// through the protocol they select. Credentials for an account (AccountBasedSecurityCredentials) are given
+        /// when the device asks for them.
         /// </summary>
         internal Session(INetwork network, string deviceId, ISidDocumentProvider sidProvider, object securityCredentials,
                          ISynchronizeInvoke dispatcher, IServiceProvider serviceProvider)
         {
+            bool finished = false;
+            Action<ISession> created = session => { _session = session; finished = true; };
+            var serialNetwork = network as ServlinkSerialNetwork;
             var properties = network.Properties as Obtanix.Tcp.NetworkProperties;
-            if (properties == null || properties.SelectedProtocol == null || properties.LastConnectedDeviceIdsForSelectedProtocol.Length == 0)
+            string device;
+            if (serialNetwork != null)
             {
-                Exception = new NotSupportedException("Sessions are made only with a device on the TCP/IP network in this build.");
+                device = "on the serial line";
+                new Obtanix.Servlink.Serial.ApplicationProtocolFactory().CreateSession(serialNetwork.Client, dispatcher, created,
+                    exception => { Exception = exception; finished = true; });
+            }
+            else if (properties != null && properties.SelectedProtocol != null && properties.LastConnectedDeviceIdsForSelectedProtocol.Length > 0)
+            {
+                device = properties.LastConnectedDeviceIdsForSelectedProtocol[0].ToString();
+                properties.SelectedProtocol.CreateSession(properties.LastConnectedDeviceIdsForSelectedProtocol[0], dispatcher,
+                    (connection, credentialsSupplied) => credentialsSupplied(securityCredentials as AccountBasedSecurityCredentials),
+                    created, (exception, connection) => { Exception = exception; finished = true; });
+            }
+            else
+            {
+                Exception = new NotSupportedException("Sessions are made only with a device on the TCP/IP network or a serial Servlink network in this build.");
                 return;
             }
 
-            Obtanix.Tcp.NetworkProperties.DeviceIdentifier device = properties.LastConnectedDeviceIdsForSelectedProtocol[0];
-            bool finished = false;
-            properties.SelectedProtocol.CreateSession(device, dispatcher,
-                (connection, credentialsSupplied) => credentialsSupplied(securityCredentials as AccountBasedSecurityCredentials),
-                session => { _session = session; finished = true; },
-                (exception, connection) => { Exception = exception; finished = true; });
             WaitFor(() => finished, ConnectTimeout);
             if (!finished)
             {

@@ -10,5 +10,6 @@ namespace Obtanix.Servlink.Request
         public const byte ReadValue = 3;
         public const byte WriteValue = 4;
         public const byte ReadArray = 5;
+        public const byte GetApplicationId = 6;
     }
 }

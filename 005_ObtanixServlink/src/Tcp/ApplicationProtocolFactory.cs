@@ -20,7 +20,7 @@ namespace Obtanix.Servlink.Tcp
         {
             var builder = new ConnectionBuilder(deviceId, failed, synchronizingObject);
             builder.CreateConnection(connection => synchronizingObject.BeginInvoke((Action)(() =>
-                ReadSid(new Session(connection, ((Connection)connection).ApplicationIdentifier, builder), deviceId, sessionCreated, failed)), new object[0]),
+                ReadSid(new Session(connection, ((Connection)connection).ApplicationIdentifier, builder), deviceId.ToString(), sessionCreated, failed)), new object[0]),
                 credentialsRequired, status => { });
         }
 
@@ -34,9 +34,9 @@ namespace Obtanix.Servlink.Tcp
         /// The session's SID is the one the device's symbol table describes; the session's parameter
         /// document is made of it. A table that cannot be read ends the session and fails.
         /// </summary>
-        static void ReadSid(Session session, NetworkProperties.DeviceIdentifier deviceId, Action<Session> sessionCreated, Action<Exception, string> failed)
+        internal static void ReadSid(Session session, string device, Action<Session> sessionCreated, Action<Exception, string> failed)
         {
-            Action<DataAccess.ISession> lost = ended => failed(new IOException("The connection to the device was lost."), deviceId.ToString());
+            Action<DataAccess.ISession> lost = ended => failed(new IOException("The connection to the device was lost."), device);
             session.Disposed += lost;
             ServlinkSidDocument.CreateSidFromSymbolTable(session, null, (sid, warnings) =>
             {
@@ -48,7 +48,7 @@ namespace Obtanix.Servlink.Tcp
             {
                 session.Disposed -= lost;
                 session.Dispose();
-                failed(new InvalidDataException(error), deviceId.ToString());
+                failed(new InvalidDataException(error), device);
             });
         }
     }

@@ -1,13 +1,16 @@
 // Stands in for a Servlink device on a TCP/IP network: it listens on a loopback port and answers the connect
-// packet and the requests a Servlink client sends (symbol table size and entries, value reads and writes) from
-// the symbols the run or test gives it. Packets are a type byte (0 connect, 1 request), a two-byte length and
-// the data; requests and replies are laid out as Obtanix.Servlink.Request describes; numbers are big-endian.
+// packet and the requests a Servlink client sends (symbol table size and entries, value reads and writes, its
+// application identifier) from the symbols the run or test gives it. Packets are a type byte (0 connect, 1 request), a
+// two-byte length and the data; requests and replies are laid out as Obtanix.Servlink.Request describes; numbers are
+// big-endian. Put on the shared serial host's line (AttachToSerialLine) it answers the requests of serial Servlink
+// networks too, in process in place of a port.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Obtanix.Servlink.Serial;
 using Obtanix.Sid;
 using Obtanix.Sid.Descriptors;
 using Obtanix.Utility;
@@ -72,8 +75,16 @@ namespace Obtanix.Servlink.Simulation
         /// <summary>The most symbol table entries sent in one reply.</summary>
         public int MaxEntriesPerReply { get; set; } = int.MaxValue;
 
+        /// <summary>Puts the device on the shared serial host's line until it is disposed.</summary>
+        public void AttachToSerialLine()
+        {
+            SharedSerialHostActivation.Line = Answer;
+        }
+
         public void Dispose()
         {
+            if (SharedSerialHostActivation.Line == Answer)
+                SharedSerialHostActivation.Line = null;
             _listener.Stop();
             lock (_clients)
                 _clients.ForEach(client => client.Close());
@@ -196,6 +207,9 @@ namespace Obtanix.Servlink.Simulation
                     if (!symbol.Writable)
                         throw new NotSupportedException("read-only");
                     symbol.Value = symbol.DataType.ReadValueFromStream(value);
+                    break;
+                case 6: // application identifier
+                    reply.WriteString(_applicationId);
                     break;
                 default:
                     throw new NotSupportedException("service " + service);

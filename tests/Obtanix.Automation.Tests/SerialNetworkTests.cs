@@ -1,0 +1,33 @@
+using System;
+using System.IO.Ports;
+using Obtanix.Servlink.Simulation;
+using Xunit;
+
+namespace Obtanix.Automation.Tests
+{
+    /// <summary>
+    /// The stood-in Servlink device is put on the shared serial host's line, in place of the port; the network is named
+    /// after a serial port this machine has.
+    /// </summary>
+    public class SerialNetworkTests
+    {
+        readonly string _port = SerialPort.GetPortNames()[0];
+
+        public SerialNetworkTests()
+        {
+            Display.Ensure();
+        }
+
+        [Fact]
+        public void ServlinkSessionIsMadeWithTheDeviceOnTheLine()
+        {
+            using (var device = new SimulatedServlinkDevice("Demo 1.0", new SimulatedServlinkDevice.Symbol[0]))
+            using (SerialNetwork network = Tasks.CreateSerialNetwork(_port, SerialBaudRate.AutoDetection))
+            {
+                device.AttachToSerialLine();
+                using (Session session = network.CreateServlinkSession(AppDomain.CurrentDomain.BaseDirectory, "", 0))
+                    Assert.Null(session.Exception);
+            }
+        }
+    }
+}
