@@ -18,7 +18,8 @@ namespace Obtanix.Automation
     /// <summary>
     /// A session with one device, through the network's selected protocol, and the SID of the device's application:
     /// it loads a settings file's values into the device, saves the device's settings to a file, compares them with a
-    /// file's, and programs the device's application. An operation's failure is kept in Exception, not thrown.
+    /// file's, and programs the device's application. A settings job's failure is kept in Exception, not thrown;
+    /// programming's is thrown.
     /// </summary>
     public class Session : IDisposable
     {
@@ -104,25 +105,49 @@ namespace Obtanix.Automation
             }
         }
 
+        /// <summary>Programs an XCP device, unlocked through the seed &amp; key library when one is given.</summary>
         public void LoadApplication(string filePath, string securityDllPath, Action<Progress> progressUpdated)
         {
-            ProgramDevice();
+            LoadApplication(filePath, securityDllPath, null, progressUpdated);
         }
 
+        /// <summary>Programs a Servlink device; the provider gives the passwords of the security levels it needs.</summary>
         public void LoadApplication(string filePath, ISecurityPasswordProvider securityPasswordProvider, Action<Progress> progressUpdated)
         {
-            ProgramDevice();
+            IConnection connection = ((Obtanix.Servlink.ISession)_session).Connection;
+            Program(progressUpdated, (progress, finished) => ApplicationLoader.LoadApplication(connection, filePath, securityPasswordProvider, progress, finished));
         }
 
         public void LoadApplication(string filePath, string securityDllPath, string password, Action<Progress> progressUpdated)
         {
-            ProgramDevice();
+            var session = (Obtanix.Xcp.Session)_session;
+            Program(progressUpdated, (progress, finished) => ApplicationLoader.LoadApplication(session, filePath, securityDllPath, password, progress, finished));
         }
 
-        /// <summary>Neither device stand-in of this build can be programmed, so programming is refused.</summary>
-        private static void ProgramDevice()
+        /// <summary>
+        /// Starts the SDK's programming call and runs the dispatcher until it finishes or the connection is lost,
+        /// passing its progress on; a failure is thrown.
+        /// </summary>
+        private void Program(Action<Progress> progressUpdated, Action<ProgressDelegate, Action<Exception>> load)
         {
-            throw new NotSupportedException("Programming a device application is not part of this build.");
+            bool finished = false;
+            Exception failure = null;
+            load((total, count) =>
+                {
+                    progressUpdated?.Invoke(new Progress { Message = "Loading application", Count = count, TotalCount = (int)total });
+                    return false;
+                },
+                exception => { failure = exception; finished = true; });
+            WaitFor(() => finished || !_session.IsConnected, TimeSpan.MaxValue);
+            if (!finished)
+            {
+                failure = new InvalidOperationException("The connection to the device is lost.");
+            }
+
+            if (failure != null)
+            {
+                throw failure;
+            }
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using Obtanix.Servlink.Simulation;
 using Obtanix.Sid.Descriptors;
 using Obtanix.Xcp.Simulation;
@@ -45,6 +47,40 @@ namespace Obtanix.Automation.Tests
             using (IpNetwork network = Tasks.CreateIpNetwork())
             using (Session session = network.CreateXcpTcpSession("127.0.0.1", device.Port, AppDomain.CurrentDomain.BaseDirectory))
                 Assert.Null(session.Exception);
+        }
+
+        [Fact]
+        public void ProgramDeviceXcpLoadsTheFileIntoTheDevice()
+        {
+            string file = Path.GetTempFileName();
+            var application = new byte[1000];
+            new Random(1).NextBytes(application);
+            File.WriteAllBytes(file, application);
+            var percents = new List<int>();
+            using (var device = new SimulatedXcpDevice(new Xcp.Connection(256, true, 8, 0), 0))
+            using (IpNetwork network = Tasks.CreateIpNetwork())
+            {
+                network.ProgramDeviceXcp(file, "127.0.0.1", device.Port, progress => percents.Add(progress.Count * 100 / progress.TotalCount), null);
+                Assert.Equal(application, device.Connection.Application);
+                Assert.Equal(new[] { 0, 100 }, new[] { percents[0], percents[percents.Count - 1] });
+
+                File.Delete(file);
+                Assert.Throws<FileNotFoundException>(() => network.ProgramDeviceXcp(file, "127.0.0.1", device.Port, (Action<Progress>)null, null));
+            }
+        }
+
+        [Fact]
+        public void SecurityLibraryThatCannotBeLoadedFailsProgramming()
+        {
+            string file = Path.GetTempFileName();
+            using (var device = new SimulatedXcpDevice(new Xcp.Connection(256, true, 8, 0), 0))
+            using (IpNetwork network = Tasks.CreateIpNetwork())
+            {
+                Exception refused = Assert.Throws<FileLoadException>(() => network.ProgramDeviceXcp(file, "127.0.0.1", device.Port, (Action<Progress>)null, file, "secret"));
+                Assert.Equal("The security library " + file + " cannot be loaded here as an XCP seed & key library.", refused.Message);
+                Assert.Null(device.Connection.Application);
+            }
+            File.Delete(file);
         }
 
         /// <summary>In a domain of its own, where no other test has loaded the Servlink protocol's assembly yet.</summary>

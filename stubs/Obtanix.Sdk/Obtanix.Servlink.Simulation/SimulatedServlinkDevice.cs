@@ -3,7 +3,8 @@
 // application identifier) from the symbols the run or test gives it. Packets are a type byte (0 connect, 1 request), a
 // two-byte length and the data; requests and replies are laid out as Obtanix.Servlink.Request describes; numbers are
 // big-endian. Put on the shared serial host's line (AttachToSerialLine) it answers the requests of serial Servlink
-// networks too, in process in place of a port.
+// networks too, in process in place of a port. It takes an application as the stood-in programming service
+// (Obtanix.DataAccess.ApplicationLoader) sends it, in blocks, and keeps its bytes; it has no security levels.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +46,7 @@ namespace Obtanix.Servlink.Simulation
         readonly List<Symbol> _symbols;
         readonly TcpListener _listener;
         readonly List<TcpClient> _clients = new List<TcpClient>();
+        readonly MemoryStream _application = new MemoryStream();
 
         public SimulatedServlinkDevice(string applicationId, IEnumerable<Symbol> symbols) : this(applicationId, symbols, 0)
         {
@@ -74,6 +76,16 @@ namespace Obtanix.Servlink.Simulation
 
         /// <summary>The most symbol table entries sent in one reply.</summary>
         public int MaxEntriesPerReply { get; set; } = int.MaxValue;
+
+        /// <summary>The application programmed into the device; empty until then.</summary>
+        public byte[] Application
+        {
+            get
+            {
+                lock (_symbols)
+                    return _application.ToArray();
+            }
+        }
 
         /// <summary>Puts the device on the shared serial host's line until it is disposed.</summary>
         public void AttachToSerialLine()
@@ -210,6 +222,14 @@ namespace Obtanix.Servlink.Simulation
                     break;
                 case 6: // application identifier
                     reply.WriteString(_applicationId);
+                    break;
+                case 7: // application block: offset, length, bytes
+                    uint offset = request.ReadUInt32();
+                    byte[] block = request.ReadBytes(request.ReadUInt16());
+                    if (offset == 0)
+                        _application.SetLength(0);
+                    _application.Position = offset;
+                    _application.Write(block, 0, block.Length);
                     break;
                 default:
                     throw new NotSupportedException("service " + service);

@@ -24,6 +24,9 @@ namespace Obtanix.Xcp
 
         public bool IsLittleEndian { get; }
 
+        /// <summary>The application programmed into the device (Obtanix.DataAccess.ApplicationLoader); null until then.</summary>
+        public byte[] Application { get; internal set; }
+
         /// <summary>The most bytes one download command carries.</summary>
         public int MaximumBlockSize { get; }
 
