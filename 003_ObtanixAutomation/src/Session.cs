@@ -61,7 +61,7 @@ namespace Obtanix.Automation
             }
             else
             {
-                Exception = new NotSupportedException("Sessions are made only with a device on the TCP/IP network or a serial Servlink network in this build.");
+                Exception = new NotSupportedException("A session is made only with a device on the TCP/IP network or a serial Servlink network.");
                 return;
             }
 

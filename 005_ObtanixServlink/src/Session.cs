@@ -6,8 +6,8 @@ namespace Obtanix.Servlink
 {
     /// <summary>
     /// A session over a connection to a device; it ends (Disposed) when the connection fails or it
-    /// is disposed. Logging in at a security level is not part of this build, so the session is
-    /// authorized only at the open level, 0.
+    /// is disposed. The session does not log in at a security level: it is authorized only at the
+    /// open level, 0.
     /// </summary>
     public class Session : ISession, IDisposable
     {

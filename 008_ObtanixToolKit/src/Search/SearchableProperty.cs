@@ -18,7 +18,7 @@ namespace Obtanix.ToolKit.Search
 
         public string PropertyName { get; }
 
-        /// <summary>The matches of a search in the property's value; no search runs in this build, so null.</summary>
+        /// <summary>The matches of a search in the property's value; null until a search fills it.</summary>
         public MatchCollection MatchingTextValues { get; }
     }
 }

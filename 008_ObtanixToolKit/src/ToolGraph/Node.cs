@@ -122,7 +122,7 @@ namespace Obtanix.ToolKit.ToolGraph
 
         /// <summary>
         /// Raises the change of the property the operation edited. The undo history that keeps
-        /// the operation belongs to the tool editor, which is not part of this build.
+        /// the operation belongs to the tool editor.
         /// </summary>
         protected void SignalPropertyChanged(IChangeOperation operation)
         {

@@ -132,7 +132,7 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
         {
         }
 
-        /// <summary>Events are not kept: nothing in this build reads them back.</summary>
+        /// <summary>Events are not kept in memory.</summary>
         public override void LogEvent(EventInstance eventInstance)
         {
         }
