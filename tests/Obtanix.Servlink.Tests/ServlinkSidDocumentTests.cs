@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Obtanix.DataAccess;
 using Obtanix.Servlink.Simulation;
 using Obtanix.Servlink.Tcp;
 using Obtanix.Sid;
@@ -61,6 +62,41 @@ namespace Obtanix.Servlink.Tests
             Assert.IsType<IntegerDescriptor>(parameters["Speed"].DataTypeDescriptor);
             Assert.Equal(new[] { "Duplicate symbol table entry ignored: Speed" }, warnings);
             session.Dispose();
+        }
+
+        /// <summary>The Setpoint parameter of the parameter document of the session, made by 005's ParameterBuilder.</summary>
+        static IBasicParameter Setpoint(Session session)
+        {
+            ParameterDocument document = ParameterDocument.Of(session);
+            return document.Parameter((ParameterDescriptor)document.SidDocument.ParameterDescriptors[new ParameterName("Setpoint")]);
+        }
+
+        static string Read(IBasicParameter parameter)
+        {
+            var read = new ManualResetEvent(false);
+            parameter.ValueUpdated += value => read.Set();
+            parameter.UpdateValue();
+            Assert.True(read.WaitOne(10000));
+            return parameter.TextValue.AsString();
+        }
+
+        [Fact]
+        public void TheSessionsParameterDocumentReadsAndWritesTheDevicesValues()
+        {
+            using (Session session = Connect())
+            using (Session other = Connect())
+            {
+                IBasicParameter setpoint = Setpoint(session);
+                Assert.Equal("-5", Read(setpoint));
+
+                bool? written = null;
+                var done = new ManualResetEvent(false);
+                setpoint.WriteValue(new TextValue("1234"), ok => { written = ok; done.Set(); }, 250, null);
+                Assert.True(done.WaitOne(10000));
+
+                Assert.True(written);
+                Assert.Equal("1234", Read(Setpoint(other)));
+            }
         }
 
         [Fact]

@@ -18,11 +18,8 @@ namespace Obtanix.ToolKit.Tool
         public HelpInformationDescriptorViewModel(HelpInformationDescriptor helpInformation, IServiceProvider serviceProvider, Func<LocalizedString> getDescription)
         {
             _helpInformation = helpInformation;
-            ServiceProvider = serviceProvider;
             _getDescription = getDescription;
         }
-
-        public IServiceProvider ServiceProvider { get; }
 
         public LocalizedString Description
         {
