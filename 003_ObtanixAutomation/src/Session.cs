@@ -76,6 +76,10 @@ namespace Obtanix.Automation
             {
                 _session.Disposed += s => Exception = Exception ?? new InvalidOperationException("The connection to the device is lost.");
                 SelectSid(sidProvider);
+                if (Exception != null)
+                {
+                    Dispose();
+                }
             }
         }
 
@@ -246,10 +250,15 @@ namespace Obtanix.Automation
         /// <summary>The session's parameter document: the parameters of the device, described by the device's own SID.</summary>
         private ParameterDocument Document()
         {
-            ParameterDocument document = _session == null ? null : ParameterDocument.Of(_session);
-            if (document == null)
+            if (_session == null || !_session.IsConnected)
             {
                 throw new InvalidOperationException("The connection to the device is lost.");
+            }
+
+            ParameterDocument document = ParameterDocument.Of(_session);
+            if (document == null)
+            {
+                throw new NotSupportedException("The device's parameters are not available through this session's protocol.");
             }
 
             return document;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Obtanix.Servlink.Simulation;
 using Obtanix.Sid.Descriptors;
 using Obtanix.Xcp.Simulation;
@@ -40,13 +42,41 @@ namespace Obtanix.Automation.Tests
             }
         }
 
+        /// <summary>
+        /// The Servlink connection builder retries every 4 s on the network's dispatcher; once the network is disposed
+        /// its retry finds the dispatcher closed, and the process goes on. Run in a process of its own (Main): the
+        /// test host keeps a thread-pool failure from ending its process.
+        /// </summary>
+        [Fact]
+        public void SessionNobodyAnswersLeavesTheProcessRunningOnceTheNetworkIsDisposed()
+        {
+            using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obtanix.Automation.Tests.exe") + "\"") { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+
+        static void Main()
+        {
+            Display.Ensure();
+            Session.ConnectTimeout = TimeSpan.FromSeconds(1);
+            using (IpNetwork network = Tasks.CreateIpNetwork())
+                Assert.Throws<TimeoutException>(() => network.CreateServlinkTcpSession("127.0.0.1", AppDomain.CurrentDomain.BaseDirectory, "", ""));
+            Thread.Sleep(TimeSpan.FromSeconds(9));
+        }
+
         [Fact]
         public void XcpSessionIsMadeWithTheDeviceAtTheGivenPort()
         {
             using (var device = new SimulatedXcpDevice(new Xcp.Connection(256, true, 8, 0), 0))
             using (IpNetwork network = Tasks.CreateIpNetwork())
             using (Session session = network.CreateXcpTcpSession("127.0.0.1", device.Port, AppDomain.CurrentDomain.BaseDirectory))
+            {
                 Assert.Null(session.Exception);
+                session.SaveSettings(Path.Combine(Path.GetTempPath(), "xcp.settings"), null, "");
+                Assert.Equal("The device's parameters are not available through this session's protocol.", session.Exception.Message);
+            }
         }
 
         [Fact]

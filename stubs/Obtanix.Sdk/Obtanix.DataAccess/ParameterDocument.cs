@@ -82,11 +82,11 @@ namespace Obtanix.DataAccess
                 descriptor.IndexArrayDescriptors.Select(ArrayParameter).ToList(), ArrayParameter(descriptor.OutputArrayDescriptor)));
         }
 
-        /// <summary>No protocol piece of this build saves a session's values to non-volatile memory, so the save is refused.</summary>
+        /// <summary>The stand-in saves no session's values to non-volatile memory, so the save is refused.</summary>
         public void SaveValues(Action finished, Action<string> failed, Action<string, string, Action> prompt,
             Action<string, Action> confirm, Action<string> disabled, ISynchronizeInvoke synchronizingObject)
         {
-            throw new NotSupportedException("Saving a device's values to its non-volatile memory is not part of this build.");
+            throw new NotSupportedException("The stand-in saves no values to non-volatile memory.");
         }
 
         public void CancelSave()

@@ -56,7 +56,18 @@ namespace Obtanix.Utility
             if (!_running)
                 return;
             if (SynchronizingObject != null)
-                SynchronizingObject.BeginInvoke((Action)(() => { if (_running) _elapsed(); }), new object[0]);
+            {
+                // This runs on a thread-pool timer: once the synchronizing object takes no more calls (its window is
+                // closed), the timer stops rather than end the process.
+                try
+                {
+                    SynchronizingObject.BeginInvoke((Action)(() => { if (_running) _elapsed(); }), new object[0]);
+                }
+                catch (InvalidOperationException)
+                {
+                    Stop();
+                }
+            }
             else
                 _elapsed();
         }

@@ -3,6 +3,7 @@
 // database in that device's memory.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -13,8 +14,11 @@ using MotoSim.Protocols.Xcp.Interfaces;
 
 namespace MotoSim.Core.XCP.CAN
 {
-    public sealed class XCPCANMaster : IXCPMaster
+    public sealed class XCPCANMaster : IXCPMaster, INotifyPropertyChanged
     {
+        private string mSecurityPassword;
+
+        public event PropertyChangedEventHandler PropertyChanged;
         public event EventHandler<XCPConnectionEventArgs> Connected;
         public event EventHandler<XCPConnectionEventArgs> Disconnected;
 
@@ -26,7 +30,11 @@ namespace MotoSim.Core.XCP.CAN
 
         public XCPSecurityDll SecurityDll { get; set; }
 
-        public string SecurityPassword { get; set; }
+        public string SecurityPassword
+        {
+            get { return mSecurityPassword; }
+            set { mSecurityPassword = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SecurityPassword))); }
+        }
 
         /// <summary>The A2L device instance to talk to.</summary>
         public ASAPDeviceInstanceViewModel Device { get; set; }
