@@ -261,7 +261,7 @@ namespace Obtanix.Can.Kvaser
             {
                 return;
             }
-            if (status == Canlib.canStatus.canOK && flags != Canlib.canMSG_ERROR_FRAME)
+            if (status == Canlib.canStatus.canOK && (flags & Canlib.canMSG_ERROR_FRAME) == 0)
             {
                 _baudRateDetected = true;
             }
