@@ -17,6 +17,7 @@ namespace Obtanix.Can.Kvaser
         private Action<Exception> _unrecoverableError;
         private readonly EventWaitHandle _clearRequested = new ManualResetEvent(false);
         private readonly EventWaitHandle _clearFinished = new AutoResetEvent(false);
+        private volatile Exception _clearError;
 
         public Reader(int channelNum,
                      Action<ReceivedFrameInfo> messageReceived,
@@ -113,6 +114,11 @@ namespace Obtanix.Can.Kvaser
             {
                 throw new Exception(".Clear() isn't responding");
             }
+            var clearError = _clearError;
+            if (clearError != null)
+            {
+                throw new Exception(".Clear() failed.", clearError);
+            }
         }
 
         void ClearIfRequested()
@@ -125,6 +131,7 @@ namespace Obtanix.Can.Kvaser
 
         private void PrivateClear()
         {
+            _clearError = null;
             try
             {
                 if (Canlib.canBusOff(_handle) != Canlib.canStatus.canOK)
@@ -139,6 +146,11 @@ namespace Obtanix.Can.Kvaser
                 {
                     throw new Exception("Kvaser Canlib.canBusOn failed; can't go on bus.");
                 }
+            }
+            catch (Exception exception)
+            {
+                _clearError = exception;
+                throw;
             }
             finally
             {
@@ -173,6 +185,7 @@ namespace Obtanix.Can.Kvaser
                 {
                     break;
                 }
+                Array.Resize(ref data, Math.Min(dlc, data.Length));
                 // Error frames are dropped silently.
                 if (!flagStatus.HasErrors)
                 {
