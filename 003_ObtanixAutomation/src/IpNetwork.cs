@@ -34,9 +34,10 @@ namespace Obtanix.Automation
 		private string _hostAddress;
 		private Type _protocol;
 		/// <summary>
-		/// Used by the Servlink sessions too, which never set a port.
+		/// Default port, which the Servlink sessions reset to.
 		/// </summary>
-		private int _port = 666;
+		private const int DefaultPort = 666;
+		private int _port = DefaultPort;
 
         internal IpNetwork(IServiceProvider serviceProvider) : base(serviceProvider)
         {
@@ -50,6 +51,7 @@ namespace Obtanix.Automation
         public Session CreateServlinkTcpSession(string hostAddress, string sidLocation, string accountName, string password)
         {
             _hostAddress = hostAddress;
+            _port = DefaultPort;
             _protocol = typeof(Servlink.Tcp.ApplicationProtocolFactory);
             return CreateSession(String.Empty, sidLocation, "TCP/IP", new AccountBasedSecurityCredentials(accountName, password));
         }
@@ -57,6 +59,7 @@ namespace Obtanix.Automation
         public Session CreateServlinkTcpSession(string hostAddress, string sidLocation, string password, int securityLevel)
         {
             _hostAddress = hostAddress;
+            _port = DefaultPort;
             _protocol = typeof(Servlink.Tcp.ApplicationProtocolFactory);
             return CreateSession(String.Empty, sidLocation, "TCP/IP", new SecurityCredentials(securityLevel, password));
         }
