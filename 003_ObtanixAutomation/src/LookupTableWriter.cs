@@ -42,14 +42,14 @@ namespace Obtanix.Automation
                 LookupTableValue tableValue = values[index] as LookupTableValue;
                 // Every cell becomes text and is parsed again with the caller's culture, e.g. 1.5
                 // with de-DE becomes "1,5".
-                TextValue data = new TextValue(tableValue.OutputArray.Select(datum => Convert.ToString(datum)).ToArray(), cultureInfo);
+                TextValue data = new TextValue(tableValue.OutputArray.Select(datum => Convert.ToString(datum, cultureInfo)).ToArray(), cultureInfo);
                 
                 List<TextValue> indexValues = new List<TextValue>();
 
                 IConvertible[][] indecies = tableValue.IndexArray;
                 foreach (IConvertible[] indexRow in indecies)
                 {
-                    TextValue indexValue = new TextValue(indexRow.Select(datum => Convert.ToString(datum)).ToArray(), cultureInfo);
+                    TextValue indexValue = new TextValue(indexRow.Select(datum => Convert.ToString(datum, cultureInfo)).ToArray(), cultureInfo);
                     indexValues.Add(indexValue);
                 }
 
