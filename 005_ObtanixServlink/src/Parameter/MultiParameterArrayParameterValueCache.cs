@@ -380,6 +380,9 @@ namespace Obtanix.Servlink.Parameter
     /// </summary>
     private void SubordinateWriteFinished(bool succeeded)
     {
+      // A callback that arrives after the write was aborted has no pending write to count down.
+      if (_pendingWritesCount == 0)
+        return;
       --_pendingWritesCount;
 
       _writeSucceeded &= succeeded;
