@@ -376,7 +376,7 @@ namespace Obtanix.Servlink.Tcp
       {
          _synchronizingObject.BeginInvoke((Action)(() =>
          {
-            if (_connectionEstablished == null)
+            if (_connectionEstablished == null || _socket == null)
                return;
             // Read before EndConnect so a failure on a never-connected socket is not traced as
             // noise.
