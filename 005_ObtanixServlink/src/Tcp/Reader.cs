@@ -43,7 +43,10 @@ namespace Obtanix.Servlink.Tcp
          _listener = listener;
          _input = input;
          // With no read timeout, a socket timeout will not end the read loop.
-         _input.ReadTimeout = Int32.MaxValue;
+         if (_input != null)
+         {
+            _input.ReadTimeout = Int32.MaxValue;
+         }
          _startState = StartState;
          _dataSizeHighState = DataSizeHighState;
          _dataSizeLowState = DataSizeLowState;
@@ -154,12 +157,16 @@ namespace Obtanix.Servlink.Tcp
          _datasize <<= 8;
          _datasize |= inValue;
          _currentState = _serviceDataState;
+         if (_datasize == 0)
+         {
+            _currentState = _startState;
+            IndicateParseResult();
+         }
       }
 
       private void ServiceDataState(int inValue)
       {
-         // A zero-length packet reaches this state only when its next byte arrives, so it is
-         // delivered late and that byte is lost.
+         // A zero-length packet is delivered from the size state and never reaches this state.
          if (_serviceDataStream.Length < _datasize)
          {
             _serviceDataStream.WriteUInt8((byte)inValue);
