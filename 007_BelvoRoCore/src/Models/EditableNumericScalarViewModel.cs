@@ -33,10 +33,10 @@ namespace BelvoRo.Core.Models
                     // This snapshot must be taken before the overwrite, because Revert restores
                     // it.
                     mLastValidatedValue = mModel.Value;
-                    mModel.Value = value;
                     // No notification is raised here. HasChangeBeenAccepted and CanEdit are
                     // announced only from OnModelPropertyChanged.
                     mHasAcceptedChange = false;
+                    mModel.Value = value;
                 }
             }
         }
@@ -104,6 +104,9 @@ namespace BelvoRo.Core.Models
         {
             mModel.ValidateChange();
             mHasAcceptedChange = true;
+            UpdateProperty("HasValueChanged");
+            UpdateProperty("HasChangeBeenAccepted");
+            UpdateProperty("CanEdit");
         }
 
         /// <summary>
