@@ -55,8 +55,8 @@ namespace BelvoRo.Core.Models
                 hi += mStepSize;
             }
 
-            // Values the loop did not place land in slot NumberOfBins.
-            if (i >= mNumberOfBins)
+            // In-range values the loop did not place land in slot NumberOfBins.
+            if (i >= mNumberOfBins && !(value < mLeftBoundary) && !(value > mRightBoundary))
             {
                 mCounts[mNumberOfBins]++;
             }
