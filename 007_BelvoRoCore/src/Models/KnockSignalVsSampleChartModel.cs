@@ -195,6 +195,7 @@ namespace BelvoRo.Core.Models
             mKnockSignalTime.PropertyChanged += OnDataVectorPropertyChanged;
             mKnockSignalCrankAngle.PropertyChanged += OnDataVectorPropertyChanged;
             mKnockSignal.PropertyChanged += OnDataVectorPropertyChanged;
+            mReferenceSignalCrankAngle.PropertyChanged += OnReferenceVectorPropertyChanged;
 
             // Only the knock and reference signal vectors drive regeneration of their x axes.
             mKnockSignal.DataChanged += OnKnockSignalDataChanged;
@@ -233,6 +234,7 @@ namespace BelvoRo.Core.Models
             UpdateProperty("KnockSignal");
             UpdateProperty("KnockSignalSampleNumber");
             UpdateProperty("KnockSignalTime");
+            UpdateProperty("KnockSignalCrankAngle");
             UpdateProperty("SamplingFrequencyHz");
         }
 
@@ -241,6 +243,7 @@ namespace BelvoRo.Core.Models
             UpdateProperty("ReferenceSignal");
             UpdateProperty("ReferenceSignalSampleNumber");
             UpdateProperty("ReferenceSignalTime");
+            UpdateProperty("ReferenceSignalCrankAngle");
         }
 
         /// <summary>
