@@ -265,6 +265,7 @@ namespace BelvoRo.Core.Models
             // Returns false with a null variable when no device is set or the device does not know
             // the name.
             if (Device is not null
+                && Device.Parent is not null
                 && Device.Parent.Device.TryGetXCPVariable(name, out variable)
             )
             {
