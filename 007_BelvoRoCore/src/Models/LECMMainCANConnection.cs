@@ -187,6 +187,7 @@ namespace BelvoRo.Core.Models
             // Forwarding keeps the original sender and arguments.
             mOSDataInterface.InterfaceChanged += (sender, e) => InterfaceChanged?.Invoke(sender, e);
             mWaveformDataInterface.InterfaceChanged += (sender, e) => InterfaceChanged?.Invoke(sender, e);
+            mWaveformAndReferenceDataInterface.InterfaceChanged += (sender, e) => InterfaceChanged?.Invoke(sender, e);
             mWaveformVolumeDataInterface.InterfaceChanged += (sender, e) => InterfaceChanged?.Invoke(sender, e);
             mDatalogInterfaces = new List<GenericDatalogInterface>();
         }
