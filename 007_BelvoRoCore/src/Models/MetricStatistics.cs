@@ -146,6 +146,11 @@ namespace BelvoRo.Core.Models
         {
             get
             {
+                if (Count == 0)
+                {
+                    return double.NaN;
+                }
+
                 if (mHasUpdatedSinceLastStandardDeviationRequest)
                 {
                     UpdateStandardDeviation();
@@ -298,7 +303,7 @@ namespace BelvoRo.Core.Models
                     {
                         middleIndex = count / 2;
                         lowerQuartileIndex = count / 4;
-                        upperQuartileIndex = (3 * count) / 4 + 1;
+                        upperQuartileIndex = (3 * count) / 4;
 
                         // For an odd count the median is the single middle element, such as
                         // sorted[2] of 5.
