@@ -473,8 +473,8 @@ namespace BelvoRo.Core.Models
                         ltxtwtr.Buffer("Global Statistics");//Sample #
 
                         ltxtwtr.Buffer("Window Status");
-                        ltxtwtr.Buffer("Knock Ratio [%]", false);
-                        ltxtwtr.Buffer("Knock Saturation [%]", false);
+                        ltxtwtr.Buffer("Knock Ratio [%]");
+                        ltxtwtr.Buffer("Knock Saturation [%]");
                         ltxtwtr.Buffer("Reference Saturation [%]", false);
 
                         foreach (KnockCylinderIntensityRegionDataRecord lkcirdr in lenumkcirdrlist)
@@ -512,8 +512,8 @@ namespace BelvoRo.Core.Models
                         ltxtwtr.Buffer(string.Empty);//empty
                         ltxtwtr.Buffer("Average");
                         ltxtwtr.Buffer(larrstatisticanalysiswindowstatus.Average.ToString());//Window Status
-                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.Average.ToString(), false);//Knock Ratio
-                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.Average.ToString(), false);//Knock Saturation
+                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.Average.ToString());//Knock Ratio
+                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.Average.ToString());//Knock Saturation
                         ltxtwtr.Buffer(larrstatisticanalysisrefsat.Average.ToString(), false);//Reference Saturation
                         ltxtwtr.BufferNewLine(false);
                         ltxtwtr.FlushBuffer();
@@ -521,8 +521,8 @@ namespace BelvoRo.Core.Models
                         ltxtwtr.Buffer(string.Empty);//empty
                         ltxtwtr.Buffer("Min");
                         ltxtwtr.Buffer(larrstatisticanalysiswindowstatus.Min.ToString());//Window Status
-                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.Min.ToString(), false);//Knock Ratio
-                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.Min.ToString(), false);//Knock Saturation
+                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.Min.ToString());//Knock Ratio
+                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.Min.ToString());//Knock Saturation
                         ltxtwtr.Buffer(larrstatisticanalysisrefsat.Min.ToString(), false);//Reference Saturation
                         ltxtwtr.BufferNewLine(false);
                         ltxtwtr.FlushBuffer();
@@ -530,8 +530,8 @@ namespace BelvoRo.Core.Models
                         ltxtwtr.Buffer(string.Empty);//empty
                         ltxtwtr.Buffer("Max");
                         ltxtwtr.Buffer(larrstatisticanalysiswindowstatus.Max.ToString());//Window Status
-                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.Max.ToString(), false);//Knock Ratio
-                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.Max.ToString(), false);//Knock Saturation
+                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.Max.ToString());//Knock Ratio
+                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.Max.ToString());//Knock Saturation
                         ltxtwtr.Buffer(larrstatisticanalysisrefsat.Max.ToString(), false);//Reference Saturation
                         ltxtwtr.BufferNewLine(false);
                         ltxtwtr.FlushBuffer();
@@ -539,8 +539,8 @@ namespace BelvoRo.Core.Models
                         ltxtwtr.Buffer(string.Empty);//empty
                         ltxtwtr.Buffer("Standard Deviation");
                         ltxtwtr.Buffer(larrstatisticanalysiswindowstatus.StandardDeviation.ToString());//Window Status
-                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.StandardDeviation.ToString(), false);//Knock Ratio
-                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.StandardDeviation.ToString(), false);//Knock Saturation
+                        ltxtwtr.Buffer(larrstatisticanalysisknockratio.StandardDeviation.ToString());//Knock Ratio
+                        ltxtwtr.Buffer(larrstatisticanalysisknocksat.StandardDeviation.ToString());//Knock Saturation
                         ltxtwtr.Buffer(larrstatisticanalysisrefsat.StandardDeviation.ToString(), false);//Reference Saturation
                         ltxtwtr.BufferNewLine(false);
                         ltxtwtr.FlushBuffer();
@@ -550,8 +550,8 @@ namespace BelvoRo.Core.Models
                         ltxtwtr.Buffer("Sample #");
 
                         ltxtwtr.Buffer("Window Status");
-                        ltxtwtr.Buffer("Knock Ratio [%]", false);
-                        ltxtwtr.Buffer("Knock Saturation [%]", false);
+                        ltxtwtr.Buffer("Knock Ratio [%]");
+                        ltxtwtr.Buffer("Knock Saturation [%]");
                         ltxtwtr.Buffer("Reference Saturation [%]", false);
                         ltxtwtr.FlushBuffer();
 
@@ -568,8 +568,8 @@ namespace BelvoRo.Core.Models
                                 ltxtwtr.Buffer(lijs.ToString());//Sample #
 
                                 ltxtwtr.Buffer(lintsubitr.Item1.ToString());//Window Status
-                                ltxtwtr.Buffer(lintsubitr.Item2.ToString(), false);//Knock Ratio
-                                ltxtwtr.Buffer(lintsubitr.Item3.ToString(), false);//Knock Saturation
+                                ltxtwtr.Buffer(lintsubitr.Item2.ToString());//Knock Ratio
+                                ltxtwtr.Buffer(lintsubitr.Item3.ToString());//Knock Saturation
                                 ltxtwtr.Buffer(lintsubitr.Item4.ToString(), false);//Reference Saturation
                                 ltxtwtr.FlushBuffer();
 
