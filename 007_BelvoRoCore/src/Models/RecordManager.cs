@@ -371,7 +371,7 @@ namespace BelvoRo.Core.Models
                 .Select(x => 
                     {
                         int i = 0;
-                        int.TryParse(Regex.Split(Path.GetFileNameWithoutExtension(x), string.Format(@"^{0}_{1}(.*)(\d+)$", baseName, exportType)).Where(y => !string.IsNullOrEmpty(y)).LastOrDefault(), out i);
+                        int.TryParse(Regex.Split(Path.GetFileNameWithoutExtension(x), string.Format(@"^{0}_{1}(.*?)(\d+)$", baseName, exportType)).Where(y => !string.IsNullOrEmpty(y)).LastOrDefault(), out i);
                         return i;
                         });
             if (matches.Count() > 0)
