@@ -42,10 +42,11 @@ namespace BelvoRo.Core.Models
             mRawHeatRelease = new DataVectorModel("HR", length) { Units = string.Empty };
             mNormalized = new DataVectorModel("NHR", length) { Units = "%" };
 
-            // Only the crank angle and IHR vectors are forwarded. Changes to HR or NHR reach a
-            // display only if it listens to those vectors itself.
+            // Changes to each vector are forwarded as a change of the matching property.
             mCrankAngle.PropertyChanged += OnCrankAngleVectorPropertyChanged;
             mIntegratedHeatRelease.PropertyChanged += OnIntegratedHeatReleaseVectorPropertyChanged;
+            mRawHeatRelease.PropertyChanged += OnRawHeatReleaseVectorPropertyChanged;
+            mNormalized.PropertyChanged += OnNormalizedHeatReleaseVectorPropertyChanged;
         }
         #endregion
 
