@@ -499,11 +499,11 @@ namespace BelvoRo.Core.ViewModels
         {
             // X values in a series have to keep rising. When the incoming event number is equal to
             // or below the last one stored, for example a repeated or restarted event number, the
-            // X values are cleared before the append. Example: the last X is 57 and event 12
+            // series is cleared before the append. Example: the last X is 57 and event 12
             // arrives, so the clear runs and then 12 is appended. A second 57 after 57 triggers it
             // too. The Count check keeps Last() from running on an empty series, where it would
             // throw.
-            if (dataSeries.Count > 0 && dataSeries.XValues.Last() >= eventNumber) dataSeries.XValues.Clear();
+            if (dataSeries.Count > 0 && dataSeries.XValues.Last() >= eventNumber) dataSeries.Clear();
             dataSeries.Append(eventNumber, value);
         }
 
