@@ -493,7 +493,7 @@ namespace BelvoRo.Core.ViewModels
         }
 
         /// <summary>
-        /// Copies the listed metrics from another instance through its public properties. The
+        /// Copies the listed metrics from another instance's model, absent values included. The
         /// source has its own model and is only read. This instance's listeners are notified field
         /// by field, so they can see a partially copied state in between.
         /// </summary>
@@ -507,32 +507,32 @@ namespace BelvoRo.Core.ViewModels
                 return;
             }
 
-            UpdateCylinder(combustionMetrics.Cylinder);
-            UpdateSOC(combustionMetrics.SOC);
-            UpdateCA10(combustionMetrics.CA10);
-            UpdateCAx1(combustionMetrics.CAx1);
-            UpdateCA50(combustionMetrics.CA50);
-            UpdateCAx2(combustionMetrics.CAx2);
-            UpdateCA90(combustionMetrics.CA90);
-            UpdateBurnDuration(combustionMetrics.BurnDuration);
-            UpdatePeakPressureCrankAngle(combustionMetrics.PeakPressureCrankAngle);
-            UpdatePeakPressure(combustionMetrics.PeakPressure);
-            UpdateRateOfPressureRise(combustionMetrics.RateOfPressureRise);
-            UpdatePMEP(combustionMetrics.PMEP);
-            UpdateIMEPNet(combustionMetrics.IMEPNet);
-            UpdateIMEPGross(combustionMetrics.IMEPGross);
-            UpdateHRRMax(combustionMetrics.HRRMax);
-            UpdateHRRMaxCrankAngle(combustionMetrics.HRRMaxCrankAngle);
-            UpdateCycleNumber(combustionMetrics.CycleNumber);
-            UpdateKnockIntensity(combustionMetrics.KnockIntensity);
-            UpdateKnockMaxPressure(combustionMetrics.KnockMaxPressure);
-            UpdateKnockMaxRipple(combustionMetrics.KnockMaxRipple);
-            UpdateKnockRippleSum(combustionMetrics.KnockRippleSum);
-            UpdateExpansionGamma(combustionMetrics.ExpansionGamma);
-            UpdateCompressionGamma(combustionMetrics.CompressionGamma);
-            UpdateCombustionIntensity(combustionMetrics.CombustionIntensity);
-            UpdateHRSlopeChange(combustionMetrics.HRSlopeChange);
-            UpdateAverageSpeed(combustionMetrics.AverageSpeed);
+            UpdateCylinder(combustionMetrics.mCombustionMetrics.Cylinder);
+            UpdateSOC(combustionMetrics.mCombustionMetrics.SOC);
+            UpdateCA10(combustionMetrics.mCombustionMetrics.CA10);
+            UpdateCAx1(combustionMetrics.mCombustionMetrics.CAx1);
+            UpdateCA50(combustionMetrics.mCombustionMetrics.CA50);
+            UpdateCAx2(combustionMetrics.mCombustionMetrics.CAx2);
+            UpdateCA90(combustionMetrics.mCombustionMetrics.CA90);
+            UpdateBurnDuration(combustionMetrics.mCombustionMetrics.BurnDuration);
+            UpdatePeakPressureCrankAngle(combustionMetrics.mCombustionMetrics.PeakPressureCrankAngle);
+            UpdatePeakPressure(combustionMetrics.mCombustionMetrics.PeakPressure);
+            UpdateRateOfPressureRise(combustionMetrics.mCombustionMetrics.RateOfPressureRise);
+            UpdatePMEP(combustionMetrics.mCombustionMetrics.PMEP);
+            UpdateIMEPNet(combustionMetrics.mCombustionMetrics.IMEPNet);
+            UpdateIMEPGross(combustionMetrics.mCombustionMetrics.IMEPGross);
+            UpdateHRRMax(combustionMetrics.mCombustionMetrics.HRRMax);
+            UpdateHRRMaxCrankAngle(combustionMetrics.mCombustionMetrics.HRRMaxCrankAngle);
+            UpdateCycleNumber(combustionMetrics.mCombustionMetrics.CycleNumber);
+            UpdateKnockIntensity(combustionMetrics.mCombustionMetrics.KnockIntensity);
+            UpdateKnockMaxPressure(combustionMetrics.mCombustionMetrics.KnockMaxPressure);
+            UpdateKnockMaxRipple(combustionMetrics.mCombustionMetrics.KnockMaxRipple);
+            UpdateKnockRippleSum(combustionMetrics.mCombustionMetrics.KnockRippleSum);
+            UpdateExpansionGamma(combustionMetrics.mCombustionMetrics.ExpansionGamma);
+            UpdateCompressionGamma(combustionMetrics.mCombustionMetrics.CompressionGamma);
+            UpdateCombustionIntensity(combustionMetrics.mCombustionMetrics.CombustionIntensity);
+            UpdateHRSlopeChange(combustionMetrics.mCombustionMetrics.HRSlopeChange);
+            UpdateAverageSpeed(combustionMetrics.mCombustionMetrics.AverageSpeed);
         }
 
         #endregion
