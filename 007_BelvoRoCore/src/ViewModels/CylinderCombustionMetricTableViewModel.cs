@@ -141,7 +141,8 @@ namespace BelvoRo.Core.ViewModels
             {
                 foreach (var row in mRows)
                     row.Reset(cylinder);
-                UpdateColumnVisibilities();
+                if(AutoHideNotAvailableCylinders)
+                    UpdateColumnVisibilities();
             }
         }
 
@@ -169,8 +170,8 @@ namespace BelvoRo.Core.ViewModels
         }
 
         /// <summary>
-        /// Each ResetCylinderMetrics call recomputes all 20 columns, so a clear makes 20 full
-        /// passes.
+        /// While auto-hide is on, each ResetCylinderMetrics call recomputes all 20 columns, so a
+        /// clear makes 20 full passes.
         /// </summary>
         public void Clear()
         {
