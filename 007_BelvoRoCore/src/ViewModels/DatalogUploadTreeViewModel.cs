@@ -62,9 +62,8 @@ namespace BelvoRo.Core.ViewModels
         public int Count
         {
             // The largest record count among the upload's items, e.g. items holding 120 and 80
-            // records give 120. Max throws InvalidOperationException when the upload has no items,
-            // and DisplayText reads this.
-            get { return mDatalogUpload.Max(x => x.Count); }
+            // records give 120. An upload with no items gives 0, and DisplayText reads this.
+            get { return mDatalogUpload.Select(x => x.Count).DefaultIfEmpty(0).Max(); }
         }
 
         public bool IsChecked
