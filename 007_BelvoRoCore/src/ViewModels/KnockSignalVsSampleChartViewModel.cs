@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -99,6 +100,7 @@ namespace BelvoRo.Core.ViewModels
                 mXAxisType = value;
                 // Force Update of Chart
                 Update((IEnumerable<double>)mModel.KnockSignal);
+                OnReferenceSignalOrXAxisDataChanged(this, EventArgs.Empty);
 
                 // Reset ranges
                 mKnockSignalDataSeries.InvalidateParentSurface(RangeMode.ZoomToFit, true);
@@ -485,7 +487,7 @@ namespace BelvoRo.Core.ViewModels
                         {
                             foreach (var value in values)
                             {
-                                double angle = double.Parse(value);
+                                double angle = double.Parse(value, CultureInfo.InvariantCulture);
                                 eventAngles.Add(angle);
                             }
                         }
@@ -512,7 +514,7 @@ namespace BelvoRo.Core.ViewModels
             var sb = new StringBuilder();
             foreach (var annotation in mEventAngles)
             {
-                sb.Append((double)annotation.X1);
+                sb.Append(((double)annotation.X1).ToString(CultureInfo.InvariantCulture));
                 sb.Append(',');
             }
             return sb.ToString().TrimEnd(',');
