@@ -306,16 +306,17 @@ namespace BelvoRo.Core.ViewModels
 
       //Initialize
       mCancelTokenSource = new CancellationTokenSource();
+      CancellationToken token = mCancelTokenSource.Token;
       // Each pass gets its own token, so the cancel at the top only reaches the pass it replaces.
       mUIContext.Post(x => State = LECMConnectionState.Initializing, this);
 
       //Validate Each interface
-      await OSDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
+      await OSDataInterface.ValidateDataInterface(token);
       // The interfaces are checked one after another in this fixed order, and Online is posted
       // only after the last await completes.
-      await WaveformDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-      await WaveformAndReferenceDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-      await WaveformVolumeDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
+      await WaveformDataInterface.ValidateDataInterface(token);
+      await WaveformAndReferenceDataInterface.ValidateDataInterface(token);
+      await WaveformVolumeDataInterface.ValidateDataInterface(token);
 
       //Set online
       mUIContext.Post(x => State = LECMConnectionState.Online, this);
