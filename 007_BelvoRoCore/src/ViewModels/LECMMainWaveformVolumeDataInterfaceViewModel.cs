@@ -194,7 +194,7 @@ namespace BelvoRo.Core.ViewModels
         /// <returns>True, if the volume vector can be retrieved successfully; False otherwise.</returns>
         public bool GetVolumeVectorForSensorNumber(int sensorNumber, out double[] volumeVector)
         {
-            if (sensorNumber < 1 || sensorNumber > 20)
+            if (sensorNumber < 1 || sensorNumber > 20 || sensorNumber > mSensorToVolumeIndexMap.Length)
             {
                 volumeVector = null;
                 return false;
