@@ -330,7 +330,14 @@ namespace BelvoRo.Core.ViewModels
 
             // This blocks the calling thread until every recorder has been written, so the result
             // can be shown right after.
-            Task.WaitAll(task);
+            try
+            {
+                Task.WaitAll(task);
+            }
+            catch (AggregateException)
+            {
+                // A failed export is reported through task.IsFaulted below.
+            }
 
             if (task.IsFaulted)
             {
