@@ -103,6 +103,14 @@ namespace BelvoRo.Core.ViewModels
 				mShowNormalizedIntegratedHeatRelease = value;
 				UpdateProperty("ShowNormalizedIntegratedHeatRelease");
 				UpdateProperty("YLabel");
+				if (mCA90DataSeries != null)
+				{
+					UpdateCAx(CA10DataSeries, mCombustionMetricsViewModel.IsCA10Available, mCombustionMetricsViewModel.CA10);
+					UpdateCAx(CAx1DataSeries, mCombustionMetricsViewModel.IsCAx1Available, mCombustionMetricsViewModel.CAx1);
+					UpdateCAx(CA50DataSeries, mCombustionMetricsViewModel.IsCA50Available, mCombustionMetricsViewModel.CA50);
+					UpdateCAx(CAx2DataSeries, mCombustionMetricsViewModel.IsCAx2Available, mCombustionMetricsViewModel.CAx2);
+					UpdateCAx(CA90DataSeries, mCombustionMetricsViewModel.IsCA90Available, mCombustionMetricsViewModel.CA90);
+				}
 			}
 		}
 		public bool ShowRawHeatRelease
