@@ -156,10 +156,10 @@ namespace BelvoRo.Core.ViewModels
             }
             else
             {
-                // The source's getters turn missing values into 0, so a missing sensor or waveform
-                // number arrives here as 0 and is then reported as available.
-                UpdateSensor(metrics.Sensor);
-                UpdateWaveformNumber(metrics.WaveformNumber);
+                // The source's getters turn missing values into 0, so its availability flags decide
+                // whether a missing sensor or waveform number is passed on as null.
+                UpdateSensor(metrics.IsSensorAvailable ? metrics.Sensor : (uint?)null);
+                UpdateWaveformNumber(metrics.IsWaveformNumberAvailable ? metrics.WaveformNumber : (uint?)null);
                 // The status is routed through the byte overload, so a non-null value always sets
                 // it from the cast.
                 UpdateSensorStatus((Byte)metrics.SensorStatus);
