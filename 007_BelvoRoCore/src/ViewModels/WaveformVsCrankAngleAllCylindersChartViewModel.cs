@@ -89,8 +89,8 @@ namespace BelvoRo.Core.ViewModels
         {
             // Create the Model...
             mModel = new WaveformVsCrankAngleAllCylindersModel(420, "bar");
-            // This scratch buffer has a fixed length: the crank angle count of the first cylinder
-            // when the view model is built. Every offset result is that long.
+            // This scratch buffer starts at the crank angle count of the first cylinder when the
+            // view model is built. It is resized to match the input when the counts differ.
             mBuffer = new double[mModel.CrankAngles[0].Count];
 
             // Create the ViewModels for the chart...
@@ -245,8 +245,11 @@ namespace BelvoRo.Core.ViewModels
             {
                 return angles;
             }
-            // The loop runs for the length of the buffer. The input needs at least that many
-            // angles, and any extra angles are dropped.
+            // The buffer is resized to the input length, so every angle is kept.
+            if (mBuffer.Length != angles.Length)
+            {
+                mBuffer = new double[angles.Length];
+            }
             for (int i=0; i < mBuffer.Length; i++)
             {
                 mBuffer[i] = angles[i] + offset;
