@@ -265,10 +265,9 @@ namespace BelvoRo.Core.Views {
     		
     		if(inputForm.ShowDialog() == true)
     		{
-    			// A row appears once for each selected cell, so a row with two selected cells has
-    			// the change applied twice. Only the active unit is changed, whichever columns are
-    			// selected.
-    			var rows = MainDataGrid.SelectedCells.Select(x => x.Item as PressureWaveformTableRow).ToArray();
+    			// Each row is changed once, however many of its cells are selected. Only the
+    			// active unit is changed, whichever columns are selected.
+    			var rows = MainDataGrid.SelectedCells.Select(x => x.Item as PressureWaveformTableRow).Distinct().ToArray();
     			
                 switch(EditMode)
                 {
