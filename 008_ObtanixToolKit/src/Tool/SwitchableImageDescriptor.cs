@@ -109,7 +109,7 @@ namespace Obtanix.ToolKit.Tool
             }
 
             // Documents up to version 29 did not store this flag, so they update continuously.
-            if (serializationContext != null && serializationContext.Version > 29)
+            if (serializationContext == null || serializationContext.Version > 29)
             {
                 _updateContinuously = info.GetBoolean("_updateContinuously");
             }
