@@ -616,7 +616,8 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 
 		/// <summary>
 		/// Swaps in a new buffer: file-backed when a file name is set, in-memory otherwise. If the
-		/// file cannot be opened or created, the previous buffer is restored and the exception is
+		/// file cannot be opened or created, the previous buffer is restored (marked as failed when it
+		/// was disposed) and the exception is
 		/// rethrown. When the previous buffer was the null buffer, this is the first activation, so
 		/// network and registry subscriptions are made here exactly once.
 		/// </summary>
@@ -643,9 +644,10 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 				catch (Exception e)
 				{
 					_dataLogBuffer = oldBuffer;
-					// Only the null buffer gets the failure flag here, because a real previous
-					// buffer is still usable and stays in place.
-					if (_dataLogBuffer == NullDataLogBuffer.Singleton)
+					// The null buffer and a disposed previous buffer get the failure flag here; a
+					// real previous buffer that was not disposed is still usable and stays in place.
+					// The null buffer stays the mark of a log not yet activated.
+					if (disposeOfCurrentBuffer || _dataLogBuffer == NullDataLogBuffer.Singleton)
 					{
 						_dataLogBuffer.HasStorageFailure = true;
 					}
@@ -1118,6 +1120,7 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
         private void WriteRow()
         {
             var row = new HtmlTableRow();
+            var written = new List<ToolParameterName>();
             foreach (var log in _parameterValueLogs)
             {
                 if (_exportRowSamples.ContainsKey(log.ToolParameterName))
@@ -1140,7 +1143,7 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 	                        cell.Controls.Add(new LiteralControl(log.GetValueName(sample.Value)));
 	                        row.Cells.Add(cell);
 	                    }
-						_exportRowSamples.Remove(log.ToolParameterName);
+						written.Add(log.ToolParameterName);
 					}
 					else
 					{
@@ -1153,6 +1156,10 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
                     AddEmptyCells(row, log.ExportIncludesValueNames ? 3 :2);
                 }
 
+            }
+            foreach (var name in written)
+            {
+                _exportRowSamples.Remove(name);
             }
             if (row.Cells.Count > 0)
             {
