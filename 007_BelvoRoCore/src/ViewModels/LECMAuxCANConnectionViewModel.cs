@@ -445,20 +445,21 @@ namespace BelvoRo.Core.ViewModels
                 // Each run gets its own token, so cancelling a later run does not affect this
                 // one's check.
                 mCancelTokenSource = new CancellationTokenSource();
+                CancellationToken token = mCancelTokenSource.Token;
 
                 mUIContext.Post(x =>
                 {
                     ((LECMAuxCANConnectionViewModel)x).State = LECMConnectionState.Initializing;
                 }, this);
 
-                await OSDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await EngineConfigurationDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await EncoderDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await RTCDCDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await RTCDCDemoDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await KnockDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await KnockReferenceDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
-                await KnockConfigurationDataInterface.ValidateDataInterface(mCancelTokenSource.Token);
+                await OSDataInterface.ValidateDataInterface(token);
+                await EngineConfigurationDataInterface.ValidateDataInterface(token);
+                await EncoderDataInterface.ValidateDataInterface(token);
+                await RTCDCDataInterface.ValidateDataInterface(token);
+                await RTCDCDemoDataInterface.ValidateDataInterface(token);
+                await KnockDataInterface.ValidateDataInterface(token);
+                await KnockReferenceDataInterface.ValidateDataInterface(token);
+                await KnockConfigurationDataInterface.ValidateDataInterface(token);
 
                 // This is reached only after all eight validations complete without throwing.
                 mUIContext.Post(x =>
