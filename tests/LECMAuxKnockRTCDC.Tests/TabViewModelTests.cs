@@ -135,12 +135,21 @@ namespace LECMAuxKnockRTCDC.Tests
         [Fact]
         public void ARecordFilePlaysToTheDemoInterfaceAndAnUnreadableOneIsReported()
         {
-            // A recording of cycle 42, exported as the Record Manager exports it.
+            // A recording of cycle 42, exported by the Record Manager as the run after number 10.
             mOverview.RTCDCRecorder.IsRecordingEnabled = true;
             ConnectToCycle42();
             WaitFor(() => mOverview.RTCDCRecorder.Count == 1);
-            string recordFile = Path.GetTempFileName();
-            mOverview.RTCDCRecorder.ExportToMatFile(recordFile, mConnections.Aux.Model);
+            mOverview.RTCDCRecorder.IsRecordingEnabled = false;
+            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllBytes(Path.Combine(directory, "Run_RTCDC_010.mat"), new byte[0]);
+            var manager = new RecordManager(mConnections.Aux.Model, mOverview.RTCDCRecorder, mOverview.KnockRecorder, mMonitor.Recorder)
+            {
+                BaseFileName = "Run",
+                AutoIncrementFileName = true,
+                ExportDirectory = directory
+            };
+            Assert.Equal(new[] { "Run_RTCDC_011.mat" }, manager.ExportAllRecorders().Result);
+            string recordFile = Path.Combine(directory, "Run_RTCDC_011.mat");
             // As MainWindow gives it the Noise group's resource, whose boxes set these levels.
             mDemo.Noise = new PressureWaveformNoise() { NoiseLowLevel = 0, NoiseHighLevel = 0 };
 
@@ -151,7 +160,7 @@ namespace LECMAuxKnockRTCDC.Tests
             IXCPVariable enableDemoMode = mConnections.Aux.RTCDCDemoDataInterface.Model.EnableDemoMode.Variable;
             WaitFor(() => (byte)Upload(enableDemoMode) == 1);
             Assert.Equal(new ushort[] { 13, 65, 262, 458, 262, 65, 13, 13 }, ((XCPNumericVectorValue)Upload(adcVector)).ToType(typeof(ushort[]), null));
-            File.Delete(recordFile);
+            Directory.Delete(directory, true);
 
             mDemo.LoadRecordFromFileCommand.Execute(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "LECMAux.a2l"));
             // Under Mono the notification list's WPF command requery throws after the notification is added.

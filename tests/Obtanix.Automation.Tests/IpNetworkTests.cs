@@ -134,6 +134,8 @@ namespace Obtanix.Automation.Tests
             using (IpNetwork network = Tasks.CreateIpNetwork())
             {
                 Assert.ThrowsAny<Exception>(() => network.CreateXcpTcpSession("127.0.0.1", ServlinkPort, AppDomain.CurrentDomain.BaseDirectory));
+                using (var device = new SimulatedXcpDevice(new Xcp.Connection(256, true, 8, 0), 0))
+                    network.CreateXcpTcpSession("127.0.0.1", device.Port, AppDomain.CurrentDomain.BaseDirectory).Dispose();
                 using (Session session = network.CreateServlinkTcpSession("127.0.0.1", AppDomain.CurrentDomain.BaseDirectory, "", ""))
                     Assert.Null(session.Exception);
             }

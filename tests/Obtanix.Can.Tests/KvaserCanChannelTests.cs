@@ -37,7 +37,7 @@ namespace Obtanix.Can.Tests
 
                 Assert.Equal(CanIdentifierFormat.Extended29Bit, frame.Identifier.Size);
                 Assert.Equal(0x18DA00F1u, frame.Identifier.Value);
-                Assert.Equal(new byte[] { 1, 2, 3 }, frame.Data.Take(3));
+                Assert.Equal(new byte[] { 1, 2, 3 }, frame.Data);
             }
         }
 

@@ -40,11 +40,12 @@ namespace Obtanix.Servlink.Tests
 
             Packet.CreateConnect(4096, 512).WriteTo(output);
             output.WriteByte(7);
+            Packet.CreateMessage(new byte[0]).WriteTo(output);
             Packet.CreateMessage(new byte[] { 1, 2, 3, 0xFF }).WriteTo(output);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 4; i++)
                 Assert.True(listener.Arrived.Wait(5000));
 
-            Assert.Equal(new[] { "connect:10-00-02-00", "error", "message:01-02-03-FF" }, listener.Received);
+            Assert.Equal(new[] { "connect:10-00-02-00", "error", "message:", "message:01-02-03-FF" }, listener.Received);
             reader.Dispose();
             client.Close();
             server.Stop();
