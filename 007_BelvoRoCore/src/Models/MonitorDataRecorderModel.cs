@@ -59,8 +59,8 @@ namespace BelvoRo.Core.Models
         private SortedDictionary<int, List<Tuple<byte, double, double, double>>> 
             GetKnockCylinderIntensityRegionDataRecords()
         {
-            double ljr, ljri, ljrii;
-            byte lwo;
+            double lknockratio, lknocksaturation, lreferencesaturation;
+            byte lwindowstatus;
             List<Tuple<byte, double, double, double>> ltList;
             SortedDictionary<int, List<Tuple<byte, double, double, double>>> lretval =
                 new SortedDictionary<int, List<Tuple<byte, double, double, double>>>();
@@ -83,12 +83,12 @@ namespace BelvoRo.Core.Models
                         lretval.Add(aint, ltList);
                     }
 
-                    if (lkcirdr.GetValueForCylinder(aint, out ljr, out ljri, out ljrii, out lwo))
+                    if (lkcirdr.GetValueForCylinder(aint, out lknockratio, out lknocksaturation, out lreferencesaturation, out lwindowstatus))
                     {
                         // Tuple order is window status, then the three values in out-parameter
                         // order. The exports label Item1 to Item4 as WindowStatus, KnockRatio,
                         // KnockSaturation and ReferenceSaturation, so this order must not change.
-                        ltList.Add(new Tuple<byte, double, double, double>(lwo, ljr, ljri, ljrii));
+                        ltList.Add(new Tuple<byte, double, double, double>(lwindowstatus, lknockratio, lknocksaturation, lreferencesaturation));
                     }
 
                 }
@@ -188,7 +188,7 @@ namespace BelvoRo.Core.Models
             string delimiter = ",")
         {
             int liarrsize, lscrframesize;
-            double ljr, ljri, ljrii;
+            double lknockratio, lknocksaturation, lreferencesaturation;
             byte lwindowstatus;
             
             // Slot n feeds the n-th value column after "Global Statistics". That column order
@@ -467,7 +467,7 @@ namespace BelvoRo.Core.Models
                     {
                         // lscrframesize > 0 does not by itself make these lists non-empty, because
                         // a record whose cylinders all return false adds nothing to them.
-                        List<double> lwo = new List<double>(), lkr = new List<double>(), lks = new List<double>(), lrs = new List<double>();
+                        List<double> lws = new List<double>(), lkr = new List<double>(), lks = new List<double>(), lrs = new List<double>();
                         ltxtwtr.BufferNewLine();
                         ltxtwtr.Buffer(string.Empty);//Cylinder
                         ltxtwtr.Buffer("Global Statistics");//Sample #
@@ -486,22 +486,22 @@ namespace BelvoRo.Core.Models
                             // further down.
                             for (int aint = lkcirdr.FirstCylinder; aint < lkcirdr.FirstCylinder + 8; aint++)
                             {
-                                if (lkcirdr.GetValueForCylinder(aint, out ljr, out ljri, out ljrii, out lwindowstatus))
+                                if (lkcirdr.GetValueForCylinder(aint, out lknockratio, out lknocksaturation, out lreferencesaturation, out lwindowstatus))
                                 {
                                     // The byte window status widens implicitly to double, so it
                                     // can go through the same statistics as the other three
                                     // values.
-                                    lwo.Add(lwindowstatus);
-                                    lkr.Add(ljr);
-                                    lks.Add(ljri);
-                                    lrs.Add(ljrii);
+                                    lws.Add(lwindowstatus);
+                                    lkr.Add(lknockratio);
+                                    lks.Add(lknocksaturation);
+                                    lrs.Add(lreferencesaturation);
                                 }
                             }
                         }
 
 
                         // These pool every cylinder's knock samples, as the RTCDC statistics do.
-                        ArrayStatisticAnalysis larrstatisticanalysiswindowstatus = new ArrayStatisticAnalysis(lwo),
+                        ArrayStatisticAnalysis larrstatisticanalysiswindowstatus = new ArrayStatisticAnalysis(lws),
                             larrstatisticanalysisknockratio = new ArrayStatisticAnalysis(lkr),
                             larrstatisticanalysisknocksat = new ArrayStatisticAnalysis(lks),
                             larrstatisticanalysisrefsat = new ArrayStatisticAnalysis(lrs);
