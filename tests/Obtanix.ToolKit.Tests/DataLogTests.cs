@@ -83,6 +83,8 @@ namespace Obtanix.ToolKit.Tests
             var rows = Regex.Matches(page, @"<tr>((?:<td>[^<]*</td>\s*){4})</tr>").Cast<Match>()
                 .Select(row => Regex.Matches(row.Groups[1].Value, "<td>([^<]*)</td>").Cast<Match>().Select(cell => cell.Groups[1].Value).ToArray())
                 .Where(cells => cells.Any(cell => cell.Length > 0 && char.IsDigit(cell[0]))).ToList();
+            // Samples of different times never share a row.
+            Assert.All(rows, cells => Assert.True(cells[0].Length == 0 || cells[2].Length == 0 || cells[0] == cells[2]));
             foreach (int column in new[] { 0, 2 })
             {
                 var cells = rows.Where(cells => cells[column].Length > 0).ToList();
