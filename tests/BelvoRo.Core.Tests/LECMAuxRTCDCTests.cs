@@ -107,6 +107,39 @@ namespace BelvoRo.Core.Tests
         }
 
         [Fact]
+        public void KnockRecordKeepsItsWindowsAfterAFailedCopyAndZeroesAnInvalidReference()
+        {
+            var connection = CreateConnection();
+            Write(connection, "Knock_SamplingFrequencyHz", 50000);
+            Write(connection, "Knock_KnockWindowEventNumber", 7);
+            Write(connection, "Knock_KnockWindowSampledSignal", 1, 2, 3, 4);
+            Write(connection, "KnockRef_KnockReferenceWindowSampledSignal", 5, 6, 7, 8);
+            Write(connection, "KnockRef_KnockReferenceWindowPeak", 9);
+            Write(connection, "Enc_AverageSpeed", 1500);
+            connection.XCPMaster.Connect(connection.XCPMaster.CANConfigurations.AvailableChannels.First(), 500, false);
+            Assert.True(connection.KnockDataInterface.ValidateDataInterface(CancellationToken.None).Result, connection.KnockDataInterface.StatusError);
+            Assert.True(connection.KnockReferenceDataInterface.ValidateDataInterface(CancellationToken.None).Result);
+            var record = new KnockDataRecord(KnockWindowSelect.Cylinder03, KnockWindowSelect.ReferenceWindow01);
+
+            // The engine speed is not uploaded yet.
+            Assert.False(record.CopyDataFromInterfaces(connection));
+            Assert.True(connection.EncoderDataInterface.ValidateDataInterface(CancellationToken.None).Result);
+
+            Assert.True(record.CopyDataFromInterfaces(connection));
+            Assert.Equal(KnockWindowSelect.Cylinder03, record.KnockWindow);
+            Assert.Equal(KnockWindowSelect.ReferenceWindow01, record.ReferenceWindow);
+            Assert.Equal(new float[] { 1, 2, 3, 4 }, record.KnockSignal);
+            Assert.Equal(new float[] { 5, 6, 7, 8 }, record.ReferenceSignal);
+            Assert.Equal(9f, record.ReferenceFFTPeak);
+
+            // Invalid reference data is zeroed, arrays as well as numbers.
+            connection.KnockReferenceDataInterface.ResetDataCommand.Execute(null);
+            Assert.True(record.CopyDataFromInterfaces(connection));
+            Assert.Equal(0f, record.ReferenceFFTPeak);
+            Assert.Equal(new float[4], record.ReferenceSignal);
+        }
+
+        [Fact]
         public void RecordsExportedToAMatFileAreReadBackByTheLog()
         {
             var connection = CreateUploadedConnection();

@@ -434,8 +434,7 @@ namespace BelvoRo.Core.Models
         #region Initialization
 
         /// <summary>
-        /// Reset clears both window selections to None, so the windows must be assigned after it or
-        /// they would be lost.
+        /// Reset clears the data but leaves both window selections, which only the constructor assigns.
         /// </summary>
         public KnockDataRecord(KnockWindowSelect knockWindow, KnockWindowSelect referenceWindow)
         {
@@ -460,10 +459,6 @@ namespace BelvoRo.Core.Models
             SamplingFrequency = 0;
 
             KnockEventNumber = 0;
-            // Reset also overwrites the window selections chosen in the constructor. Their setters
-            // are private and this class assigns them only in the constructor and here, so after
-            // any reset both stay None for this instance.
-            KnockWindow = KnockWindowSelect.None;
 
             KnockStartAngle = 0.0F;
             KnockStopAngle = 0.0F;
@@ -490,7 +485,6 @@ namespace BelvoRo.Core.Models
 
             // The KnockReferenceDataInterface Amember data.
             ReferenceEventNumber = 0;
-            ReferenceWindow = KnockWindowSelect.None;
 
             ReferenceStartAngle = 0.0F;
             ReferenceStopAngle = 0.0F;
@@ -742,12 +736,12 @@ namespace BelvoRo.Core.Models
             float[] tmpArray;
             if ((ReferenceWindow == KnockWindowSelect.None) || !connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFrequencies.IsDataValid)
             {
-                tmpArray = new float[connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFrequencies.Variable.MatrixDim.TotalNumberOfElements];
+                mReferenceFFTFrequencies = new float[connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFrequencies.Variable.MatrixDim.TotalNumberOfElements];
             }
             else
             {
-                // Only the valid branch replaces the stored reference array, again with a new
-                // array sized to the source.
+                // The valid branch stores a new array sized to the source; otherwise a zero array
+                // of the variable's size is stored.
                 tmpArray = (float[])connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFrequencies.Value.ToType(typeof(float[]), null);
                 mReferenceFFTFrequencies = new float[tmpArray.Length];
                 tmpArray.CopyTo(mReferenceFFTFrequencies, 0);
@@ -756,7 +750,7 @@ namespace BelvoRo.Core.Models
 
             if ((ReferenceWindow == KnockWindowSelect.None) || !connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFFT.IsDataValid)
             {
-                tmpArray = new float[connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFFT.Variable.MatrixDim.TotalNumberOfElements];
+                mReferenceFFT = new float[connection.KnockReferenceDataInterface.Model.KnockReferenceWindowFFT.Variable.MatrixDim.TotalNumberOfElements];
             }
             else
             {
@@ -767,7 +761,7 @@ namespace BelvoRo.Core.Models
 
             if ((ReferenceWindow == KnockWindowSelect.None) || !connection.KnockReferenceDataInterface.Model.KnockReferenceWindowSampledSignal.IsDataValid)
             {
-                tmpArray = new float[connection.KnockReferenceDataInterface.Model.KnockReferenceWindowSampledSignal.Variable.MatrixDim.TotalNumberOfElements];
+                mReferenceSignal = new float[connection.KnockReferenceDataInterface.Model.KnockReferenceWindowSampledSignal.Variable.MatrixDim.TotalNumberOfElements];
             }
             else
             {
@@ -806,9 +800,7 @@ namespace BelvoRo.Core.Models
 
 
             // IsValid reflects only the knock window copy. The reference copy runs afterwards
-            // whatever the outcome and never changes the result. When the knock copy has failed,
-            // its Reset has already set ReferenceWindow to None. The reference values therefore
-            // all take their zero defaults and its arrays stay empty.
+            // whatever the outcome and never changes the result.
             IsValid = CopyKnockDataInterface(connection);
             CopyKnockReferenceDataInterface(connection);
 
