@@ -959,7 +959,7 @@ namespace Obtanix.ToolKit.Tool.Trending.DataLogging
 
         private void SessionReconnecting(ISession session)
         {
-            LogEvent(new DataLogBuffer.EventInstance(DataLogBuffer.Event.SampleRateChanged, DateTime.Now));
+            LogEvent(new DataLogBuffer.EventInstance(DataLogBuffer.Event.Reconnected, DateTime.Now));
         }
 
 		private void LogEvent(DataLogBuffer.EventInstance eventInstance)
